@@ -1,0 +1,6 @@
+using Syncfusion.Blazor.Grids;
+using PRITENIX.DATA;
+
+namespace PRITENIX.DATA
+{
+}

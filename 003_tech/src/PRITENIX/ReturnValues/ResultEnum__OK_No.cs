@@ -1,0 +1,11 @@
+namespace PRITENIX.ReturnValues
+{
+    public enum ResultEnum__OK_No
+    {
+        /// <summary>
+        /// Starts at 1, so the default 0 is neither result.
+        /// </summary>
+        OK = 1,
+        No = 2
+    }
+}

@@ -1,0 +1,18 @@
+namespace tech.pritenix.portal.Components.Pages
+{
+    using Microsoft.AspNetCore.Components;
+    using Microsoft.AspNetCore.Components.Forms;
+    using PRITENIX.DATA;
+    using PRITENIX.WPF;
+    using Newtonsoft.Json;
+    using Syncfusion.Blazor.Grids;
+    /// <summary>
+    /// Renders nothing; the type exists only as an empty component.
+    /// </summary>
+    public class COMPONENT_ProductPage : ComponentBase
+    {
+        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        {
+        }
+    }
+}

@@ -9,6 +9,7 @@ public class SecureDataService : ISecureDataService
     const string TimestampKey = "data_timestamp";
     const string AppModeKey = "keytomode";
     const int MaxDataAgeDays = 14;
+    const string KeySuffix = "_key";
 
     public async Task UpdateAppModeAsync(PRITENIX.HUB.AppUserMode mode)
     {   
@@ -47,7 +48,7 @@ public class SecureDataService : ISecureDataService
     public async Task<DateTime?> GetTimestampAsync()
     {
         string ts = await SecureStorage.GetAsync(TimestampKey);
-        if (ts != null && DateTime.TryParse(ts, out DateTime result))
+        if (ts != null && DateTime.TryParse(ts, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind, out DateTime result)) // "o" zpět jako UTC
         {
             return result;
         }
@@ -67,15 +68,20 @@ public class SecureDataService : ISecureDataService
     {
         byte[] encryptedData = EncryptData(fileData, encryptionKey);
         await SecureStorage.SetAsync(fileName, Convert.ToBase64String(encryptedData));
+        await SecureStorage.SetAsync(fileName + KeySuffix, encryptionKey); // klíč pro LoadFileDataAsync
     }
 
     public async Task<byte[]> LoadFileDataAsync(string fileName)
     {
         string encoded = await SecureStorage.GetAsync(fileName);
-        if (string.IsNullOrEmpty(encoded))
+        string key = await SecureStorage.GetAsync(fileName + KeySuffix);
+        if (string.IsNullOrEmpty(encoded) || key == null)
             return null;
 
-        return Convert.FromBase64String(encoded);
+        // dešifrovat (dříve se vracel šifrovaný obsah)
+        byte[] encrypted = Convert.FromBase64String(encoded);
+        using var aes = CreateAes(key);
+        return aes.CreateDecryptor().TransformFinalBlock(encrypted, 0, encrypted.Length);
     }
 
     public static string ComputeMd5(byte[] data)
@@ -88,10 +94,16 @@ public class SecureDataService : ISecureDataService
     private static byte[] EncryptData(byte[] data, string key)
     {
         // Simple AES encryption example
-        using var aes = Aes.Create();
-        aes.Key = Encoding.UTF8.GetBytes(key.PadRight(32).Substring(0, 32));
-        aes.IV = new byte[16];
+        using var aes = CreateAes(key);
         using var encryptor = aes.CreateEncryptor();
         return encryptor.TransformFinalBlock(data, 0, data.Length);
+    }
+
+    private static Aes CreateAes(string key)
+    {
+        var aes = Aes.Create();
+        aes.Key = Encoding.UTF8.GetBytes(key.PadRight(32).Substring(0, 32));
+        aes.IV = new byte[16];
+        return aes;
     }
 }

@@ -117,7 +117,7 @@ public sealed class MobileAppUpdateService : IMobileAppUpdateService
 
         try
         {
-            var preferences = Preferences.Default;
+            var preferences = Microsoft.Maui.Storage.Preferences.Default;
             preferences.Set(SnoozedVersionPreference, latest.ToNormalizedString());
             preferences.Set(
                 SnoozedUntilPreference,
@@ -288,7 +288,7 @@ public sealed class MobileAppUpdateService : IMobileAppUpdateService
         bool hasUsablePolicy = current.Status is MobileAppUpdateStatus.Recommended or MobileAppUpdateStatus.Required;
         Publish(current with
         {
-            Status = hasUsablePolicy ? current.Status : MobileAppUpdateStatus.Error,
+            Status = hasUsablePolicy ? current.Status : MobileAppUpdateStatus.CheckFailed,
             IsChecking = false,
             HasCompletedCheck = true,
             Message = hasUsablePolicy ? current.Message : "Kontrolu aktualizace se nepodařilo dokončit.",
@@ -300,7 +300,7 @@ public sealed class MobileAppUpdateService : IMobileAppUpdateService
     {
         try
         {
-            var preferences = Preferences.Default;
+            var preferences = Microsoft.Maui.Storage.Preferences.Default;
             string snoozedVersion = preferences.Get(SnoozedVersionPreference, string.Empty);
             string snoozedUntil = preferences.Get(SnoozedUntilPreference, string.Empty);
             if (!string.Equals(snoozedVersion, latestVersion.ToNormalizedString(), StringComparison.Ordinal) ||
@@ -327,8 +327,8 @@ public sealed class MobileAppUpdateService : IMobileAppUpdateService
     {
         try
         {
-            Preferences.Default.Remove(SnoozedVersionPreference);
-            Preferences.Default.Remove(SnoozedUntilPreference);
+            Microsoft.Maui.Storage.Preferences.Default.Remove(SnoozedVersionPreference);
+            Microsoft.Maui.Storage.Preferences.Default.Remove(SnoozedUntilPreference);
         }
         catch
         {
@@ -340,7 +340,7 @@ public sealed class MobileAppUpdateService : IMobileAppUpdateService
     {
         try
         {
-            var preferences = Preferences.Default;
+            var preferences = Microsoft.Maui.Storage.Preferences.Default;
             if (!DateTimeOffset.TryParse(
                     preferences.Get(CachedRequiredCheckedAtPreference, string.Empty),
                     System.Globalization.CultureInfo.InvariantCulture,
@@ -393,7 +393,7 @@ public sealed class MobileAppUpdateService : IMobileAppUpdateService
     {
         try
         {
-            var preferences = Preferences.Default;
+            var preferences = Microsoft.Maui.Storage.Preferences.Default;
             preferences.Remove(CachedRequiredCheckedAtPreference);
             preferences.Set(CachedRequiredLatestPreference, state.LatestVersion);
             preferences.Set(CachedRequiredMinimumPreference, state.MinimumSupportedVersion);
@@ -413,7 +413,7 @@ public sealed class MobileAppUpdateService : IMobileAppUpdateService
     {
         try
         {
-            var preferences = Preferences.Default;
+            var preferences = Microsoft.Maui.Storage.Preferences.Default;
             preferences.Remove(CachedRequiredCheckedAtPreference);
             preferences.Remove(CachedRequiredLatestPreference);
             preferences.Remove(CachedRequiredMinimumPreference);

@@ -7,7 +7,7 @@ public sealed record MobileAppUpdateState
 {
     public static MobileAppUpdateState Initial { get; } = new();
 
-    public MobileAppUpdateStatus Status { get; init; } = MobileAppUpdateStatus.Checking;
+    public MobileAppUpdateStatus Status { get; init; } = MobileAppUpdateStatus.None;
     public bool IsChecking { get; init; } = true;
     public bool HasCompletedCheck { get; init; }
     public string InstalledVersion { get; init; } = string.Empty;

@@ -169,17 +169,16 @@ namespace PRITENIX.DATA
                 set.Add("bal");
 
             var list = set.ToList();
-            // Sort key is the base→unit factor; larger units have smaller factors. "bal" gets key
-            // 0, which sorts it after any unit with a positive factor. The comment "největší
-            // první" reads against this; the code sorts by descending factor.
+            // Sort key is the base→unit factor; larger units have smaller factors, so ascending
+            // order puts the largest unit first. "bal" gets the maximal key and sorts last.
             list.Sort((a, b) =>
             {
                 // velikost v base jednotkách pro řazení (bal se řadí na konec)
                 var va = TryGetFactor(baseUnit, a, out var fa) ? fa
-                       : a.Equals("bal", StringComparison.OrdinalIgnoreCase) ? 0m : 1m;
+                       : a.Equals("bal", StringComparison.OrdinalIgnoreCase) ? decimal.MaxValue : 1m;
                 var vb = TryGetFactor(baseUnit, b, out var fb2) ? fb2
-                       : b.Equals("bal", StringComparison.OrdinalIgnoreCase) ? 0m : 1m;
-                return vb.CompareTo(va); // největší první
+                       : b.Equals("bal", StringComparison.OrdinalIgnoreCase) ? decimal.MaxValue : 1m;
+                return va.CompareTo(vb); // největší první
             });
 
             return list;

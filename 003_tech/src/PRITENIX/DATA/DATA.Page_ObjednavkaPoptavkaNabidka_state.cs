@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Text.Json;
 using PRITENIX.DATA;
-using PRITENIX.ComponentModel_supplement;
 using Syncfusion.Blazor.Navigations;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.DropDowns;
@@ -15,63 +14,22 @@ using Syncfusion.Blazor.Popups;
 using Syncfusion.Blazor.Notifications;
 using Microsoft.AspNetCore.Components;
 using Syncfusion.Blazor.Grids;
-using Microsoft.AspNetCore.Components.Rendering.Tree;
-using Syncfusion.Blazor.StockChart;
-using Syncfusion.Blazor.TreeGrid;
-using Syncfusion.Blazor.Schedule;
-using Syncfusion.Blazor.Diagram;
 using System.Reflection.Metadata;
-using Syncfusion.Maui.Maps;
-using nQuant;
-using Welrovel.API;
 using PRITENIX;
 using System.ComponentModel;
-using Welrovel.DataCollections;
-using Welrovel.Diagnostics;
-using PRITENIX.ComponentModel_supplement;
-using SkiaSharp;
 using System.Collections.ObjectModel;
-using tech.pritenix.welrovel.portal.CDN;
 using System.Linq.Expressions;
-using Syncfusion.Blazor.Data;
-using Welrovel.DataCollections.Calls;
-using Syncfusion.Blazor.DataForm;
 using Syncfusion.Blazor.Spinner;
 using Microsoft.JSInterop;
-using Welrovel.API.Calls;
 using System.Diagnostics.CodeAnalysis;
 using Syncfusion.Blazor.Cards;
-using Welrovel.SDK;
-using Microsoft.UI.Xaml.Controls;
 using Welrovel;
-using PRITENIX.Barcode_support;
-using Windows.UI.Notifications;
-using Microsoft.AspNetCore.Components.Endpoints;
-using Syncfusion.Blazor.Grids.Exports;
-using Syncfusion.Compression.Zlib;
-using iText.Layout.Element;
-using DocumentFormat.OpenXml.Bibliography;
-using Welrovel.SharedComponents;
-using Welrovel.Sale.Common;
-using DocumentFormat.OpenXml.Spreadsheet;
-using WelrovelWASM.Shared.OrderManagment;
-using WelrovelWASM.Shared.Sale;
 using Microsoft.Extensions.Primitives;
 using System.Net.Mail;
-using Metadata;
-using Syncfusion.Blazor.Charts.Chart.Internal;
-using Welrovel.Sale.DocumentCreator;
-using ClosedXML.Excel;
-using metadata = Metadata.metadata;
 using Syncfusion.Blazor.Calendars;
 using Microsoft.AspNetCore.SignalR.Client;
 using System.Diagnostics.CodeAnalysis;
-using DocumentFormat.OpenXml.Vml.Office;
-using Microsoft.AspNetCore.Server.IIS.Core;
-using DocumentFormat.OpenXml.Office.Word;
 using System.Runtime.CompilerServices;
-using Windows.Storage;
-using WelrovelRuntime;
 #pragma warning disable CS8618 // Non-nullable property must contain a non-null value when exiting constructor. Consider declaring as nullable.
 namespace PRITENIX.DATA
 {
@@ -522,15 +480,7 @@ namespace PRITENIX.DATA
             }
         }
 
-        /// <summary>
-        /// Handlers run synchronously on the thread that calls the setter. A handler that throws
-        /// stops the setter after the field has already been updated.
-        /// </summary>
-        public event PropertyChangedEventHandler? PropertyChanged;
-        protected void OnPropertyChanged(string propertyName)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
+        // PropertyChanged a OnPropertyChanged jsou ze základní třídy (nové deklarace je skrývaly).
 
         /// <summary>
         /// Like OBJEDNAVKAPOPTAVKA_List, this collection is only announced through

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using PRITENIX.ComponentModel_supplement;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq.Expressions;

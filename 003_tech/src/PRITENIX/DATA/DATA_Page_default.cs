@@ -88,17 +88,8 @@ public class DATA_Page_default_document_State : DATA_Page_default_info_State, IP
     /// </summary>
     public string SearchText { get; set; }
     public FilterResult FilterResult { get; set; } = new FilterResult();
-    /// <summary>
-    /// This event and OnPropertyChanged hide the base members. The base setters raise the base
-    /// event and this class's setters raise this one, so subscribers see different changes
-    /// depending on which event they are attached to.
-    /// </summary>
-    public event PropertyChangedEventHandler? PropertyChanged;
-
-    protected void OnPropertyChanged(string propertyName)
-    {
-        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-    }
+    // PropertyChanged a OnPropertyChanged jsou ze základní třídy, takže odběratelé vidí
+    // změny základních i odvozených vlastností (nové deklarace je dříve skrývaly).
 
     }
 

@@ -1,4 +1,3 @@
-using Welrovel.Core;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

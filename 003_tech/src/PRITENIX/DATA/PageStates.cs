@@ -136,4 +136,14 @@ namespace PRITENIX.DATA
 		string SearchText { get; set; }
 		FilterResult FilterResult { get; set; }
 	}
+
+	public interface IPage_ZalvoVikGold_State : IPage_default_product_base, INotifyPropertyChanged { }
+	public interface IPage_OchranaRostlin_State : IPage_default_product_base, INotifyPropertyChanged { }
+	public interface IPage_Hnojiva_State : IPage_default_product_base, INotifyPropertyChanged { }
+	public interface IPage_Biostimulanty_State : IPage_default_product_base, INotifyPropertyChanged { }
+	public interface IPage_Osiva_State : IPage_default_product_base, INotifyPropertyChanged { }
+	public interface IPage_Komodity_State : IPage_default_product_base, INotifyPropertyChanged { }
+	public interface IPage_Doporucujeme_State : IPage_default_product_base, INotifyPropertyChanged { }
+	public interface IPage_Akce_State : IPage_default_product_base, INotifyPropertyChanged { }
+	public interface IPage_ZalvoVik_State : IPage_default_product_base, INotifyPropertyChanged { }
 }

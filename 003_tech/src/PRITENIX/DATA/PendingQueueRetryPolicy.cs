@@ -14,10 +14,9 @@ internal static class PendingQueueRetryPolicy
     internal static bool ShouldRetry(OrderStatus status) => status switch
     {
         OrderStatus.pohodaready or
-            OrderStatus.pohodaautherror or
-            OrderStatus.invalidpohoda or
-            OrderStatus.restart or
-            OrderStatus.erroremail => false,
+            OrderStatus.CHYBA or
+            OrderStatus.DELETED or
+            OrderStatus.rejected => false,
 
         _ => true
     };

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Text;
 using Sentry;
 using PRITENIX;
-using PRITENIX.Pages.Sortiment;
 using PRITENIX.HUB;
 
 
@@ -177,17 +176,17 @@ public class ProductItem : INotifyPropertyChanged //PRODUKT
             // PackToBase is only assigned when the conversion succeeds and otherwise stays null.
             if (C.TryComputePackToBaseGroup(
                     baseUnit: ZAKLADNI_Jednotka,
-                    qtyInPack: ZAKLADNICH_JEDNOTEK_v_JEDNOM_BALENI,
-                    unit: ZAKLADNI_Jednotka,
+                    packQty: ZAKLADNICH_JEDNOTEK_v_JEDNOM_BALENI,
+                    packUnit: ZAKLADNI_Jednotka,
                     out var val))
                 PackToBase = val;
 
 
             AlternativniJednotky = C.GetAlternativniJednotky(
-                baseUnit: ZAKLADNI_Jednotka,
+                jednotkaBase: ZAKLADNI_Jednotka,
                 vychoziJednotka: VYCHOZI_Jednotka,
-                MDB_JednotkaAlternativni: item.MDB_JednotkaAlternativni,
-                QtyInpack: ZAKLADNICH_JEDNOTEK_v_JEDNOM_BALENI
+                mdbAlternativni: item.MDB_JednotkaAlternativni,
+                pocetVBaleniJeVBase: ZAKLADNICH_JEDNOTEK_v_JEDNOM_BALENI
             );
 
             CenaNakup = item.OUTPUT_MERGE_NakupC;

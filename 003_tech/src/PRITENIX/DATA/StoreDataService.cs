@@ -520,7 +520,7 @@ namespace PRITENIX.DATA
         {
             var filePath = FILENAME_TASKS_Inquiries;
 
-            var result = await PendingQueueFileStore.UpdateAsync(
+            var result = await PendingQueueFileStore.UpdateAsync<HUB.OBJEDNAVKAPOPTAVKA_SEND_State>(
                 filePath,
                 DateTimeOffset.UtcNow,
                 item => item.OBJEDNAVKAPOPTAVKA_vytvoreno,
@@ -583,7 +583,7 @@ namespace PRITENIX.DATA
 
         private async Task<List<HUB.OBJEDNAVKAPOPTAVKA_SEND_State>> LoadPendingQueueFileAsync(string filePath)
         {
-            var result = await PendingQueueFileStore.LoadAsync(
+            var result = await PendingQueueFileStore.LoadAsync<HUB.OBJEDNAVKAPOPTAVKA_SEND_State>(
                 filePath,
                 DateTimeOffset.UtcNow,
                 item => item.OBJEDNAVKAPOPTAVKA_vytvoreno,
@@ -599,7 +599,7 @@ namespace PRITENIX.DATA
             var nowUtc = DateTimeOffset.UtcNow;
             ValidateNewPendingItem(item, nowUtc);
 
-            var result = await PendingQueueFileStore.UpdateAsync(
+            var result = await PendingQueueFileStore.UpdateAsync<HUB.OBJEDNAVKAPOPTAVKA_SEND_State>(
                 filePath,
                 nowUtc,
                 existing => existing.OBJEDNAVKAPOPTAVKA_vytvoreno,
@@ -622,7 +622,7 @@ namespace PRITENIX.DATA
             ArgumentNullException.ThrowIfNull(result);
 
             var filePath = GetPendingQueueFile(datatype);
-            var queueResult = await PendingQueueFileStore.UpdateAsync(
+            var queueResult = await PendingQueueFileStore.UpdateAsync<HUB.OBJEDNAVKAPOPTAVKA_SEND_State>(
                 filePath,
                 DateTimeOffset.UtcNow,
                 item => item.OBJEDNAVKAPOPTAVKA_vytvoreno,
@@ -679,7 +679,7 @@ namespace PRITENIX.DATA
                 .ToDictionary(group => group.Key, group => group.Last());
 
             var filePath = GetPendingQueueFile(datatype);
-            var result = await PendingQueueFileStore.UpdateAsync(
+            var result = await PendingQueueFileStore.UpdateAsync<HUB.OBJEDNAVKAPOPTAVKA_SEND_State>(
                 filePath,
                 nowUtc,
                 item => item.OBJEDNAVKAPOPTAVKA_vytvoreno,

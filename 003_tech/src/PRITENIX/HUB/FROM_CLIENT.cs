@@ -1,5 +1,4 @@
 using PRITENIX.AI.Models;
-using PRITENIX.HUB.ChatUI;
 
 namespace PRITENIX.HUB;
 

@@ -24,7 +24,7 @@ namespace PRITENIX.HUB
         DELETED = 15,
 
         confirmed = 5,
-        rejected = 6,
+        rejected = 11,                                 // dřív 6 = newOrderLogistik, nešlo rozlišit
         stav_7 = 7,
         stav_8 = 8,
         stav_9 = 9,

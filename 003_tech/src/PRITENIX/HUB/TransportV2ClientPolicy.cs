@@ -83,7 +83,8 @@ internal static class TransportV2ClientPolicy
     {
         ArgumentException.ThrowIfNullOrWhiteSpace(legacyEndpoint);
 
-        if (!Uri.TryCreate(legacyEndpoint, UriKind.Absolute, out var uri))
+        // On Unix "/api/v1" parses as an absolute file URI, so file URIs count as relative too.
+        if (!Uri.TryCreate(legacyEndpoint, UriKind.Absolute, out var uri) || uri.IsFile)
         {
             // A relative endpoint is handled as plain text, e.g. "/api/v1" becomes
             // "/api/signalr/v2/client".

@@ -91,7 +91,7 @@ namespace PRITENIX.Log
                     }
 
 					// PŘÍPADNÁ ZMĚNA SOUBORU NA BACKUP
-					if((File.Exists(OUT_LOG_FilePathName))&&(new FileInfo(OUT_LOG_FilePathName).Length > (Int64)(iLOG_MaxFileSizeMB*1024*1024)))
+					if((File.Exists(OUT_LOG_FilePathName))&&(new System.IO.FileInfo(OUT_LOG_FilePathName).Length > (Int64)(iLOG_MaxFileSizeMB*1024*1024)))
 					{
 						rotatefiles();
 					}
@@ -174,7 +174,7 @@ namespace PRITENIX.Log
                 await File.AppendAllTextAsync(OUT_LOG_FilePathName, s);
                 // Kontrola a rotace souborů pokud je potřeba
 
-                if (new FileInfo(OUT_LOG_FilePathName).Length > (Int64)(iLOG_MaxFileSizeMB * 1024 * 1024))
+                if (new System.IO.FileInfo(OUT_LOG_FilePathName).Length > (Int64)(iLOG_MaxFileSizeMB * 1024 * 1024))
                 {
                     await RotateFilesAsync();
                 }

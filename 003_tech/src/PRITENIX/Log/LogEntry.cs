@@ -53,7 +53,7 @@ namespace PRITENIX.Log
         public String Message { get => _Message; init => _Message = value; }
 
 
-        public LogEntry_Level Type { get; init; } = LogEntry_Level.Information;
+        public LogEntry_Level Type { get; init; } = LogEntry_Level.LevelLow;
 
 
 

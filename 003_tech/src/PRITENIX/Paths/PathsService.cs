@@ -25,14 +25,20 @@ public class PathsService : IPathsService
 
 		var sDir = "";
 
-		sDir = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData); // application common app data
+		// mimo Windows: data uživatele (CommonApplicationData je /usr/share, bez práva zápisu)
+		sDir = Environment.GetFolderPath(OperatingSystem.IsWindows() ? Environment.SpecialFolder.CommonApplicationData : Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create); // application common app data
 		_getAppDataDirectory = Path.Combine(sDir, "welrovel");
 
 		try
 		{
 			string sDir2 = _getAppDataDirectory;
 
-			if (Directory.Exists(sDir2))
+			if (!OperatingSystem.IsWindows())
+			{
+				// oprávnění (ACL) jen na Windows
+				Directory.CreateDirectory(sDir2);
+			}
+			else if (Directory.Exists(sDir2))
 			{
 				// Pokud adresář existuje, nastav oprávnění
 				var dirInfo = new DirectoryInfo(sDir2);

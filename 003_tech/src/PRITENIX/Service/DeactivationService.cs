@@ -48,7 +48,7 @@ public class DeactivationService : IDeactivationService
 
         // Already-unactivated apps count as an ERROR result, not OK, though only an info toast is
         // shown.
-        if (_globalData.MOD_APLIKACE__AppUserMode == AppUserModeEnum.NEAKTIVOVANA)
+        if (_globalData.MOD_APLIKACE__AppUserMode == AppUserMode.public_user)
         {
             var message = "Aplikace není aktivovaná – deaktivace není nutná.";
             _toastService.ShowToast("Info", message);

@@ -26,7 +26,7 @@ public static class DismissedInfoPreferences
     /// </summary>
     public static void Set(string key, string signature)
     {
-        Preferences.Default.Set(key, signature);
+        Microsoft.Maui.Storage.Preferences.Default.Set(key, signature);
         RegisterKey(key);
     }
 
@@ -35,7 +35,7 @@ public static class DismissedInfoPreferences
     /// </summary>
     public static void Remove(string key)
     {
-        Preferences.Default.Remove(key);
+        Microsoft.Maui.Storage.Preferences.Default.Remove(key);
     }
 
     /// <summary>
@@ -51,16 +51,16 @@ public static class DismissedInfoPreferences
 
             foreach (var key in keys)
             {
-                if (!Preferences.Default.ContainsKey(key))
+                if (!Microsoft.Maui.Storage.Preferences.Default.ContainsKey(key))
                 {
                     continue;
                 }
 
-                Preferences.Default.Remove(key);
+                Microsoft.Maui.Storage.Preferences.Default.Remove(key);
                 removed++;
             }
 
-            Preferences.Default.Remove(RegisteredKeysPreference);
+            Microsoft.Maui.Storage.Preferences.Default.Remove(RegisteredKeysPreference);
             return removed;
         }
     }
@@ -83,7 +83,7 @@ public static class DismissedInfoPreferences
             }
 
             // Stored newline-separated in ordinal order, so keys must not contain a newline.
-            Preferences.Default.Set(
+            Microsoft.Maui.Storage.Preferences.Default.Set(
                 RegisteredKeysPreference,
                 string.Join('\n', keys.Order(StringComparer.Ordinal)));
         }
@@ -107,7 +107,7 @@ public static class DismissedInfoPreferences
 
     private static HashSet<string> LoadRegisteredKeys()
     {
-        var value = Preferences.Default.Get(RegisteredKeysPreference, string.Empty);
+        var value = Microsoft.Maui.Storage.Preferences.Default.Get(RegisteredKeysPreference, string.Empty);
         return value
             .Split('\n', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries)
             .ToHashSet(StringComparer.Ordinal);

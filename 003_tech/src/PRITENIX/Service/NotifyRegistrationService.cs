@@ -98,7 +98,7 @@ public sealed class NotifyRegistrationService
                     exception);
             }
 
-            if(tokenResult.State != PushTokenState.Success)
+            if(tokenResult.State != PushTokenState.Ready)
             {
                 return MapTokenResult(tokenResult);
             }

@@ -9,7 +9,6 @@ using PRITENIX.Preferences;
 using PRITENIX.Service;
 using PRITENIX.Web;
 using PRITENIX.keyboardListener;
-using Welrovel.Transport.Contracts;
 using KeyboardListener = PRITENIX.keyboardListener.KeyboardListener;
 using PRITENIX.BrowserInterop;
 using tech.pritenix.portal.Services;

@@ -2,13 +2,8 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using static System.Net.WebRequestMethods;
 
-using DATA_Order = PRITENIX.DATA.Order;
-using DATA_OrderItem = PRITENIX.DATA.OrderItem;
 
-using DTO_Order = PRITENIX.DTO.Order;
-using DTO_OrderItem = PRITENIX.DTO.OrderItem;
 using PRITENIX.DATA;
-using PRITENIX.DTO;
 using PRITENIX.ReturnValues;
 
 namespace tech.pritenix.portal;

@@ -4,12 +4,7 @@ using Microsoft.AspNetCore.Components.Web;
 using System.Globalization;
 using System.Text.Json;
 
-using DATA_Order = PRITENIX.DATA.Order;
-using DATA_OrderItem = PRITENIX.DATA.OrderItem;
 
-using DTO_Order = PRITENIX.DTO.Order;
-using DTO_OrderItem = PRITENIX.DTO.OrderItem;
-using PRITENIX.DTO;
 using System;
 
 namespace tech.pritenix.portal

@@ -3,11 +3,7 @@ using Microsoft.AspNetCore.Components;
 using System;
 using System.Linq;
 
-using DATA_Order = PRITENIX.DATA.Order;
-using DATA_OrderItem = PRITENIX.DATA.OrderItem;
 
-using DTO_Order = PRITENIX.DTO.Order;
-using DTO_OrderItem = PRITENIX.DTO.OrderItem;
 
 namespace tech.pritenix.portal
 {

@@ -1,6 +1,24 @@
 namespace tech.pritenix.portal.Resources {
     public partial class SfResources {
         
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        private static global::System.Globalization.CultureInfo resourceCulture;
+        
+        public static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("tech.pritenix.portal.Resources.SfResources", typeof(SfResources).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+        
+        public static global::System.Globalization.CultureInfo Culture {
+            get { return resourceCulture; }
+            set { resourceCulture = value; }
+        }
+        
         public static string RichTextEditor_TableVerticalAlignDropDownMiddle {
             get {
                 return ResourceManager.GetString("RichTextEditor_TableVerticalAlignDropDownMiddle", resourceCulture);

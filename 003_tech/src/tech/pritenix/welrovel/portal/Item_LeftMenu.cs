@@ -1,3 +1,6 @@
+using System.Collections;
+using PRITENIX.HUB;
+
 namespace tech.pritenix.welrovel.portal;
 
 /// <summary>

@@ -170,10 +170,10 @@ public partial class COMPONENT_ProductPageV9<TPageState> : ProductFunctionsCompo
 
         var dataBytes = await File.ReadAllBytesAsync(path);
 
-        var keyBytes = PRITENIX.Utils.U.HexStringToBytes(fileItem.SHA256);
+        var keyBytes = PRITENIX.U.HexStringToBytes(fileItem.SHA256);
         // The order is decrypt first, then unzip. Stored files are therefore always treated as
         // encrypted ZIP archives, unlike the browser path, which detects the content.
-        string b64 = Convert.ToBase64String(PRITENIX.Utils.U.UnzipArchive(PRITENIX.Utils.U.DecryptBytes_AES256(dataBytes, keyBytes!)));
+        string b64 = Convert.ToBase64String(PRITENIX.U.UnzipArchive(PRITENIX.U.DecryptBytes_AES256(dataBytes, keyBytes!)));
 
         // Only the ETIKE file type is served as a PDF. Every other type is labelled JPEG
         // regardless of its content.

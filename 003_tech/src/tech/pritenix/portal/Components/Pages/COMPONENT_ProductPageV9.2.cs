@@ -4,7 +4,6 @@ using Microsoft.Maui.Storage;
 using PRITENIX;
 using PRITENIX.DATA;
 using PRITENIX.Service;
-using PRITENIX.Utils;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -704,8 +703,8 @@ public partial class COMPONENT_ProductPageV9<TPageState> : ProductFunctionsCompo
                 }
                 // The hex SHA256 value of the item is used as the AES-256 key; the file is
                 // decrypted first, then unzipped.
-                byte[] passwordFromApi = PRITENIX.Utils.U.HexStringToBytes(fileItem.SHA256);
-                bytes = PRITENIX.Utils.U.UnzipArchive(PRITENIX.Utils.U.DecryptBytes_AES256(await File.ReadAllBytesAsync(sFilePAthAndNAme), passwordFromApi));
+                byte[] passwordFromApi = PRITENIX.U.HexStringToBytes(fileItem.SHA256);
+                bytes = PRITENIX.U.UnzipArchive(PRITENIX.U.DecryptBytes_AES256(await File.ReadAllBytesAsync(sFilePAthAndNAme), passwordFromApi));
             }
 
             if (bytes is null || bytes.Length == 0)
@@ -756,12 +755,12 @@ public partial class COMPONENT_ProductPageV9<TPageState> : ProductFunctionsCompo
         // Every PDF goes to the same temporary name, so opening another one overwrites the
         // previous file.
         var tempPath = Path.Combine(tempDir, "dokument.pdf");
-        byte[] passwordFromApi = PRITENIX.Utils.U.HexStringToBytes(fileItem.SHA256);
+        byte[] passwordFromApi = PRITENIX.U.HexStringToBytes(fileItem.SHA256);
 
         if (File.Exists(sFilePAthAndNAme))
         {
             var bytes = await File.ReadAllBytesAsync(sFilePAthAndNAme);
-            var bytes_original = PRITENIX.Utils.U.UnzipArchive(PRITENIX.Utils.U.DecryptBytes_AES256(bytes, passwordFromApi));
+            var bytes_original = PRITENIX.U.UnzipArchive(PRITENIX.U.DecryptBytes_AES256(bytes, passwordFromApi));
             await File.WriteAllBytesAsync(tempPath, bytes_original); 
             // 3) Otevřít soubor v aplikaci pro prohlížení PDF
             Process.Start(new ProcessStartInfo

@@ -7,7 +7,6 @@ using PRITENIX.DATA;
 using PRITENIX.LOGY;
 using PRITENIX.Paths;
 using PRITENIX.Service;
-using PRITENIX.Utils;
 using Sentry;
 using Syncfusion.Blazor;
 using Syncfusion.Blazor.Grids;

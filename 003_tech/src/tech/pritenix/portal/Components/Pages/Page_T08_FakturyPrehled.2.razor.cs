@@ -22,9 +22,8 @@ using PRITENIX.DATA;
 using PRITENIX.HUB;
 using PRITENIX.Paths;
 using PRITENIX.Service;
-using PRITENIX.Utils;
 using PRITENIX.ReturnValues;
-using U = PRITENIX.Utils.U;
+using U = PRITENIX.U;
 using KeyboardEventArgs = Microsoft.AspNetCore.Components.Web.KeyboardEventArgs;
 using MouseEventArgs = Microsoft.AspNetCore.Components.Web.MouseEventArgs;
 

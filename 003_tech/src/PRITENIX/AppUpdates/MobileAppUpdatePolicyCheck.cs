@@ -1,0 +1,6 @@
+namespace PRITENIX.AppUpdates;
+
+public static class MobileAppUpdatePolicyCheck
+{
+    public const int CurrentSchemaVersion = 1;
+}

@@ -1,0 +1,6 @@
+namespace tech.pritenix.portal;
+
+public interface IMainLayout
+{
+	Task UpdateFilesAsync();
+}

@@ -13,7 +13,7 @@ namespace PRITENIX.DATA;
 /// Společný stav aplikace: aktivní firma/uživatel, katalog a číselníky, doklady, chat, navigace.
 /// Data se načítají z lokálních souborů (klíče dat od hubu), viz InitializeAsync_GlobalData.
 /// </summary>
-public class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDataService, PRITENIX.Instalation.IInstalationDataService, PRITENIX.keyboardListener.IBarcodeListenerDataService
+public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDataService, PRITENIX.Instalation.IInstalationDataService, PRITENIX.keyboardListener.IBarcodeListenerDataService
 {
 	private static readonly HttpClient _http = new();
 	private readonly IServiceProvider _sp;

@@ -174,7 +174,7 @@ namespace Syncfusion.Blazor.InteractiveChat
         /// or another AssistView toolbar item instance — whichever is available first — while still allowing optional
         /// icon overriding through <paramref name="IconCss"/>.
         /// </remarks>
-        internal void UpdateAssistViewToolbar(ItemModel ToolbarItem, AssistViewToolbarItem? AssistToolbarItem, string IconCss)
+        internal void UpdateAssistViewToolbar(ItemModel ToolbarItem, AssistViewToolbarItem? AssistToolbarItem = null, string IconCss = null)
         {
             // The model takes precedence. When it is set, AssistToolbarItem and IconCss are
             // ignored entirely.

@@ -68,5 +68,18 @@ namespace Syncfusion.Blazor.InteractiveChat
         /// Gets or sets a value indicating whether the message is copied.
         /// </summary>
         internal bool IsCopied { get; set; }
+
+        /// <summary>
+        /// Members read by SfChatUI.UpdateMessageAsync (missing from the first commit); MessageID is the message's ID.
+        /// </summary>
+        public string MessageID { get => ID; set => ID = value; }
+
+        public string? MessageBody { get; set; }
+
+        public List<FileInfo>? FileAttachments { get; set; }
+
+        public string? Error { get; set; }
+
+        public bool IsEdited { get; set; }
     }
 }

@@ -14,5 +14,12 @@ namespace Syncfusion.Blazor.InteractiveChat
         /// Gets or sets a value indicating whether the user is currently typing.
         /// </summary>
         public bool IsTyping { get; set; }
+
+        /// <summary>
+        /// Gets or sets the text typed so far and the users currently typing.
+        /// </summary>
+        public string TypedValue { get; set; } = string.Empty;
+
+        public System.Collections.Generic.List<UserModel> TypingUsers { get; set; } = new System.Collections.Generic.List<UserModel>();
     }
 }

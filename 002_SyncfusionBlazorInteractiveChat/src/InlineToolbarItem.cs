@@ -197,7 +197,7 @@ namespace Syncfusion.Blazor.InteractiveChat
         /// wins even when its fields are unset, so its null tooltip, icon or CSS class is copied
         /// across as is.
         /// </summary>
-        internal void UpdateFooterToolbar(ItemModel ToolbarItem, InlineToolbarItem AssistToolbarItem, string IconCss)
+        internal void UpdateFooterToolbar(ItemModel ToolbarItem, InlineToolbarItem AssistToolbarItem = null, string IconCss = null)
         {
             if (ToolbarItem != null)
             {

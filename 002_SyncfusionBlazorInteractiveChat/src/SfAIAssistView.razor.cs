@@ -352,7 +352,7 @@ namespace Syncfusion.Blazor.InteractiveChat
                 // The pre-tag copy handlers are rebound only when Prompts differs from the cached
                 // copy and isLoaded is false; unbinding first keeps handlers from being bound
                 // twice.
-                if (!this.AreListsEqual(this._promptsData, this.Prompts) && !this.isLoaded)
+                if (!AreListsEqual(this._promptsData, this.Prompts) && !this.isLoaded)
                 {
                     // A new list is made so later changes to Prompts are still detected by
                     // comparison with this copy.
@@ -990,7 +990,7 @@ namespace Syncfusion.Blazor.InteractiveChat
             }
         }
 
-        private async Task OnAttachmentUploading(ProgressEventArgs args)
+        private async Task OnAttachmentUploading(Inputs.ProgressEventArgs args)
         {
             //// Calculate the progress percentage
             double progressPercent = (double)(args.Loaded * 100 / args.Total);

@@ -938,7 +938,7 @@ namespace Syncfusion.Blazor.InteractiveChat
                     uploaderBuilder.AddComponentParameter(394, "FileSelected", EventCallback.Factory.Create<SelectedEventArgs>(this, OnAttachmentSelected));
                     uploaderBuilder.AddComponentParameter(395, "Success", EventCallback.Factory.Create<SuccessEventArgs>(this, OnUploadSuccess));
                     uploaderBuilder.AddComponentParameter(396, "OnRemove", EventCallback.Factory.Create<RemovingEventArgs>(this, OnAttachmentRemove));
-                    uploaderBuilder.AddComponentParameter(397, "Progressing", EventCallback.Factory.Create<ProgressEventArgs>(this, OnUploadProgress));
+                    uploaderBuilder.AddComponentParameter(397, "Progressing", EventCallback.Factory.Create<Inputs.ProgressEventArgs>(this, OnUploadProgress));
                     uploaderBuilder.AddComponentParameter(398, "OnFailure", EventCallback.Factory.Create<FailureEventArgs>(this, OnUploadFailure));
                     uploaderBuilder.AddComponentParameter(399, "BeforeUpload", EventCallback.Factory.Create<BeforeUploadEventArgs>(this, OnBeforeUploading));
                     uploaderBuilder.CloseComponent();

@@ -315,10 +315,8 @@ namespace Syncfusion.Blazor.InteractiveChat
 
             // The footer state and the typing event are only updated while FooterState exists;
             // when it is null the whole call does nothing, including the class toggle.
-            if (FooterState != null)
             {
-                FooterState.Value = value;
-                FooterState.IsExpanded = isExpanded;
+                await OnTextAreaValueChanged(isExpanded, value, false).ConfigureAwait(true);
                 await this.InvokeMethodWithoutReturn("sfBlazor.ChatUI.toggleFooterClass", this.dataId, isExpanded).ConfigureAwait(true);
 
                 // UserTyping only fires for changes that come from user input. Content that the

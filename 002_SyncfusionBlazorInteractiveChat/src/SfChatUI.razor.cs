@@ -493,7 +493,7 @@ namespace Syncfusion.Blazor.InteractiveChat
             await CallUserTyping(textAreaValue.Length > 0);
         }
 
-        internal static RenderFragment GetMessageRenderFragment(ChatMessage message, MessageReplyModel replyMessage)
+        internal static RenderFragment GetMessageRenderFragment(ChatMessage message, MessageReplyModel replyMessage = null)
         {
             return GetRawContent(Syncfusion.Blazor.Internal.SanitizeHtmlHelper.Sanitize(GetMessageText(message, replyMessage) ?? string.Empty));
         }
@@ -701,7 +701,7 @@ namespace Syncfusion.Blazor.InteractiveChat
             previewFromFooter = false;
         }
 
-        internal async Task ShowMediaPreview(FileInfo attachment, int attachmentIndex, bool fromFooter)
+        internal async Task ShowMediaPreview(FileInfo attachment, int attachmentIndex, bool fromFooter = false)
         {
             if (AttachmentClick.HasDelegate)
             {
@@ -860,7 +860,7 @@ namespace Syncfusion.Blazor.InteractiveChat
 #pragma warning restore CA1031
         }
 
-        private async Task OnUploadProgress(ProgressEventArgs args)
+        private async Task OnUploadProgress(Inputs.ProgressEventArgs args)
         {
             // For example, 512 loaded of 2048 gives 25. With Total at 0 the floating-point
             // division yields NaN or Infinity rather than throwing.

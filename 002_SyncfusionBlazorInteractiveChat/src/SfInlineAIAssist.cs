@@ -11,7 +11,6 @@ using Microsoft.JSInterop;
 using Syncfusion.Blazor.DropDowns;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Internal;
-using Syncfusion.Blazor.Internal.Errors;
 using Syncfusion.Blazor.Navigations;
 using Syncfusion.Blazor.InteractiveChat.Internal;
 using Syncfusion.Blazor.Popups;
@@ -760,7 +759,7 @@ namespace Syncfusion.Blazor.InteractiveChat
             sendButtonToolbarItem.UpdateFooterToolbar(
                 Localizer?.GetText("InlineAIAssist_Send") ?? "Send",
                 sendIconCss);
-            sendButtonToolbarItem.UpdateFooterToolbarVisiblity(nextVisible: false, nextDisabled: !isSendEnabled);
+            sendButtonToolbarItem.UpdateFooterToolbarVisiblity(false, !isSendEnabled);
         }
 
         private async Task FindPrompt(string userPrompt)

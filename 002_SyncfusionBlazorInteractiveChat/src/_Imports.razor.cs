@@ -13,7 +13,6 @@ using Syncfusion.Blazor.DropDowns;
 using Syncfusion.Blazor.SplitButtons;
 using Syncfusion.Blazor;
 using Syncfusion.Blazor.Spinner;
-using Syncfusion.Blazor.Markdown;
 
 namespace Syncfusion.Blazor.InteractiveChat
 {

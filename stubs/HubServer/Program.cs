@@ -6,29 +6,38 @@ using Newtonsoft.Json.Serialization;
 using PRITENIX.HUB;
 using Welrovel.Transport.V2;
 
-var builder = WebApplication.CreateBuilder(args);
-if (string.IsNullOrEmpty(builder.Configuration["urls"]))
-	builder.WebHost.UseUrls("http://127.0.0.1:64590");
-builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
-builder.Services.AddSingleton<HubState>();
-builder.Services.AddSignalR(o => { o.EnableDetailedErrors = true; o.MaximumReceiveMessageSize = 2 * 1024 * 1024; })
-	.AddNewtonsoftJsonProtocol(o => o.PayloadSerializerSettings.ContractResolver = new DefaultContractResolver());
-
-var app = builder.Build();
-app.Services.GetRequiredService<HubState>();
-app.MapHub<V1Hub>("/v1");
-app.MapHub<V2Hub>(TransportV2Constants.ClientEndpoint);
-app.MapGet("/data/{key}", (string key, HttpContext c, HubState s) =>
-	s.Data(key, HubState.BaseOf(c)) is { } json ? Results.Content(json, "application/json; charset=utf-8") : Results.NotFound());
-app.MapGet("/docs/{name}", (string name, HubState s) =>
-	s.Docs.TryGetValue(name, out var b) ? Results.Bytes(b, name.EndsWith(".png") ? "image/png" : "application/octet-stream") : Results.NotFound());
-app.MapGet("/", () => "Stand-in hub: v1 at /v1, v2 at " + TransportV2Constants.ClientEndpoint + ", GET /data/{key}, GET /docs/{name}");
-app.Lifetime.ApplicationStarted.Register(() =>
-	Console.WriteLine("Stand-in hub listening on " + string.Join(", ", app.Urls) + "  (v1: /v1, v2: " + TransportV2Constants.ClientEndpoint + ")"));
-app.Run();
+HubHost.Build(args).Run();
 
 namespace HubServer
 {
+	/// <summary>Builds the hub app; tests start it in-process on a URL of their own.</summary>
+	public static class HubHost
+	{
+		public static WebApplication Build(string[] args, string url = null)
+		{
+			var builder = WebApplication.CreateBuilder(args);
+			if (url != null || string.IsNullOrEmpty(builder.Configuration["urls"]))
+				builder.WebHost.UseUrls(url ?? "http://127.0.0.1:64590");
+			builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
+			builder.Services.AddSingleton<HubState>();
+			builder.Services.AddSignalR(o => { o.EnableDetailedErrors = true; o.MaximumReceiveMessageSize = 2 * 1024 * 1024; })
+				.AddNewtonsoftJsonProtocol(o => o.PayloadSerializerSettings.ContractResolver = new DefaultContractResolver());
+
+			var app = builder.Build();
+			app.Services.GetRequiredService<HubState>();
+			app.MapHub<V1Hub>("/v1");
+			app.MapHub<V2Hub>(TransportV2Constants.ClientEndpoint);
+			app.MapGet("/data/{key}", (string key, HttpContext c, HubState s) =>
+				s.Data(key, HubState.BaseOf(c)) is { } json ? Results.Content(json, "application/json; charset=utf-8") : Results.NotFound());
+			app.MapGet("/docs/{name}", (string name, HubState s) =>
+				s.Docs.TryGetValue(name, out var b) ? Results.Bytes(b, name.EndsWith(".png") ? "image/png" : "application/octet-stream") : Results.NotFound());
+			app.MapGet("/", () => "Stand-in hub: v1 at /v1, v2 at " + TransportV2Constants.ClientEndpoint + ", GET /data/{key}, GET /docs/{name}");
+			app.Lifetime.ApplicationStarted.Register(() =>
+				Console.WriteLine("Stand-in hub listening on " + string.Join(", ", app.Urls) + "  (v1: /v1, v2: " + TransportV2Constants.ClientEndpoint + ")"));
+			return app;
+		}
+	}
+
 	public sealed class V1Hub(HubState s) : Hub
 	{
 		public Task ClientMethod(ClientMethodRequest request)

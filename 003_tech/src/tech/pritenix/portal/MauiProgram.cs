@@ -1,3 +1,4 @@
+using Microsoft.Extensions.Configuration;
 using Microsoft.Maui.LifecycleEvents;
 using PRITENIX.AppUpdates;
 using PRITENIX.DATA;
@@ -7,12 +8,8 @@ using PRITENIX.MSIX;
 using PRITENIX.Paths;
 using PRITENIX.Preferences;
 using PRITENIX.Service;
-using PRITENIX.Web;
 using PRITENIX.keyboardListener;
-using KeyboardListener = PRITENIX.keyboardListener.KeyboardListener;
 using PRITENIX.BrowserInterop;
-using tech.pritenix.portal.Services;
-using tech.pritenix.portal.Views.WelrovelRoute;
 using Sentry;
 using Syncfusion.Blazor;
 using Syncfusion.Licensing;
@@ -32,6 +29,7 @@ namespace tech.pritenix.portal
         public static MauiApp CreateMauiApp()
         {
             var builder = MauiApp.CreateBuilder();
+            builder.Configuration.AddEnvironmentVariables();
             builder
                 .UseMauiApp<App>()
                 .ConfigureLifecycleEvents(events =>
@@ -133,7 +131,7 @@ namespace tech.pritenix.portal
                         var storage = sp.GetRequiredService<StoreDataService>();
                         var toastService = sp.GetRequiredService<ToastService>();
                         var page_objednavkaPoptavkaNabidka_State = sp.GetRequiredService<IPage_ObjednavkaPoptavkaNabidka_State>();
-                        string signalRName = "https://hub.example/v1";
+                        string signalRName = builder.Configuration["SignalR:Url"] ?? "https://hub.example/v1";
                         var useTransportV2 =
                             bool.TryParse(builder.Configuration["TransportV2:Enabled"], out var enabled)
                             && enabled;

@@ -64,6 +64,18 @@ public static class U
 		return aes.DecryptCbc(data.AsSpan(16), data.AsSpan(0, 16), PaddingMode.PKCS7);
 	}
 
+	/// <summary>MIME typ obrázku podle prvních bajtů (PNG, JPEG, GIF, WEBP, SVG); jinak application/octet-stream.</summary>
+	public static string GuessImageMime(byte[] data)
+	{
+		var s = data.AsSpan();
+		if (s.StartsWith(new byte[] { 0x89, 0x50, 0x4E, 0x47 })) return "image/png";
+		if (s.StartsWith(new byte[] { 0xFF, 0xD8, 0xFF })) return "image/jpeg";
+		if (s.StartsWith("GIF8"u8)) return "image/gif";
+		if (s.Length > 11 && s.StartsWith("RIFF"u8) && s[8..12].SequenceEqual("WEBP"u8)) return "image/webp";
+		if (System.Text.Encoding.UTF8.GetString(s[..Math.Min(s.Length, 256)]).Contains("<svg")) return "image/svg+xml";
+		return "application/octet-stream";
+	}
+
 	/// <summary>Obsah první položky ZIP archivu.</summary>
 	public static byte[] UnzipArchive(byte[] zipped)
 	{

@@ -19,7 +19,7 @@ namespace PRITENIX.Service
                     "WELROVEL portál",
                     PipeDirection.InOut,
                     1,
-                    PipeTransmissionMode.Message,
+                    OperatingSystem.IsWindows() ? PipeTransmissionMode.Message : PipeTransmissionMode.Byte, // Message jen na Windows
                     PipeOptions.Asynchronous);
 
                 Console.WriteLine("Waiting for a connection...");

@@ -112,7 +112,8 @@ namespace tech.pritenix.portal
 				// ✅ Druhá instance → send args to first and exit
 				try
 				{
-					_pipeClientService.SendMessageToPipeAsync("WELROVEL portál", joinedArgs).GetAwaiter().GetResult();
+					// mimo UI vlákno: čekání na UI vlákně by zablokovalo pokračování await
+					Task.Run(() => _pipeClientService.SendMessageToPipeAsync("WELROVEL portál", joinedArgs)).GetAwaiter().GetResult();
 				}
 				catch (Exception e)
 				{
@@ -354,7 +355,7 @@ namespace tech.pritenix.portal
 		private static bool IsSupportedAppLinkScheme(string scheme)
 		{
 			return string.Equals(scheme, "zalvovik", StringComparison.OrdinalIgnoreCase)
-				|| string.Equals(scheme, "zalvovik", StringComparison.OrdinalIgnoreCase)
+				|| string.Equals(scheme, PRITENIX.C.csActivationLinkBASE_PROSTREDI, StringComparison.OrdinalIgnoreCase)
 				|| string.Equals(scheme, "zalvoviktest", StringComparison.OrdinalIgnoreCase);
 		}
 
@@ -422,7 +423,7 @@ namespace tech.pritenix.portal
 
 		private async Task RunPowerShellScriptAsync()
 		{
-			await U.RunPowerShellScriptAsync(@"
+			await PRITENIX.U.RunPowerShellScriptAsync(@"
 $packageName = ""%%package_name1%%""
 
 # Získání informací o balíčku
@@ -445,7 +446,7 @@ if ($package -ne $null) {
 		// ikonka na plose
 		private async Task CreateRunIcon(IPathsService pathsService)
 		{
-			U.SetFileNamesForShortcut(pathsService.getAppDataDirectory(), out var sRunScriptPath, out var sIconPath);
+			PRITENIX.U.SetFileNamesForShortcut(pathsService.getAppDataDirectory(), out var sRunScriptPath, out var sIconPath);
 
 			try
 			{

@@ -3,11 +3,8 @@ using PRITENIX;
 using PRITENIX.DATA;
 using PRITENIX.HUB;
 using PRITENIX.ReturnValues;
-using File = PRITENIX.DATA.File;
 
 //WELROVEL
-using Welrovel.Transport.Contracts;
-using Welrovel.Transport.Enums;
 
 //Microsoft
 using Microsoft.AspNetCore.Components;

@@ -3,16 +3,11 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using tech.pritenix.portal.Shared;
 using Microsoft.JSInterop;
-using PRITENIX.CART;
 using PRITENIX.DATA;
 using PRITENIX.HUB;
-using PRITENIX.HUB.Events;
-using PRITENIX.HUB.Exceptions;
-using PRITENIX.UTILS;
 using Sentry.Protocol;
 using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.Inputs;
-using Syncfusion.Blazor.InteractiveChat;
 using Syncfusion.Blazor.Notifications;
 using Syncfusion.Blazor.Popups;
 using Syncfusion.Blazor.SplitButtons;
@@ -24,18 +19,13 @@ using System.Threading.Tasks;
 using Syncfusion.Blazor.Navigations;
 using System.Reflection;
 using static PRITENIX.DATA.GlobalData;
-using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Maui.ApplicationModel;
-using Welrovel.Transport.Services;
 using Microsoft.Maui.Controls;
 
 namespace tech.pritenix.portal.Components.Layout
 {
     public partial class MainLayout : LayoutComponentBase, IDisposable
     {
-        [Inject]
-        private PRITENIX.UTILS.NavigationManager_v2 PRITENIX_NavigationManager_v2 { get; set; } = default!;
-
         bool isConfirmationDialogVisible = false;
         private bool _isInternalNavigationPending;
         private bool _bodyLoadingCompleted = true;
@@ -48,7 +38,6 @@ namespace tech.pritenix.portal.Components.Layout
         private SfDialog? _updateDialogRef;
         private SfDialog? _windowsUpdateDialogRef;
         private SfDialog? _developerToolsDialogRef;
-        private SfToast? _toastRef;
         private bool _developerToolsDialogVisible;
         private int _versionTapCount;
         private DateTime _lastVersionTapAtUtc = DateTime.MinValue;
@@ -86,7 +75,7 @@ namespace tech.pritenix.portal.Components.Layout
                 toastBuilder.AddComponentParameter(12, "Y", "Bottom");
                 toastBuilder.CloseComponent();
             }));
-            builder.AddComponentReferenceCapture(13, reference => _toastRef = (SfToast)reference);
+            builder.AddComponentReferenceCapture(13, reference => sfMainToast = (SfToast)reference);
             builder.CloseComponent();
 
             // Potvrzení odhlášení
@@ -98,7 +87,7 @@ namespace tech.pritenix.portal.Components.Layout
             builder.AddComponentParameter(20, "CssClass", "logout-confirm-dialog");
             builder.AddComponentParameter(21, "Visible", isConfirmationDialogVisible);
             builder.AddComponentParameter(22, "VisibleChanged", EventCallback.Factory.Create<bool>(this, (bool value) => isConfirmationDialogVisible = value));
-            builder.AddAttribute(23, "ChildContent", (RenderFragment)BuildLogoutDialogContent);
+            builder.AddAttribute(23, "ChildContent", RenderConfirmationDialogFragment());
             builder.CloseComponent();
 
             // Vývojářské nástroje
@@ -109,13 +98,7 @@ namespace tech.pritenix.portal.Components.Layout
             builder.AddComponentParameter(67, "Header", "Vývojářské nástroje");
             builder.AddComponentParameter(68, "Visible", _developerToolsDialogVisible);
             builder.AddComponentParameter(69, "VisibleChanged", EventCallback.Factory.Create<bool>(this, (bool value) => _developerToolsDialogVisible = value));
-            builder.AddAttribute(70, "ChildContent", (RenderFragment)(dialogBuilder =>
-                dialogBuilder.AddMarkupContent(71,
-                    "<div class=\"developer-tools-dialog\"><div class=\"developer-tools-dialog__item\">" +
-                    "<i class=\"fas fa-folder-tree\" aria-hidden=\"true\"></i>\n" +
-                    "<span><strong>Pracovní složka aplikace</strong>\n" +
-                    "<p>Otevře složku specifickou pro právě přihlášenou instalaci remote serveru, klientské aplikace a GUID stanice.</p></span>" +
-                    "</div></div>")));
+            builder.AddAttribute(70, "ChildContent", RenderDeveloperToolsFragment());
             builder.CloseComponent();
 
             // === HTML layout ===
@@ -171,7 +154,7 @@ namespace tech.pritenix.portal.Components.Layout
 
             // The compact and mobile navs are derived from the same visible list, so all three
             // navs stay in step on each render.
-            var visibleTopMenuLinks = GetVisibleTopMenuLinks(compact: false);
+            var visibleTopMenuLinks = GetVisibleTopMenuLinks();
             var compactActiveTopMenuLink = GetCompactActiveTopMenuLink(visibleTopMenuLinks);
             var compactOverflowLinks = GetCompactTopMenuOverflowLinks(
                 visibleTopMenuLinks,
@@ -505,13 +488,13 @@ namespace tech.pritenix.portal.Components.Layout
         private void BuildTreeViewSettings(RenderTreeBuilder builder)
         {
             builder.OpenComponent<TreeViewEvents<NavNode>>(0);
-            builder.AddComponentParameter(1, "NodeSelected", EventCallback.Factory.Create<NodeSelectEventArgs>(this, OnLeftNodeSelected));
-            builder.AddComponentParameter(2, "NodeExpanding", EventCallback.Factory.Create<NodeExpandEventArgs>(this, OnNodeExpanding));
-            builder.AddComponentParameter(3, "NodeCollapsing", EventCallback.Factory.Create<NodeExpandEventArgs>(this, OnNodeCollapsing));
+            builder.AddComponentParameter(1, "NodeSelected", EventCallback.Factory.Create<NodeSelectEventArgs>(this, Left_NodeSelected));
+            builder.AddComponentParameter(2, "NodeExpanding", EventCallback.Factory.Create<NodeExpandEventArgs>(this, Left_NodeExpanding));
+            builder.AddComponentParameter(3, "NodeCollapsing", EventCallback.Factory.Create<NodeExpandEventArgs>(this, Left_NodeCollapsing));
             builder.CloseComponent();
 
             builder.OpenComponent<TreeViewFieldsSettings<NavNode>>(4);
-            builder.AddComponentParameter(5, "DataSource", _treeItems);
+            builder.AddComponentParameter(5, "DataSource", _treeNodes);
             builder.AddComponentParameter(6, "Id", "Id");
             builder.AddComponentParameter(7, "ParentId", "ParentId");
             builder.AddComponentParameter(8, "Text", "Text");
@@ -754,7 +737,7 @@ namespace tech.pritenix.portal.Components.Layout
                 builder.AddComponentParameter(882, "CssClass", "e-link e-small lf-link-btn lf-link-btn--logout");
                 builder.AddComponentParameter(883, "IconCss", "fas fa-sign-out-alt");
                 builder.AddComponentParameter(884, "Content", "Odhlásit se");
-                builder.AddComponentParameter(885, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => isConfirmationDialogVisible = true));
+                builder.AddComponentParameter(885, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Logout));
                 builder.CloseComponent();
             }
             builder.CloseElement();
@@ -1202,6 +1185,7 @@ namespace tech.pritenix.portal.Components.Layout
         protected override async Task OnInitializedAsync()
         {
             await base.OnInitializedAsync();
+            await CloudRefreshBackgroundService.EnsureStartedAsync();
 
             // aktuální token + subscribe
             _globalData.EnsureMauiNavigationSubscription();
@@ -1482,7 +1466,7 @@ namespace tech.pritenix.portal.Components.Layout
         /// <summary>
         /// Clicks with no URL are ignored.
         /// </summary>
-        static void OnButtonClick(Component_Topbar_MenuButton? view)
+        void OnButtonClick(Component_Topbar_MenuButton? view)
         {
             if (view?.URL == null) return;
             _globalData.PAGE_NAVIGATE(view.URL);
@@ -1505,9 +1489,9 @@ namespace tech.pritenix.portal.Components.Layout
             {
                 // Toasts sent before the first render, while the reference is not yet captured,
                 // are logged and dropped.
-                if (_toastRef == null)
+                if (sfMainToast == null)
                 {
-                    Console.WriteLine("TOAST_NOTIFY: _toastRef == null");
+                    Console.WriteLine("TOAST_NOTIFY: sfMainToast == null");
                     return;
                 }
 
@@ -1532,7 +1516,7 @@ namespace tech.pritenix.portal.Components.Layout
                     model.Timeout = 4200;
                 }
 
-                await _toastRef.ShowAsync(model);
+                await sfMainToast.ShowAsync(model);
             }
             catch (Exception ex)
             {

@@ -6,31 +6,19 @@ using System.ComponentModel;
 using PRITENIX;
 using PRITENIX.DATA;
 using PRITENIX.HUB;
-using PRITENIX.HUB.LEFTCHATS.CHAIRMAN;
 using PRITENIX.ReturnValues;
 using PRITENIX.Service;
-using PRITENIX.UI.Components;
 using Sentry;
 using Syncfusion.Blazor.Notifications;
-using Syncfusion.Blazor.InteractiveChat;
 using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.SplitButtons;
 using tech.pritenix.portal.Components.Pages;
-using tech.pritenix.portal.VIEW_DATA.Profiles;
 
 namespace tech.pritenix.portal.Components.Layout
 {
 
     public partial class MainLayout : LayoutComponentBase, IDisposable
     {
-        private enum AppToastSeverity
-        {
-            Info,
-            Warning,
-            Success,
-            Error
-        }
-
         private sealed record PendingToast(
             string Title,
             string Message,
@@ -56,7 +44,7 @@ namespace tech.pritenix.portal.Components.Layout
 
         private void LaunchForcedUpdate()
         {
-            _ = _MSIXService.GetAndInstallNewVersionAsync(includeSelfUpdate: true, forceInstallAfterDownload: true);
+            _ = _MSIXService.GetAndInstallNewVersionAsync(true, true);
         }
 
         private void LaunchDownloadedPackage()
@@ -75,11 +63,6 @@ namespace tech.pritenix.portal.Components.Layout
                 SentrySdk.CaptureException(ex);
                 ShowToast("Chyba", "Nepodařilo se spustit balíček: " + ex.Message);
             }
-        }
-
-        protected override async Task OnInitializedAsync()
-        {
-            await CloudRefreshBackgroundService.EnsureStartedAsync();
         }
 
         protected override async Task OnAfterRenderAsync(bool firstRender)
@@ -190,7 +173,7 @@ namespace tech.pritenix.portal.Components.Layout
 
         private async Task InstallUpdate()
         {
-            await _MSIXService.GetAndInstallNewVersionAsync(includeSelfUpdate: true, forceInstallAfterDownload: true);
+            await _MSIXService.GetAndInstallNewVersionAsync(true, true);
         }
 
         public void Dispose()
@@ -501,7 +484,7 @@ namespace tech.pritenix.portal.Components.Layout
             _developerToolsDialogVisible = false;
             // A new render key makes the body be re-created, so components re-read preferences
             // that were just changed.
-            _bodyRenderKey = Guid.NewGuid();
+            _bodyRenderKey = Guid.NewGuid().ToString();
             await InvokeAsync(StateHasChanged);
         }
 
@@ -524,7 +507,7 @@ namespace tech.pritenix.portal.Components.Layout
                 }
 
                 ShowToast("Hotovo", "Informační texty byly obnoveny.");
-                _bodyRenderKey = Guid.NewGuid();
+                _bodyRenderKey = Guid.NewGuid().ToString();
                 await InvokeAsync(StateHasChanged);
             }
             catch (Exception ex)

@@ -34,9 +34,6 @@ public partial class MainLayout : LayoutComponentBase
     private static readonly TimeSpan ImportantToastDuplicateWindow = TimeSpan.FromSeconds(3);
     private static readonly TimeSpan DeveloperMenuTapWindow = TimeSpan.FromSeconds(5);
 
-    private sealed record PendingToast(string Title, string Message, AppToastSeverity Severity, DateTimeOffset CreatedAt);
-
-    private Guid _bodyRenderKey = Guid.NewGuid();
     // ========== Tree menu state ==========
     public class NavNode
     {
@@ -53,8 +50,6 @@ public partial class MainLayout : LayoutComponentBase
     }
 
     List<NavNode> _treeNodes = new();          // flat list with ParentId
-    string[] _selectedLeft = Array.Empty<string>();
-    string[] _expandedLeft = Array.Empty<string>();
 
     // O(1) children lookup
     private Dictionary<string, List<string>> _childrenByParent = new();

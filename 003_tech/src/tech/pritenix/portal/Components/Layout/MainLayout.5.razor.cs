@@ -122,10 +122,7 @@ namespace tech.pritenix.portal.Components.Layout
         /// StateHasChanged, so they rely on being invoked from event callbacks or bindings that
         /// already trigger a re-render.
         /// </summary>
-        private bool isConfirmationDialogVisible = false;
-        private bool _mobileMenuOpen = false;
         private bool _isResettingDismissedInfoNotes;
-        private bool _developerToolsDialogVisible;
         #endregion
         #region FLOW
         /// <summary>

@@ -151,7 +151,7 @@ public partial class MainLayout : LayoutComponentBase, IDisposable
             builder.OpenComponent<SfButton>(26);
             builder.AddComponentParameter(27, "CssClass", "e-danger mobile-menu-link");
             builder.AddComponentParameter(28, "Content", "AKTUALIZOVAT");
-            builder.AddComponentParameter(29, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { UpdateApp(); }));
+            builder.AddComponentParameter(29, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _ = InstallUpdate(); }));
             builder.CloseComponent();
         }
 
@@ -175,7 +175,7 @@ public partial class MainLayout : LayoutComponentBase, IDisposable
         builder.AddComponentParameter(1, "Child", "Children");
         builder.AddComponentParameter(2, "HasChildren", "HasChildren");
         builder.AddComponentParameter(3, "Id", "Id");
-        builder.AddComponentParameter(4, "DataSource", _navNodes);
+        builder.AddComponentParameter(4, "DataSource", _treeNodes);
         builder.AddComponentParameter(5, "IconCss", "IconCss");
         builder.AddComponentParameter(6, "Text", "Text");
         builder.AddComponentParameter(7, "Selectable", "Selectable");
@@ -212,8 +212,8 @@ public partial class MainLayout : LayoutComponentBase, IDisposable
                 builder.AddComponentParameter(8, "CssClass", GetLeftStaticButtonCss(zakaznici.Url));
                 builder.AddComponentParameter(9, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, async () =>
                 {
-                    CloseLeftOverlay();
-                    await NavigateTo(zakaznici.Url);
+                    CloseMobileMenuFromUi();
+                    await NavigateFromMobileMenuAsync(zakaznici.Url);
                 }));
                 // The count is read once while the menu renders and captured here, so the badge
                 // changes only when the menu re-renders.
@@ -273,8 +273,8 @@ public partial class MainLayout : LayoutComponentBase, IDisposable
         builder.AddComponentParameter(1, cssParameterName, GetLeftStaticButtonCss(link.Url));
         builder.AddComponentParameter(2, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, async () =>
         {
-            CloseLeftOverlay();
-            await NavigateTo(link.Url);
+            CloseMobileMenuFromUi();
+            await NavigateFromMobileMenuAsync(link.Url);
         }));
         builder.AddAttribute(3, "ChildContent", (RenderFragment)(content => content.AddContent(0, link.Text)));
         builder.CloseComponent();
@@ -421,7 +421,7 @@ public partial class MainLayout : LayoutComponentBase, IDisposable
             builder.AddComponentParameter(47, "Content", "Odhlásit se");
             builder.AddComponentParameter(48, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
             {
-                CloseLeftOverlay();
+                CloseMobileMenuFromUi();
                 Logout();
             }));
             builder.CloseComponent();

@@ -1,9 +1,6 @@
 using System;
 using System.Net.Http.Json;
 using Microsoft.AspNetCore.Components;
-using tech.pritenix.welrovel.portal.Contracts.Security;
-using tech.pritenix.welrovel.portal.Common;
-using tech.pritenix.welrovel.portal.Models;
 using Microsoft.JSInterop;
 using Syncfusion.Blazor.Popups;
 using Syncfusion.Blazor.Notifications;
@@ -18,7 +15,6 @@ public partial class MainLayout : LayoutComponentBase, IDisposable
     /// initializer; injection needs a settable property, hence the public setters.
     /// </summary>
     [Inject] public HttpClient? _httpClient { get; set; }
-    [Inject] public NavigationManager? _navigationManager { get; set; }
     [Inject] public IJSRuntime? _jsRuntime { get; set; }
     #endregion
 }

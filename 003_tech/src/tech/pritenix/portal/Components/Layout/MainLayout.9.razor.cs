@@ -1,8 +1,6 @@
-using AppInfo;
 using Microsoft.AspNetCore.Components;
 using PRITENIX;
 using PRITENIX.DATA;
-using tech.pritenix.portal.Service;
 
 namespace tech.pritenix.portal.Components.Layout
 {

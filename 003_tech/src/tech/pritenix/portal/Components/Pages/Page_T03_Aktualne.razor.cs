@@ -2,7 +2,6 @@ using PRITENIX;
 using PRITENIX.DATA;
 using System.Security.Cryptography;
 using System.Text;
-using PRITENIX.GENERAL;
 using System.ComponentModel;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -106,7 +105,7 @@ namespace tech.pritenix.portal.Components.Pages {
         private void OnGlobalDataChanged(object? sender, PropertyChangedEventArgs e) {
             // Runs outside the render context, so the reload is marshalled through InvokeAsync and
             // is not awaited.
-            if (e.PropertyName == nameof(_globalData.AktualneChanged))
+            if (e.PropertyName == nameof(_globalData.AktualneChanged) || e.PropertyName == nameof(_globalData.FULL_APP_READY_Keys_data))
                 _ = InvokeAsync(ReloadAsync);
         }
 

@@ -17,8 +17,6 @@ using static tech.pritenix.portal.Components.Services.OrderSummaryModalService;
 
 namespace tech.pritenix.portal.Components.Pages
 {
-    [Route("/objednavka")]
-
     public partial class Page_T07_SouhrnObjednavkyPoptavkyNabidky : ProductFunctionsComponentWithUnitChange, IDisposable
     {
         // Buňka s celkovou cenou položky (množství × cena)

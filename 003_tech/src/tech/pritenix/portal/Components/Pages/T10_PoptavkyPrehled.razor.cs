@@ -11,7 +11,6 @@ using System.Text.Json;
 
 namespace tech.pritenix.portal.Components.Pages
 {
-    [Route("/poptavky")]
 	public partial class Page_T10_PoptavkyPrehled : ProductFunctionsComponent_v2, IDisposable
 	{
  

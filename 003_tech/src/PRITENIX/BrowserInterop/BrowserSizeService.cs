@@ -1,0 +1,7 @@
+namespace PRITENIX.BrowserInterop
+{
+	// registriert v MauiProgram, bez dalšího volajícího
+	public class BrowserSizeService
+	{
+	}
+}

@@ -1,0 +1,3 @@
+export function scrollToBottom(el) {
+    if (el) el.scrollTop = el.scrollHeight;
+}

@@ -1,0 +1,36 @@
+// global helpers the app calls through IJSRuntime
+window.welrovelStartup = { complete() { document.getElementById('welrovel-startup')?.remove(); } };
+
+window.mmSidebar = {
+    enableEscToClose(dotRef) {
+        const onKey = e => { if (e.key === 'Escape') dotRef.invokeMethodAsync('CloseMobileMenu'); };
+        document.addEventListener('keydown', onKey);
+        return { dispose: () => document.removeEventListener('keydown', onKey) };
+    }
+};
+
+let zoomBlocked = false;
+window.disableCtrlWheelZoom = () => {
+    if (zoomBlocked) return;
+    zoomBlocked = true;
+    window.addEventListener('wheel', e => { if (e.ctrlKey) e.preventDefault(); }, { passive: false });
+};
+
+window.waitNextFrame = () => new Promise(r => requestAnimationFrame(() => r()));
+window.waitIdle = timeout => new Promise(r => window.requestIdleCallback ? requestIdleCallback(() => r(), { timeout }) : setTimeout(r, timeout));
+window.focusElementById = id => document.getElementById(id)?.focus();
+
+const footers = {};
+window.mmOrderFooter = {
+    bindFooterHeight(id, cssVar) {
+        const el = document.getElementById(id);
+        if (!el) return;
+        footers[id]?.disconnect();
+        const set = () => document.documentElement.style.setProperty(cssVar, el.offsetHeight + 'px');
+        (footers[id] = new ResizeObserver(set)).observe(el);
+        set();
+    },
+    disposeFooterHeight(id) { footers[id]?.disconnect(); delete footers[id]; }
+};
+
+window.mm = { openInNewTab: url => { window.open(url, '_blank', 'noopener'); } };

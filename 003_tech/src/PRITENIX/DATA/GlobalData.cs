@@ -286,6 +286,7 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 
 			var wasReady = FULL_APP_READY_Keys_data;
 			FULL_APP_READY_Keys_data = true;
+			AktualneChanged++;
 			if (!wasReady && !_explicitStartupNavigation && !string.IsNullOrEmpty(startUrl))
 				NavigateToUrl(startUrl);
 			return new() { Result = ResultEnum__OK_Error.OK };

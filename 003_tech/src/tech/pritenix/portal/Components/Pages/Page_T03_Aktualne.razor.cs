@@ -105,7 +105,7 @@ namespace tech.pritenix.portal.Components.Pages {
         private void OnGlobalDataChanged(object? sender, PropertyChangedEventArgs e) {
             // Runs outside the render context, so the reload is marshalled through InvokeAsync and
             // is not awaited.
-            if (e.PropertyName == nameof(_globalData.AktualneChanged) || e.PropertyName == nameof(_globalData.FULL_APP_READY_Keys_data))
+            if (e.PropertyName == nameof(_globalData.AktualneChanged))
                 _ = InvokeAsync(ReloadAsync);
         }
 

@@ -4,18 +4,19 @@ using PRITENIX.Paths;
 
 namespace Program.Tests;
 
+/// <summary>Every app folder points at one temp folder.</summary>
+internal sealed class TempPaths(string dir) : IPathsService
+{
+    public string getInstalationDirectory() => dir;
+    public string getLockDirectory() => dir;
+    public string getAppDataDirectory() => dir;
+    public string getTempDirectory() => dir;
+    public string getFILESDirectory() => dir;
+    public string getTASKSDirectory() => dir;
+}
+
 public sealed class PendingQueueTests : IDisposable
 {
-    private sealed class TempPaths(string dir) : IPathsService
-    {
-        public string getInstalationDirectory() => dir;
-        public string getLockDirectory() => dir;
-        public string getAppDataDirectory() => dir;
-        public string getTempDirectory() => dir;
-        public string getFILESDirectory() => dir;
-        public string getTASKSDirectory() => dir;
-    }
-
     private readonly string _dir = Directory.CreateTempSubdirectory("queue").FullName;
     private StoreDataService Store() => new(new TempPaths(_dir), new GlobalData(null!), null!);
     private static OBJEDNAVKAPOPTAVKA_SEND_State Item(OrderStatus status = OrderStatus.newOrder) =>

@@ -29,16 +29,6 @@ public sealed class HubFixture : IAsyncLifetime
 /// <summary>A client built as the app builds it: GlobalData and StoreDataService from DI, data in a temp folder.</summary>
 public sealed class HubClient : IAsyncDisposable
 {
-	private sealed class TempPaths(string dir) : IPathsService
-	{
-		public string getInstalationDirectory() => dir;
-		public string getLockDirectory() => dir;
-		public string getAppDataDirectory() => dir;
-		public string getTempDirectory() => dir;
-		public string getFILESDirectory() => dir;
-		public string getTASKSDirectory() => dir;
-	}
-
 	private sealed class MemorySecureData : ISecureDataService
 	{
 		private AppUserMode _mode;

@@ -10,6 +10,7 @@ global using Microsoft.AspNetCore.Components.Web.Virtualization;
 global using Microsoft.Maui.ApplicationModel;
 global using Microsoft.JSInterop;
 global using System.IO;
+global using ReturnValues = PRITENIX.ReturnValues;
 global using tech.pritenix.portal;
 global using tech.pritenix.portal.Components;
 global using tech.pritenix.portal.Components.Layout;

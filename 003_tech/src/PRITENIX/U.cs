@@ -11,6 +11,10 @@ namespace PRITENIX;
 /// </summary>
 public static class U
 {
+	/// <summary>Text bez diakritiky (pro hledání).</summary>
+	public static string RemoveDiacritics(string? s)
+		=> new string((s ?? "").Normalize(System.Text.NormalizationForm.FormD).Where(ch => CharUnicodeInfo.GetUnicodeCategory(ch) != UnicodeCategory.NonSpacingMark).ToArray()).Normalize(System.Text.NormalizationForm.FormC);
+
 	#region data
 	public static DateTime? GetDateTimeOrNull(string? value)
 		=> DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out var d)

@@ -153,6 +153,35 @@ public partial class GlobalData
 			return new() { Result = ResultEnum__OK_Error.ERROR, Message = $"Stažení {name} selhalo: {e.Message}" };
 		}
 	}
+
+	/// <summary>Stáhne dokument, ověří MD5 a uloží ho do targetPath.</summary>
+	public async Task<ReturnValue__OK_Error> DownloadFileFromWeb_WITHMD5_2_Async(string fileName, string targetPath, string md5)
+	{
+		try
+		{
+			var bytes = await _http.GetByteArrayAsync($"{HubOrigin}/docs/{Uri.EscapeDataString(fileName)}");
+			if (!string.Equals(Convert.ToHexStringLower(MD5.HashData(bytes)), md5, StringComparison.OrdinalIgnoreCase))
+				return new() { Result = ResultEnum__OK_Error.ERROR, Message = $"MD5 souboru {fileName} nesouhlasí." };
+			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(targetPath))!);
+			await File.WriteAllBytesAsync(targetPath, bytes);
+			return new() { Result = ResultEnum__OK_Error.OK };
+		}
+		catch (Exception e)
+		{
+			return new() { Result = ResultEnum__OK_Error.ERROR, Message = $"Stažení {fileName} selhalo: {e.Message}" };
+		}
+	}
+
+	/// <summary>Jako DownloadFileFromWeb_WITHMD5_2_Async; MD5 je poslední část podepsaného názvu.</summary>
+	public Task<ReturnValue__OK_Error> DownloadFileFromWeb_WITHMD5_Async(string webKey, string targetPath)
+		=> DownloadFileFromWeb_WITHMD5_2_Async(webKey, targetPath, Path.GetFileNameWithoutExtension(webKey)[(Path.GetFileNameWithoutExtension(webKey).LastIndexOf('_') + 1)..]);
+	#endregion
+
+	#region rozvržení
+	/// <summary>Vybraná jednotka množství (jen pro oznámení změny).</summary>
+	public string? SELECTED_Jednotka { get; set; }
+	/// <summary>Výška obsahové oblasti v px (mřížky s pevnou výškou).</summary>
+	public int currentHeight { get; set; } = 600;
 	#endregion
 }
 

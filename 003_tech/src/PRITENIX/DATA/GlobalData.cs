@@ -116,6 +116,29 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 	/// <summary>Vypnuto, dokud se neobnoví rozpracovaná objednávka (OBJEDNAVKAPOPTAVKA_LoadState).</summary>
 	public bool IsOrderInquiryOfferSaveEnabled { get; set; }
 
+	/// <summary>
+	/// Odeslaná objednávka, kterou hub ještě nepotvrdil: v seznamu objednávek stojí jako řádek ve stavu processing,
+	/// dokud se počet objednávek firmy nezmění (CompanyItem pak příznak shodí).
+	/// </summary>
+	public void CreateVirtualObjednavka()
+	{
+		if (!ObjednavkaVirtualExists) PreviousObjednavkaCount = ACTIVE_CompanyItem?.Objednavky.Count ?? 0;
+		ObjednavkaVirtualExists = true;
+		var list = _Page_Objednavky_State.LIST_Items ??= new();
+		if (list.Any(o => o.StavObjednavky_GLOBAL == StavObjednavky_GLOBAL.processing)) return;
+		list.Insert(0, new ObjednavkaItem(new ObjednavkaItemJSON { OUTPUT_POHODA_Cislo = "odesílá se", OUTPUT_POHODA_Datum = DateTime.Now.ToString("O") }, this) { StavObjednavky_GLOBAL = StavObjednavky_GLOBAL.processing });
+	}
+
+	/// <summary>Jako CreateVirtualObjednavka pro poptávku.</summary>
+	public void CreateVirtualPoptavka()
+	{
+		if (!PoptavkaVirtualExists) PreviousPoptavkaCount = ACTIVE_CompanyItem?.Poptavky.Count ?? 0;
+		PoptavkaVirtualExists = true;
+		var list = _Page_Poptavky_State.LIST_Items ??= new();
+		if (list.Any(o => o.StavPoptavky_GLOBAL == StavPoptavky_GLOBAL.processing)) return;
+		list.Insert(0, new PoptavkaItem(new PoptavkaItemJSON { OUTPUT_POHODA_Cislo = "odesílá se", OUTPUT_POHODA_Datum = DateTime.Now.ToString("O") }, this) { StavPoptavky_GLOBAL = StavPoptavky_GLOBAL.processing });
+	}
+
 	/// <summary>Vynuluje objednávané a nabízené množství všech produktů.</summary>
 	public void ClearOrderAndInquiry()
 	{

@@ -39,7 +39,15 @@ namespace PRITENIX.HUB
 		public_user = 0,
 		basic_user = 1,
 		power_user = 2,
-		admin_user = 3
+		admin_user = 3,
+		// názvy režimů, pod kterými je čtou stránky
+		Public = public_user,
+		guest = public_user,
+		admin = admin_user,
+		super_user = admin_user,
+		Administrator = admin_user,
+		developer = admin_user,
+		Developer = admin_user
 	}
 
 	public static class C

@@ -5,7 +5,6 @@ using PRITENIX.DATA;
 using PRITENIX.Paths;
 using PRITENIX.ReturnValues;
 using PRITENIX.Service;
-using PRITENIX.Web;
 using Syncfusion.Blazor.Grids;
 using System.Security.Cryptography;
 using System.Text;

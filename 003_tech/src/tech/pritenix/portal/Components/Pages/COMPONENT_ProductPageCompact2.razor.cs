@@ -3,7 +3,6 @@ namespace tech.pritenix.portal.Components.Pages
     using Microsoft.AspNetCore.Components;
     using Microsoft.AspNetCore.Components.Forms;
     using PRITENIX.DATA;
-    using PRITENIX.WPF;
     using Newtonsoft.Json;
     using Syncfusion.Blazor.Grids;
     using Syncfusion.Blazor.Navigations;

@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Components;
 using PRITENIX.DATA;
-using static PRITENIX.GLOBALS;
 using System.Linq; 
 using System.Collections.Concurrent; 
 using System.Collections.Generic;
@@ -12,7 +11,6 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Threading;
 using System.Threading.Tasks;
-using PRITENIX.PortalWasm.Interop;
 using Microsoft.JSInterop;
 using Syncfusion.Blazor.Grids;
 using Microsoft.AspNetCore.Components.Web;

@@ -14,13 +14,8 @@ using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Notifications;
 
 using PageState_default_product_base = PRITENIX.DATA.IPage_default_product_base;
-using PageControlModeType = PRITENIX.DATA.PageControlModeType;
-using CommandExecutor = PRITENIX.DATA.CommandExecutor;
-using tech.pritenix.welrovel.frontend;
 using tech.pritenix.portal.Components.Layout;
-using tech.pritenix.portal.Services;
 using tech.pritenix.portal;
-using PageMode_default_product_base = PRITENIX.DATA.PageMode_base_dt_dt_command;
 
 namespace tech.pritenix.portal.Components.Pages
 {

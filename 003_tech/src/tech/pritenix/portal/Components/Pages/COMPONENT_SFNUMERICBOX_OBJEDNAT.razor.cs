@@ -52,8 +52,8 @@ namespace tech.pritenix.portal.Components.Pages
 			builder.AddComponentParameter(10, "style", "text-align-last:end; margin-right:10px;");
 			builder.AddComponentParameter(11, "ValidateDecimalOnType", true);
 			builder.AddComponentParameter(12, "Width", Width);
-			builder.AddComponentParameter(13, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, OnNumericFocusHandler));
-			builder.AddComponentParameter(14, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, OnNumericBlurHandler));
+			builder.AddComponentParameter(13, "onfocus", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, OnNumericFocusHandler));
+			builder.AddComponentParameter(14, "onblur", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, OnNumericBlurHandler));
 			builder.AddComponentParameter(15, "Value", SelectedItem.OBJEDNAVKAPOPTAVKA_Objednat);
 			builder.AddComponentParameter(16, "ValueChanged", EventCallback.Factory.Create<int>(this, (int value) =>
 			{
@@ -108,13 +108,13 @@ namespace tech.pritenix.portal.Components.Pages
 			builder.CloseComponent();
 		}
 
-		private void OnNumericFocusHandler(FocusEventArgs e)
+		private void OnNumericFocusHandler(Microsoft.AspNetCore.Components.Web.FocusEventArgs e)
 		{
 			// Store original value at focus
 			_originalQuantity = SelectedItem.OBJEDNAVKAPOPTAVKA_Objednat;
 		}
 
-		private async Task OnNumericBlurHandler(FocusEventArgs e)
+		private async Task OnNumericBlurHandler(Microsoft.AspNetCore.Components.Web.FocusEventArgs e)
 		{
 			// The box has already written the typed value into the item here; the dialog only
 			// decides whether it stays or is reverted.

@@ -68,7 +68,7 @@ namespace tech.pritenix.portal.Components.Pages
                 if (snapped != _uiValue)
                 {
                     _uiValue = snapped;
-                    SelectedItem.OBJEDNAVKAPOPTAVKA_Objednat = QtyHelpers.ToInternal(SelectedItem, _uiValue, mode: 1);
+                    SelectedItem.OBJEDNAVKAPOPTAVKA_Objednat = QtyHelpers.ToInternal(SelectedItem, _uiValue, defaultScale: 1);
                 }
             }
         }
@@ -88,7 +88,7 @@ namespace tech.pritenix.portal.Components.Pages
             _uiValue = snapped;
             // The stored quantity is rewritten from the snapped value before the parent is
             // notified, so the callback sees the final amount.
-            SelectedItem.OBJEDNAVKAPOPTAVKA_Objednat = QtyHelpers.ToInternal(SelectedItem, snapped, mode: 1);
+            SelectedItem.OBJEDNAVKAPOPTAVKA_Objednat = QtyHelpers.ToInternal(SelectedItem, snapped, defaultScale: 1);
 
             if (OnQtyChanged.HasDelegate)
                 await OnQtyChanged.InvokeAsync(SelectedItem);

@@ -49,8 +49,8 @@ namespace tech.pritenix.portal.Components.Pages
             builder.AddComponentParameter(10, "style", "text-align-last:end; margin-right:10px;");
             builder.AddComponentParameter(11, "ValidateDecimalOnType", true);
             builder.AddComponentParameter(12, "Width", Width);
-            builder.AddComponentParameter(13, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, OnNumericFocus));
-            builder.AddComponentParameter(14, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, OnNumericBlur));
+            builder.AddComponentParameter(13, "onfocus", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, OnNumericFocus));
+            builder.AddComponentParameter(14, "onblur", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, OnNumericBlur));
             // Value, ValueChanged and ValueExpression together form the two-way binding, so typing
             // writes straight into SelectedItem; SelectedItem must be set before the first render.
             builder.AddComponentParameter(15, "Value", SelectedItem.OBJEDNAVKAPOPTAVKA_Objednat);
@@ -66,13 +66,13 @@ namespace tech.pritenix.portal.Components.Pages
         /// The baseline is taken on every focus, so a blur always compares against the amount held
         /// when this edit began.
         /// </summary>
-        private void OnNumericFocus(FocusEventArgs e)
+        private void OnNumericFocus(Microsoft.AspNetCore.Components.Web.FocusEventArgs e)
         {
             // Store original value at focus
             _originalQuantity = SelectedItem.OBJEDNAVKAPOPTAVKA_Objednat;
         }
 
-        private async Task OnNumericBlur(FocusEventArgs e)
+        private async Task OnNumericBlur(Microsoft.AspNetCore.Components.Web.FocusEventArgs e)
         {
             // Only a real change asks; blurring with the same amount, including leaving 0 as 0,
             // shows nothing.

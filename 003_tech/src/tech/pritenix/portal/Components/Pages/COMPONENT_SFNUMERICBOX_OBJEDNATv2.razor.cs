@@ -55,8 +55,8 @@ namespace tech.pritenix.portal.Components.Pages
             builder.AddComponentParameter(10, "style", "text-align-last:end; margin-right:10px;");
             builder.AddComponentParameter(11, "ValidateDecimalOnType", true);
             builder.AddComponentParameter(12, "Width", "100%");
-            builder.AddComponentParameter(13, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, OnNumericFocusHandler));
-            builder.AddComponentParameter(14, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, OnNumericBlurHandler));
+            builder.AddComponentParameter(13, "onfocus", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, OnNumericFocusHandler));
+            builder.AddComponentParameter(14, "onblur", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, OnNumericBlurHandler));
             builder.AddComponentParameter(15, "Value", _selInt);
             // Typing only updates _selInt; the cart quantity is recalculated on blur, so a
             // half-typed value never reaches SelectedItem.
@@ -216,7 +216,7 @@ namespace tech.pritenix.portal.Components.Pages
         /// Just capture the original quantities for comparison.
         /// No dialog shown here to avoid flicker during typing.
         /// </summary>
-        private void OnNumericFocusHandler(FocusEventArgs args)
+        private void OnNumericFocusHandler(Microsoft.AspNetCore.Components.Web.FocusEventArgs args)
         {
             // Recaptured on focus because a previous confirm may have written a new base quantity
             // since OnParametersSet.
@@ -228,7 +228,7 @@ namespace tech.pritenix.portal.Components.Pages
         /// On blur, show the dialog if the value changed.
         /// This avoids showing the dialog while the user is still typing.
         /// </summary>
-        private async Task OnNumericBlurHandler(FocusEventArgs args)
+        private async Task OnNumericBlurHandler(Microsoft.AspNetCore.Components.Web.FocusEventArgs args)
         {
             var (nextSel, nextBase) = ComputeCandidate(_selInt);
             // Compares in base units, so typing a value that snaps back to the same pack count

@@ -45,7 +45,6 @@ using Microsoft.AspNetCore.Components.Web.Virtualization;
 #nullable disable
 #nullable restore
 #line 6 "/Users/developer/src/Welrovel.Portal/Welrovel.Portal.Maui.Blazor/_Imports.razor"
-using Microsoft.AspNetCore.Components.WebAssembly.Http;
 
 #line default
 #line hidden
@@ -149,7 +148,6 @@ using Syncfusion.Blazor.Popups;
 #nullable disable
 #nullable restore
 #line 22 "/Users/developer/src/Welrovel.Portal/Welrovel.Portal.Maui.Blazor/_Imports.razor"
-using Syncfusion.Blazor.Themes;
 
 #line default
 #line hidden
@@ -163,7 +161,6 @@ using Syncfusion.Blazor.Navigations;
 #nullable disable
 #nullable restore
 #line 24 "/Users/developer/src/Welrovel.Portal/Welrovel.Portal.Maui.Blazor/_Imports.razor"
-using Syncfusion.Blazor.Charts;
 
 #line default
 #line hidden

@@ -2,7 +2,6 @@ using PRITENIX.DATA;
 using PRITENIX.HUB;
 using PRITENIX.ReturnValues;
 using PRITENIX.Service;
-using PRITENIX.Validation;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Web;

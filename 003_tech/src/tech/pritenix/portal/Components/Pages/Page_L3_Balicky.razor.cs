@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.AspNetCore.Http.Connections.Client;
 using Syncfusion.Blazor.Grids;
 using System.Net.Mail;
-using tech.pritenix.welrovel.portal.Data;
 using tech.pritenix.welrovel;
 using Syncfusion.Blazor.Navigations;
 

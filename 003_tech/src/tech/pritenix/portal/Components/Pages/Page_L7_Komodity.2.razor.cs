@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using Microsoft.Maui.Storage;
 using PRITENIX.DATA;
-using PRITENIX.LOGY;
 using PRITENIX.Paths;
 using PRITENIX.Service;
 using Sentry;
@@ -20,7 +19,6 @@ using System.Security.Cryptography;
 using System.Security.Principal;
 using System.Text;
 using static PRITENIX.DATA.C;
-using static PRITENIX.DATA.ReturnValue;
 using static PRITENIX.U;
 using Path = System.IO.Path;
 

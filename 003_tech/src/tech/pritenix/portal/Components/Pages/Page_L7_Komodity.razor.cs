@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Http.Connections.Client;
 using Syncfusion.Blazor.Grids;
 using System.Net.Mail;
 using Syncfusion.Blazor.Notifications;
-using tech.pritenix.welrovel.portal.Data;
 
 namespace tech.pritenix.portal.Components.Pages
 {

@@ -2,19 +2,14 @@ using PRITENIX.DATA;
 
 using Microsoft.AspNetCore.Components;
 using Sentry;
-using Syncfusion.Blazor.Lists;
-using Syncfusion.Blazor.Layouts;
 using Syncfusion.Blazor.InteractiveChat;
 using Syncfusion.Blazor.Cards;
 using Syncfusion.Blazor.Grids;
 using Syncfusion.Blazor.Popups;
 using Syncfusion.Blazor.Buttons;
-using WelrovelLink.API;
 using Syncfusion.Blazor.Inputs;
 using System.Collections.ObjectModel;
-using tech.pritenix.services;
 using System.ComponentModel;
-using tech.pritenix.portal.Components.Features.WelrovelServices;
 
 
 namespace tech.pritenix.portal.Components.Pages

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using PRITENIX.DATA;
-using PRITENIX.GENERAL;
-using Welrovel.NetTools.Data;
 using Syncfusion.Blazor.Grids;
 using Syncfusion.Blazor.Inputs;
 

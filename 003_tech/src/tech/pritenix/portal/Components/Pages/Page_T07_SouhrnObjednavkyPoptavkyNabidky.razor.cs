@@ -10,7 +10,6 @@ using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Calendars;
 using Syncfusion.Blazor.Grids;
 using PRITENIX.HUB;
-using tech.pritenix.welrovel.portal.Data;
 
 namespace tech.pritenix.portal.Components.Pages
 {

@@ -30,7 +30,7 @@ using MouseEventArgs = Microsoft.AspNetCore.Components.Web.MouseEventArgs;
 namespace tech.pritenix.portal.Components.Pages
 {
     [Route("/faktury")]
-    public class Page_T08_FakturyPrehled : ComponentBase, IDisposable
+    public partial class Page_T08_FakturyPrehled : ComponentBase, IDisposable
     {
         private SfGrid<FakturaItem>? GRID_List;
         private IPage_Faktury_State _PageState = default!;
@@ -372,7 +372,7 @@ namespace tech.pritenix.portal.Components.Pages
         private void RenderGridContent(RenderTreeBuilder builder)
         {
             builder.OpenComponent<GridSelectionSettings>(0);
-            builder.AddComponentParameter(1, "Mode", SelectionMode.Row);
+            builder.AddComponentParameter(1, "Mode", Syncfusion.Blazor.Grids.SelectionMode.Row);
             builder.AddComponentParameter(2, "Type", SelectionType.Single);
             builder.AddComponentParameter(3, "EnableToggle", true);
             builder.CloseComponent();

@@ -6,7 +6,6 @@ using System.Web;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.AspNetCore.Http.Connections.Client;
 using System.Net.Mail;
-using tech.pritenix.welrovel.portal.Data;
 using tech.pritenix.welrovel;
 
 namespace tech.pritenix.portal.Components.Pages

@@ -1,11 +1,9 @@
-using PRITENIX.SERVICE.Client.CLASS;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Security.Cryptography.Xml;
 using PRITENIX.DATA;
 using PRITENIX.HUB;
-using PRITENIX.SERVICE.Client.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

@@ -8,7 +8,6 @@ using Microsoft.AspNetCore.Http.Connections.Client;
 using System.Net.Mail;
 using Syncfusion.Blazor.Inputs;
 using PRITENIX.HUB;
-using tech.pritenix.welrovel.portal.Data;
 
 namespace tech.pritenix.portal.Components.Pages
 {

@@ -2,11 +2,9 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Logging;
 using Microsoft.JSInterop;
 using PRITENIX.DATA;
-using PRITENIX.DATA.Helpers;
 using Syncfusion.Blazor.Grids;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Notifications;
-using tech.pritenix.portal.Components.Functions.v2.MySettings;
 using System.Text.Json;
 using System.Collections.Concurrent;
 

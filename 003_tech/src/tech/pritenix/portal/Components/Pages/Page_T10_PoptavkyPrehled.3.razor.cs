@@ -1,8 +1,6 @@
 using Microsoft.Extensions.Primitives;
 using Microsoft.JSInterop;
-using Welrovel.Transport.Contracts;
 using PRITENIX;
-using PRITENIX.Controls;
 using PRITENIX.DATA;
 using PRITENIX.HUB;
 using PRITENIX.ReturnValues;
@@ -25,7 +23,6 @@ using System.Text.Json;
 using System.Threading;
 
 using System.Threading.Tasks;
-using tech.pritenix.portal.Components.Controls;
 
 namespace tech.pritenix.portal.Components.Pages
 {

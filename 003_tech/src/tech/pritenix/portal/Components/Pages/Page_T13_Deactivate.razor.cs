@@ -190,7 +190,7 @@ public class Page_T13_Deactivate : ComponentBase
         isError = false;
         try
         {
-            if (_globalData.MOD_APLIKACE__AppUserMode != PRITENIX.ModParam.ModAplikace_AppUserMode.__NENI_AKTIVOVANA)
+            if (_globalData.MOD_APLIKACE__AppUserMode != PRITENIX.HUB.AppUserMode.public_user)
             {
                 // Ready state is reset before the server call, so it stays reset even if the call
                 // throws or the server answers with an error.

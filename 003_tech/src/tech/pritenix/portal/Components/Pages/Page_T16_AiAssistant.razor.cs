@@ -6,6 +6,7 @@ using Microsoft.JSInterop;
 using PRITENIX;
 using PRITENIX.DATA;
 using PRITENIX.HUB;
+using PRITENIX.AI.Models;
 
 namespace tech.pritenix.portal.Components.Pages;
 

@@ -1,9 +1,7 @@
 using System.Globalization;
 using PRITENIX;
 using PRITENIX.DATA;
-using PRITENIX.GENERAL;
 using PRITENIX.HUB;
-using PRITENIX.UI.CONTROLS;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;

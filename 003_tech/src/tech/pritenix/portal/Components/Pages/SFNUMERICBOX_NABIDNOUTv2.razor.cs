@@ -66,8 +66,8 @@ namespace tech.pritenix.portal.Components.Pages
             builder.AddComponentParameter(10, "ValidateDecimalOnType", true);
             builder.AddComponentParameter(11, "Width", Width);
             // Focus takes the snapshot used for rollback. Blur decides whether the dialog opens.
-            builder.AddComponentParameter(12, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, OnNumericFocusHandler));
-            builder.AddComponentParameter(13, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, OnNumericBlurHandler));
+            builder.AddComponentParameter(12, "onfocus", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, OnNumericFocusHandler));
+            builder.AddComponentParameter(13, "onblur", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, OnNumericBlurHandler));
             builder.AddComponentParameter(14, "Value", _selInt);
             // This updates only the local value. The model is never written from here.
             builder.AddComponentParameter(15, "ValueChanged", EventCallback.Factory.Create<int>(this, value => _selInt = value));
@@ -225,7 +225,7 @@ namespace tech.pritenix.portal.Components.Pages
 
         // ===== Focus/Blur pro dialog =====
 
-        private void OnNumericFocusHandler(FocusEventArgs args)
+        private void OnNumericFocusHandler(Microsoft.AspNetCore.Components.Web.FocusEventArgs args)
         {
             // Snapshot on focus, so a cancel returns to the value from before this edit.
             _originalBaseQty = SelectedItem.OBJEDNAVKAPOPTAVKA_Nabidnout;
@@ -280,7 +280,7 @@ namespace tech.pritenix.portal.Components.Pages
         /// Compares in base units. Two typed values that normalise to the same base quantity count
         /// as no change.
         /// </summary>
-        private async Task OnNumericBlurHandler(FocusEventArgs args)
+        private async Task OnNumericBlurHandler(Microsoft.AspNetCore.Components.Web.FocusEventArgs args)
         {
             // 1) spočítat kandidáta (normalizace dle kroků/dílčí jednotky)
             var (cand, candBase) = ComputeCandidate(_selInt);

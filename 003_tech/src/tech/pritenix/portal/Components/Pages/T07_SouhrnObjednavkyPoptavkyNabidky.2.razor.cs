@@ -1,19 +1,12 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using PRITENIX;
-using PRITENIX.Constants;
-using PRITENIX.Data;
 using PRITENIX.DATA;
 using PRITENIX.HUB;
-using PRITENIX.Interfaces;
-using PRITENIX.JSON.FRONTEND;
 using PRITENIX.ReturnValues;
-using PRITENIX.Storages;
 using Newtonsoft.Json;
 using System.Globalization;
 using tech.pritenix.portal.Components.Pages;
-using static tech.pritenix.portal.Components.Pages.T01_Dashboard;
-using static tech.pritenix.portal.Components.Services.OrderSummaryModalService;
 
 namespace tech.pritenix.portal.Components.Pages
 {

@@ -2,7 +2,6 @@ using PRITENIX.DATA;
 using PRITENIX.HUB;
 using PRITENIX.ReturnValues;
 using PRITENIX.Service;
-using PRITENIX.UI;
 using Sentry;
 using Syncfusion.Blazor.Grids;
 using Syncfusion.Blazor.Inputs;

@@ -2,15 +2,7 @@ using Microsoft.AspNetCore.Components;
 using PRITENIX.DATA;
 using PRITENIX.HUB;
 using PRITENIX.Service;
-using PRITENIX.Service.Utils;
-using PRITENIX.Talos.KKH;
-using Welrovel.Transport.Contracts.Welrovel;
-using Welrovel.Transport.Contracts.Welrovel.Enums;
 using Microsoft.JSInterop;
-using Welrovel.Transport.Contracts.Welrovel.Enums;
-using Welrovel.Transport.Contracts.Welrovel.Requests;
-using Welrovel.Transport.Contracts.Welrovel.Responses;
-using Service.Shared.PRITENIX.DATA;
 using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.Calendars;
 using Syncfusion.Blazor.Grids;
@@ -25,9 +17,7 @@ using System.Runtime.CompilerServices;
 using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
-using tech.pritenix.Data;
 using PRITENIX.DATA;
-using tech.pritenix.portal.Models;
 
 
 namespace tech.pritenix.portal.Components.Pages

@@ -1,15 +1,9 @@
 using System;
 using System.Collections.Generic;
-using IntensR_CLIENTS;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using PRITENIX.COOL;
 using PRITENIX.DATA;
 using PRITENIX.HUB;
-using PRITENIX.HUB.LINQ;
-using PRITENIX.PORTAL;
-using PRITENIX.PORTAL.DB;
-using Welrovel.NET_2026;
 using Syncfusion.Blazor.Grids;
 
 namespace tech.pritenix.portal.Components.Pages

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using Newtonsoft.Json;
-using Welrovel.Transport.Contracts;
 using Syncfusion.Blazor.Grids;
 using Syncfusion.Blazor.InteractiveChat;
 using System;

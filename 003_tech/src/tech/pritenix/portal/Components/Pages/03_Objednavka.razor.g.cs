@@ -223,7 +223,7 @@ using PRITENIX.DATA;
                     __builder3.AddAttribute(22, "class", "value");
 #nullable restore
 #line 30 "/Users/developer/src/Welrovel.Portal/Welrovel.Portal.Maui.Blazor/Components/Pages/03_Objednavka.razor"
-                         __builder3.AddContent(24, _globalData.TotalPrice.ToString("N2", new System.Globalization.CultureInfo("cs-CZ")));
+                         __builder3.AddContent(24, totalPrice.ToString("N2", new System.Globalization.CultureInfo("cs-CZ")));
 
 #line default
 #line hidden
@@ -239,7 +239,7 @@ using PRITENIX.DATA;
                     __builder3.AddAttribute(32, "class", "value");
 #nullable restore
 #line 34 "/Users/developer/src/Welrovel.Portal/Welrovel.Portal.Maui.Blazor/Components/Pages/03_Objednavka.razor"
-                         __builder3.AddContent(34, (_globalData.TotalPrice * 1.21m).ToString("N2", new System.Globalization.CultureInfo("cs-CZ")));
+                         __builder3.AddContent(34, (totalPrice * 1.21m).ToString("N2", new System.Globalization.CultureInfo("cs-CZ")));
 
 #line default
 #line hidden

@@ -62,6 +62,9 @@ namespace tech.pritenix.portal.Components.Pages
             __builder.CloseElement();
         };
 
+        private Task<ReturnValue__OK_Error> SendOrder(OrderStatus state) => FinishOrderHODD(state);
+        private Task<ReturnValue__OK_Error> SendInquiry(UserContactModel usercontact = null) => FinishInquiryHODD(usercontact);
+
         // Stávající funkce pro objednávky
         private async Task<ReturnValue__OK_Error> FinishOrderHODD(OrderStatus state)
         {

@@ -13,6 +13,10 @@ public class COMPONENT_OrderFooter : Microsoft.AspNetCore.Components.ComponentBa
 {
     [Parameter] public EventCallback OnOpenOrderNote { get; set; }
     [Parameter] public EventCallback<(Func<Task>, string)> OnOpenConfirmationDialog { get; set; }
+    [Parameter] public EventCallback OnSendOrder { get; set; }
+    [Parameter] public EventCallback OnSendInquiry { get; set; }
+    [Parameter] public EventCallback OnSendInquiry_ObchodniZastupceProPotvrzeni { get; set; }
+    [Parameter] public EventCallback OnDeleteOrder { get; set; }
 
     [Inject] IPage_ObjednavkaPoptavkaNabidka_State _DATA_Page_State { get; set; }
     [Inject] GlobalData _globalData { get; set; } = default!;
@@ -131,13 +135,13 @@ public class COMPONENT_OrderFooter : Microsoft.AspNetCore.Components.ComponentBa
         }
     }
 
-    private Task OnSendOrderConfirm() => Task.CompletedTask;
+    private Task OnSendOrderConfirm() => OnSendOrder.InvokeAsync();
 
-    private Task OnSendInquiryConfirm() => Task.CompletedTask;
+    private Task OnSendInquiryConfirm() => OnSendInquiry.InvokeAsync();
 
-    private Task OnSendInquiry_ObchodniZastupceProPotvrzeni_Confirm() => Task.CompletedTask;
+    private Task OnSendInquiry_ObchodniZastupceProPotvrzeni_Confirm() => OnSendInquiry_ObchodniZastupceProPotvrzeni.InvokeAsync();
 
-    private Task OnDeleteOrderConfirm() => Task.CompletedTask;
+    private Task OnDeleteOrderConfirm() => OnDeleteOrder.InvokeAsync();
 
     /// <summary>
     /// The action is not run here. It is passed to the parent together with the question text, and

@@ -167,9 +167,23 @@ namespace tech.pritenix.portal.Components.Pages
 
             await ApplyFilterAsync();
         }
+        /// <summary>
+        /// Recommendations: recommended products not yet ordered, narrowed by the recommendations'
+        /// filters and search text. A product ordered from them joins the cart lines.
+        /// </summary>
         private async Task ApplyFilterAsync()
         {
-            await Task.CompletedTask;
+            var state = _globalData._Page_Doporucujeme_State;
+            var products = _globalData.Products?.ToList() ?? new List<ProductItem>();
+            var text = (state.SearchText ?? string.Empty).Trim();
+            state.LIST_FilteredProductItems = new System.Collections.ObjectModel.ObservableCollection<ProductItem>(products.Where(p =>
+                p.BitFilterUnlimited[PRITENIX.HUB.C.ciStaticBit_DOPORUCUREJME_vip_1_2] && p.OBJEDNAVKAPOPTAVKA_Objednat == 0
+                && state.FilterResult.AndFilters.All(f => f.Value == null || p.BitFilterUnlimited[f.Key] == f.Value)
+                && state.FilterResult.OrFilters.All(g => g.Value.Count == 0 || g.Value.Any(b => p.BitFilterUnlimited[b]))
+                && (text.Length == 0 || (p.Pripravek ?? string.Empty).Contains(text, StringComparison.CurrentCultureIgnoreCase))));
+            foreach (var p in products.Where(p => p.OBJEDNAVKAPOPTAVKA_Objednat > 0 && !_PageState.OBJEDNAVKAPOPTAVKA_List.Contains(p)))
+                _PageState.OBJEDNAVKAPOPTAVKA_List.Add(p);
+            await InvokeAsync(StateHasChanged);
         }
         /// <summary>
         /// The first array is cloned because BitArray.And changes the instance it is called on, and

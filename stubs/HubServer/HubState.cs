@@ -300,6 +300,9 @@ public sealed class HubState
 		{
 			doc["OUTPUT_POHODA_VPrPLPopPPozn"] = s["n"]; doc["OUTPUT_POHODA_VPrPLPOPPozadSpl"] = s["d"];
 		}
+		// vyjádření obchodníka / logistiky, které doklad z košíku nese
+		doc[order ? "OUTPUT_POHODA_VPrPLOBJTexVyOZ" : "OUTPUT_POHODA_VPrPLPOPOZTexVyj"] = s["y"]; doc["OUTPUT_POHODA_OZ_Komentar_Neverejny"] = s["i"];
+		if (order) { doc["OUTPUT_POHODA_LOGISTIK_VYJADRENI"] = s["g"]; doc["OUTPUT_POHODA_LO_Komentar_Neverejny"] = s["h"]; }
 		var listName = order ? "OUTPUT_POHODA_Orders" : "OUTPUT_POHODA_Inquiries";
 		if (company[listName] is not JArray list) company[listName] = list = new JArray();
 		list.Add(doc);

@@ -36,7 +36,7 @@ namespace PRITENIX.DATA
         private const int LoggedReferenceLimit = 20;
 
         /// <summary>
-        /// Clears the order and inquiry data and resets the page state; with no page state only
+        /// Clears the order and inquiry data, resets the page state and saves the emptied state; with no page state only
         /// nothing is done, and the result is always OK.
         /// </summary>
         public ReturnValues.ReturnValue__OK_Error ACTIVE_ORDER_Clear()
@@ -58,6 +58,7 @@ namespace PRITENIX.DATA
                 _Page_ObjednavkaPoptavkaNabidka_State.OBJEDNAVKAPOPTAVKA_USER_PozadovaneDatumSplatnosti = DateTime.Now.AddDays(14);
                 _Page_ObjednavkaPoptavkaNabidka_State.OBJEDNAVKAPOPTAVKA_List.Clear();
                 _Page_ObjednavkaPoptavkaNabidka_State.NABIDKA_List.Clear();
+                OBJEDNAVKAPOPTAVKAPOPTAVKA_SaveState(_globalData, _Page_ObjednavkaPoptavkaNabidka_State);
             }
 
             return new ReturnValues.ReturnValue__OK_Error() { Result = ReturnValues.ResultEnum__OK_Error.OK, };

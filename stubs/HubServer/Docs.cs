@@ -22,6 +22,8 @@ public static class Docs
 		using var aes = Aes.Create();
 		aes.Key = key;
 		var iv = MD5.HashData(content);
+		// the invoice page reads a blob starting with '{', '<', "PK" or "%PDF" as JSON/HTML/ZIP/PDF, not as IV + cipher
+		while (iv[0] is (byte)'{' or (byte)'<' or (byte)'P' or (byte)'%') iv = MD5.HashData(iv);
 		byte[] blob = [.. iv, .. aes.EncryptCbc(zipMs.ToArray(), iv, PaddingMode.PKCS7)];
 		return (Convert.ToHexStringLower(key), Convert.ToHexStringLower(MD5.HashData(blob)), blob);
 	}

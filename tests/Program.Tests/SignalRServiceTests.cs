@@ -15,6 +15,7 @@ public sealed class HubFixture : IAsyncLifetime
 {
 	private WebApplication _app = null!;
 	public string Url { get; private set; } = "";
+	public IServiceProvider Services => _app.Services;
 
 	public async Task InitializeAsync()
 	{

@@ -12,8 +12,12 @@ using tech.pritenix.welrovel.portal;
 
 namespace Program.Tests;
 
+/// <summary>The saved cart is app-wide (Preferences): these tests run alone, after the parallel ones.</summary>
+[CollectionDefinition(nameof(CartTests), DisableParallelization = true)]
+public sealed class CartTestsCollection;
+
 /// <summary>The cart (/objednavka): sending an order or inquiry through the pending queue to the stand-in hub, sales rep's refusal.</summary>
-[Collection("App")]
+[Collection(nameof(CartTests))]
 public sealed class CartTests : BunitContext, IClassFixture<HubFixture>
 {
 	private readonly string _dir = Directory.CreateTempSubdirectory("cart").FullName;

@@ -67,7 +67,7 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 
 	#region aktivní firma, uživatel, režim
 	private CompanyItem? _ACTIVE_CompanyItem;
-	public CompanyItem? ACTIVE_CompanyItem { get => _ACTIVE_CompanyItem; set => Set(ref _ACTIVE_CompanyItem, value, nameof(ACTIVE_CompanyItem)); }
+	public CompanyItem? ACTIVE_CompanyItem { get => _ACTIVE_CompanyItem; set { Set(ref _ACTIVE_CompanyItem, value, nameof(ACTIVE_CompanyItem)); Fill_Page_MojeFirma_State(value); } }
 	public UserItem? ACTIVE_UserItem { get; set; }
 	public PowerUserItem? ACTIVE_PowerUserItem { get; set; }
 	private AppUserMode _MOD_APLIKACE__AppUserMode;

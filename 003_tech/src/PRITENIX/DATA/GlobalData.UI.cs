@@ -73,10 +73,11 @@ public partial class GlobalData
 	/// <summary>Navigace obsluhuje NavigationManager předaný v SetNavigationManager; nic dalšího se neodebírá.</summary>
 	public void EnsureMauiNavigationSubscription() { }
 
-	/// <summary>Úvodní stránka "/": přejde na výchozí adresu a první načtení dat už nikam nepřesměruje.</summary>
+	/// <summary>Úvodní stránka "/": přejde na výchozí adresu (má-li start už svůj odložený cíl, zůstane na něm) a první načtení dat už nikam nepřesměruje.</summary>
 	public void NavigateToStartupDefault(string defaultUrl)
 	{
 		ReserveExplicitStartupNavigation();
+		if (_pendingUrlShown) { _pendingUrlShown = false; return; }
 		NavigateToUrl(defaultUrl);
 	}
 	#endregion

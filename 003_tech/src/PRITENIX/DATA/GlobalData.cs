@@ -19,6 +19,7 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 	private readonly IServiceProvider _sp;
 	private NavigationManager? _navigationManager;
 	private string? _pendingUrl;
+	private bool _pendingUrlShown;
 	private bool _explicitStartupNavigation;
 	private readonly SemaphoreSlim _loadLock = new(1, 1);
 
@@ -195,6 +196,7 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 	public void SetNavigationManager(NavigationManager nm)
 	{
 		_navigationManager = nm;
+		_pendingUrlShown = _pendingUrl != null;
 		if (_pendingUrl is { } url)
 		{
 			_pendingUrl = null;
@@ -209,8 +211,8 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 		else _navigationManager.NavigateTo(url);
 	}
 
-	/// <summary>Start přišel s vlastním cílem (odkaz), výchozí navigace po načtení dat se vynechá.</summary>
-	public void ReserveExplicitStartupNavigation() => _explicitStartupNavigation = true;
+	/// <summary>Start přišel s vlastním cílem (odkaz), výchozí navigace po prvním načtení dat se vynechá.</summary>
+	public void ReserveExplicitStartupNavigation() { if (!FULL_APP_READY_Keys_data) _explicitStartupNavigation = true; }
 	#endregion
 
 	#region lokální data a stahování
@@ -312,6 +314,7 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 			AktualneChanged++;
 			if (!wasReady && !_explicitStartupNavigation && !string.IsNullOrEmpty(startUrl))
 				NavigateToUrl(startUrl);
+			_explicitStartupNavigation = false;
 			return new() { Result = ResultEnum__OK_Error.OK };
 		}
 		catch (Exception e)

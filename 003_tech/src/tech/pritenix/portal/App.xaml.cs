@@ -222,6 +222,12 @@ namespace tech.pritenix.portal
 				{
 					if (!_globalData.IsConnectedToHub)
 					{
+						// odkaz při spuštění: hub se teprve připojuje, odkaz se zpracuje po načtení dat
+						if (!_globalData.FULL_APP_READY_Keys_data)
+						{
+							StorePendingAppLink(uri);
+							return;
+						}
 						_toastService.ShowToast("CHYBA", "Pro aktivaci musí být funkční připojení k internetu!");
 						return;
 					}

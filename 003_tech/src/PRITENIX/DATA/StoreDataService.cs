@@ -58,6 +58,7 @@ namespace PRITENIX.DATA
                 _Page_ObjednavkaPoptavkaNabidka_State.OBJEDNAVKAPOPTAVKA_USER_PozadovaneDatumSplatnosti = DateTime.Now.AddDays(14);
                 _Page_ObjednavkaPoptavkaNabidka_State.OBJEDNAVKAPOPTAVKA_List.Clear();
                 _Page_ObjednavkaPoptavkaNabidka_State.NABIDKA_List.Clear();
+                OBJEDNAVKAPOPTAVKAPOPTAVKA_SaveState(_globalData, _Page_ObjednavkaPoptavkaNabidka_State);
             }
 
             return new ReturnValues.ReturnValue__OK_Error() { Result = ReturnValues.ResultEnum__OK_Error.OK, };

@@ -17,6 +17,7 @@ public class Page_T13_Deactivate : ComponentBase
     [Inject] PRITENIX.Service.ToastService _toastService { get; set; } = default!;
     [Inject] PRITENIX.HUB.SignalRService _signalRService { get; set; } = default!;
     [Inject] PRITENIX.DATA.GlobalData _globalData { get; set; } = default!;
+    [Inject] PRITENIX.DATA.StoreDataService _storeDataService { get; set; } = default!;
 
     SfDialog? confirmationDialog = default!;
     bool isDialogVisible = false;
@@ -200,6 +201,7 @@ public class Page_T13_Deactivate : ComponentBase
                 var result = await _signalRService.DeactivateClientAsync("activate/");
                 if (result.Result == PRITENIX.ReturnValues.ResultEnum__OK_Error.OK)
                 {
+                    _storeDataService.ACTIVE_ORDER_Clear();
                     message = "Aplikace byla úspěšně deaktivována.";
                     _toastService.ShowToast("Info", "Deaktivace úspěšná.");
                 }

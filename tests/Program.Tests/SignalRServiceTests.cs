@@ -47,6 +47,7 @@ public sealed class HubClient : IAsyncDisposable
 	private readonly string _dir = Directory.CreateTempSubdirectory("hubclient").FullName;
 	public GlobalData Gd { get; }
 	public StoreDataService Store { get; }
+	public IServiceProvider Services { get; }
 	public SignalRService Hub { get; }
 
 	private HubClient(string url, bool v2)
@@ -54,9 +55,12 @@ public sealed class HubClient : IAsyncDisposable
 		var sp = new ServiceCollection()
 			.AddSingleton<IPathsService>(new TempPaths(_dir))
 			.AddSingleton<IPage_ObjednavkaPoptavkaNabidka_State, DATA_Page_ObjednavkaPoptavkaNabidka_State>()
+			.AddSingleton<IPage_MojeFirma_State, Page_CompanyData_State>()
+			.AddSingleton<IPage_ZalvoVik_State, DATA_Page_ZalvoVik_State>()
 			.AddSingleton<GlobalData>()
 			.AddSingleton<StoreDataService>()
 			.BuildServiceProvider();
+		Services = sp;
 		Gd = sp.GetRequiredService<GlobalData>();
 		Gd.InstallationId = Guid.NewGuid(); Gd.ActiveGuid = Guid.NewGuid(); Gd.NextGuid = Guid.NewGuid();
 		Store = sp.GetRequiredService<StoreDataService>();

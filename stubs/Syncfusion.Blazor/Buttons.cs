@@ -24,7 +24,7 @@ namespace Syncfusion.Blazor.Buttons
         [Parameter(CaptureUnmatchedValues = true)] public Dictionary<string, object>? Attributes { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder b) =>
-            Sf.Button(b, this, ID, Sf.Css(IsPrimary ? "e-primary" : null, CssClass), Disabled, IconCss, Content, ChildContent, e => OnClick.InvokeAsync(e), Attributes, HtmlAttributes);
+            Sf.Button(b, this, ID, Sf.Css(IsPrimary ? "e-primary" : null, CssClass), Disabled, IconCss, ChildContent == null ? Content : null, ChildContent, e => OnClick.InvokeAsync(e), Attributes, HtmlAttributes);
     }
 
     public class SfFab : ComponentBase

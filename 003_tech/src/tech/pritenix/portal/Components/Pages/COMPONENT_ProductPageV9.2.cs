@@ -667,7 +667,7 @@ public partial class COMPONENT_ProductPageV9<TPageState> : ProductFunctionsCompo
             byte[] bytes;
             // In the browser there is no local file cache, so the file is fetched and decrypted in
             // memory.
-            if (OperatingSystem.IsBrowser())
+            if (System.OperatingSystem.IsBrowser())
             {
                 bytes = await DecryptAndExtractFileAsync(fileItem);
             }
@@ -783,7 +783,7 @@ public partial class COMPONENT_ProductPageV9<TPageState> : ProductFunctionsCompo
     private async Task<string> GetPreviewDataUrl(FileItem fileItem)
     {
         // MAUI (WinUI / Android / iOS)
-        if (!OperatingSystem.IsBrowser())
+        if (!System.OperatingSystem.IsBrowser())
         {
             return await GetPreviewDataUrl_WINAPP(fileItem);
         }

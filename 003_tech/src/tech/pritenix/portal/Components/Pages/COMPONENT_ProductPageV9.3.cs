@@ -25,7 +25,7 @@ namespace tech.pritenix.portal.Components.Pages
         /// Runs one live search pass. runSeq of -1 skips the sequence check; any other value must
         /// still equal _searchSeq, or the pass is treated as superseded and drops its result.
         /// </summary>
-        private async Task RunLiveSearchProductsAsync(CancellationToken ct, int runSeq)
+        private async Task ApplyFilterAsync(CancellationToken ct, int runSeq)
         {
             if (_PageState?.LIST_ProductItems == null)
                 return;

@@ -116,9 +116,10 @@ namespace Syncfusion.Blazor
             await OnBreakpointChanged.InvokeAsync(new BreakpointChangedEventArgs { ActiveBreakpoint = breakpoint });
         }
 
+        // a reloaded page no longer holds the watch (JSException), a closed one answers nothing
         public async ValueTask DisposeAsync()
         {
-            if (watch != null) { try { await watch.InvokeVoidAsync("dispose"); await watch.DisposeAsync(); } catch (JSDisconnectedException) { } }
+            if (watch != null) { try { await watch.InvokeVoidAsync("dispose"); await watch.DisposeAsync(); } catch (JSDisconnectedException) { } catch (JSException) { } }
             self?.Dispose();
         }
     }

@@ -52,6 +52,7 @@ public sealed class HubState
 		_companies = (JArray)seed["companies"]; _users = (JArray)seed["users"]; _powerUsers = (JArray)seed["powerUsers"];
 		_chats = (JArray)seed["chats"]; _news = (JArray)seed["news"]; _files = (JObject)seed["files"];
 		BuildDocs();
+		BuildProductDocs((JArray)seed["productDocs"] ?? []);
 	}
 
 	public static string BaseOf(HttpContext c) => c == null ? "http://127.0.0.1:64590" : $"{c.Request.Scheme}://{c.Request.Host}";
@@ -83,6 +84,24 @@ public sealed class HubState
 		}
 		foreach (var a in ((JArray)_files[C_local.DATAKEY_UNIVERSAL_welrovel_appsettings_all]).Cast<JObject>()) a["OUTPUT_HDD_FileKeys"] = keys;
 		_files[C_local.DATAKEY_UNIVERSAL_welrovel_aktualne_all] = aktualne;
+	}
+
+	/// <summary>Label PDF (ETIKE) and picture (GALER) of the listed products, named as the app downloads them: TYPE_KATALOG_SEQ_MD5.</summary>
+	void BuildProductDocs(JArray list)
+	{
+		foreach (var d in list.Cast<JObject>())
+		{
+			var k = (string)d["Katalog"];
+			var p = _files[C_local.DATAKEY_ALL_welrovel_produkty].Cast<JObject>().First(o => (string)o["OUTPUT_MERGE_KATALOG"] == k);
+			var label = HubServer.Docs.Pdf(new[] { $"Etiketa {Ascii((string)p["OUTPUT_MERGE_PRIPRAVEK"])}", $"Katalog {k}, baleni {Ascii((string)p["OUTPUT_MDB_Sortiment_Baleni"])}",
+				$"Ucinna latka: {Ascii((string)p["OUTPUT_MDB_Pripravky_NazUcLatP"])}", Ascii((string)p["OUTPUT_MERGE_poznamka1"]), Ascii((string)p["OUTPUT_MERGE_poznamka2"]) });
+			foreach (var (type, ext, content) in new[] { ("ETIKE", "pdf", label), ("GALER", "png", HubServer.Docs.Png((string)d["Color"])) })
+			{
+				var (sha, md5, blob) = HubServer.Docs.Seal($"{k}.{ext}", content);
+				Docs[$"{type}_{k}_001_{md5}"] = blob;
+				((JArray)p["OUTPUT_HDD_FileKeys"]).Add(new JObject { ["OUTPUT_HDD_FileKey"] = $"{type}_{k}_001_{sha}_{md5}.{ext}" });
+			}
+		}
 	}
 
 	static byte[] Docs_Pdf(string no, JObject c, JObject inv) => HubServer.Docs.Pdf(new[]

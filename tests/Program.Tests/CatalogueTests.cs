@@ -30,6 +30,7 @@ public sealed class CatalogueTests : BunitContext, IClassFixture<HubFixture>, IA
 		Services.AddSingleton<IPathsService>(new TempPaths(_dir));
 		Services.AddSingleton<IPage_ObjednavkaPoptavkaNabidka_State, DATA_Page_ObjednavkaPoptavkaNabidka_State>();
 		Services.AddSingleton<IPage_ZalvoVikGold_State, DATA_Page_ZalvoVikGold_State>();
+		Services.AddSingleton<IPage_MojeFirma_State, Page_CompanyData_State>();
 		Services.AddSingleton<GlobalData>();
 		Services.AddSingleton<StoreDataService>();
 		Services.AddSingleton<ToastService>();

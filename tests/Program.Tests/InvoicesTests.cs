@@ -31,6 +31,7 @@ public class InvoicesTests : BunitContext, IClassFixture<HubFixture>
 		Services.AddSingleton<GlobalData>();
 		Services.AddSingleton<IPathsService>(new TempPaths(Directory.CreateTempSubdirectory("invoices").FullName));
 		Services.AddSingleton<IPage_Faktury_State, DATA_Page_Faktury_State>();
+		Services.AddSingleton<IPage_MojeFirma_State, Page_CompanyData_State>();
 		Services.AddSingleton<IInvoiceLocalDeliveryService, InvoiceLocalDeliveryService>();
 		var toast = new ToastService();
 		toast.OnShow += (_, message) => _toasts.Add(message);

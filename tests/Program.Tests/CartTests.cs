@@ -38,6 +38,7 @@ public sealed class CartTests : BunitContext, IClassFixture<HubFixture>
 		_signalR = new SignalRService(hub.Url, gd, new HubClient.MemorySecureData(), new ToastService(), cart, store, false);
 		Services.AddSingleton<IPathsService>(new TempPaths(_dir));
 		Services.AddSingleton<IPage_ObjednavkaPoptavkaNabidka_State>(cart);
+		Services.AddSingleton<IPage_MojeFirma_State, Page_CompanyData_State>();
 		Services.AddSingleton<IPage_Doporucujeme_State, DATA_Page_Doporucujeme_State>();
 		Services.AddSingleton<IPage_Objednavky_State, DATA_Page_Objednavky_State>();
 		Services.AddSingleton<IPage_Poptavky_State, DATA_Page_Poptavky_State>();

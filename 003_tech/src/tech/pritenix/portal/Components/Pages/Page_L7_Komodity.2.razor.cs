@@ -20,6 +20,8 @@ using System.Security.Principal;
 using System.Text;
 using static PRITENIX.DATA.C;
 using static PRITENIX.U;
+using C = PRITENIX.DATA.C;
+using U = PRITENIX.U;
 using Path = System.IO.Path;
 
 namespace tech.pritenix.portal.Components.Pages

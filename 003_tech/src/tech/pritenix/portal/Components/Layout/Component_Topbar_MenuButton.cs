@@ -5,7 +5,7 @@ using PRITENIX.DATA;
 namespace tech.pritenix.portal.Components.Layout;
 
 /// <summary>Tlačítko horní lišty s odznakem (košík: položky, chat: nepřečtené zprávy); klik naviguje na URL.</summary>
-public class Component_Topbar_MenuButton : ComponentBase
+public class Component_Topbar_MenuButton : ComponentBase, IDisposable
 {
 	[Inject] private GlobalData _globalData { get; set; } = default!;
 	[Inject] private IPage_ObjednavkaPoptavkaNabidka_State _orderState { get; set; } = default!;
@@ -32,6 +32,11 @@ public class Component_Topbar_MenuButton : ComponentBase
 
 	private int Badge => URL == "/objednavka/" ? _orderState.OBJEDNAVKAPOPTAVKA_Count + _orderState.NABIDKA_CountNakup
 		: URL == "zalvovik-chat/" ? _globalData.CHAT_UnreadMessageCount : 0;
+
+	// odznak košíku sleduje počty položek (rodič tlačítko při jejich změně nepřekreslí)
+	protected override void OnInitialized() => _orderState.PropertyChanged += OnOrderStateChanged;
+	private void OnOrderStateChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e) => _ = InvokeAsync(StateHasChanged);
+	public void Dispose() => _orderState.PropertyChanged -= OnOrderStateChanged;
 
 	protected override void BuildRenderTree(RenderTreeBuilder builder)
 	{

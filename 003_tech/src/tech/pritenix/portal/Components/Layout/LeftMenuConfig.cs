@@ -25,6 +25,8 @@ public static class LeftMenuConfig
 		{
 			L(C.ciStaticBit_Menu_01_ZalvoVikGold, C.csLEFTMENU_TEXT_ZalvoVikGold, C.csLEFTMENU_URL_ZalvoVikGold, "fas fa-star", TargetAudience.all),
 			L(C.ciStaticBit_Menu_02_01_OchranaRostin, C.csLEFTMENU_TEXT_OchranaRostlin, C.csLEFTMENU_URL_OchranaRostlin_01, "fas fa-seedling", TargetAudience.all),
+			L(C.ciStaticBit_Menu_03_BalickyProduktu, C.csLEFTMENU_TEXT_BalickyProduktu, C.csLEFTMENU_URL_BalickyProduktu, "fas fa-box-open", TargetAudience.all),
+			L(C.ciStaticBit_Menu_06_Osiva, C.csLEFTMENU_TEXT_Osiva, C.csLEFTMENU_URL_Osiva, "fas fa-leaf", TargetAudience.all),
 			L(C.ciStaticBit_Menu_07_Komodity, C.csLEFTMENU_TEXT_Komodity, C.csLEFTMENU_URL_Komodity, "fas fa-wheat-awn", TargetAudience.all),
 			L(C.ciStaticBit_Menu_00_Vse, C.csMAINMENU_TEXT_PowerUser, C.csMAINMENU_URL_PowerUser, "fas fa-users", TargetAudience.power_user_or_admin),
 			L(C.ciStaticBit_Menu_00_Vse, C.csMAINMENU_TEXT_SeznamObjednavek, C.csMAINMENU_URL_SeznamObjednavek, "fas fa-file-alt", TargetAudience.basic_admin_or_power_user),

@@ -178,6 +178,7 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 	#region stavy stránek (singletony z DI)
 	private T S<T>() where T : notnull => _sp.GetRequiredService<T>();
 	public IPage_Admin_State _Page_Admin_State => S<IPage_Admin_State>();
+	public IPage_Balicky_State _Page_Balicky_State => S<IPage_Balicky_State>();
 	public IPage_Doporucujeme_State _Page_Doporucujeme_State => S<IPage_Doporucujeme_State>();
 	public IPage_Faktury_State _Page_Faktury_State => S<IPage_Faktury_State>();
 	public IPage_Komodity_State _Page_Komodity_State => S<IPage_Komodity_State>();
@@ -303,6 +304,7 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 				IsOrderInquiryOfferSaveEnabled = false;
 				var (products, _) = await loader.ONLINE_LoadItemsFromFileAsync<ProductItem, ProductItemJSON>(productsKey, 0, false, (c, b, gd, j, ps) => new ProductItem(c, b, gd, j, ps), this, pageState);
 				Products = new ObservableCollection<ProductItem>(products);
+				foreach (var p in Products) p.NaplnKomponenty(Products);
 				try { StoreDataService.OBJEDNAVKAPOPTAVKA_LoadState(this, pageState); }
 				catch (Exception e) { Sentry.SentrySdk.CaptureException(e); IsOrderInquiryOfferSaveEnabled = true; }
 			}

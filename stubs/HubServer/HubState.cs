@@ -293,13 +293,16 @@ public sealed class HubState
 			decimal qty = (decimal?)x["r"] ?? 0;
 			var price = (decimal?)x["c"] ?? (decimal?)x["m"]
 				?? (decimal.TryParse((string)product?["OUTPUT_MERGE_Sortiment_ProdejniCena"], NumberStyles.Number, CultureInfo.InvariantCulture, out var pc) ? pc : 0);
+			// nabízená komodita: množství "o", cena záporná (výkup), jak ji aplikace z dokladu čte zpět
+			var offered = qty == 0 && (decimal?)x["o"] is > 0;
+			if (offered) { qty = (decimal)x["o"]; price = -((decimal?)x["p"] ?? (decimal?)x["q"] ?? 0); }
 			total += qty * price;
 			lines.Add(new JObject
 			{
 				["OUTPUT_POHODA_Mnozstvi"] = qty, ["OUTPUT_POHODA_Text"] = (string)x["d"] ?? (string)product?["OUTPUT_MERGE_PRIPRAVEK"],
 				["OUTPUT_POHODA_KcJedn"] = price, ["OUTPUT_POHODA_PriceNoTax"] = qty * price, ["OUTPUT_POHODA_PriceTax"] = Math.Round(qty * price * 1.21m, 2),
 				["OUTPUT_POHODA_OrderFld"] = lines.Count + 1, ["OUTPUT_POHODA_ProductID"] = (string)x["x"], ["OUTPUT_POHODA_ProductKod"] = (string)x["y"],
-				[pol + "Pozn"] = (string)x["n"], [pol + "PozCe"] = (decimal?)x["c"], [pol + "PozPr"] = (decimal?)x["s"],
+				[pol + "Pozn"] = (string)x["n"], [pol + "PozCe"] = offered ? price : (decimal?)x["c"], [pol + "PozPr"] = (decimal?)x["s"],
 			});
 		}
 		var now = DateTime.Now.ToString("s");

@@ -77,15 +77,17 @@ public sealed class CartTests : BunitContext, IClassFixture<HubFixture>
 		var before = GD.ACTIVE_CompanyItem!.Objednavky.Select(o => o.Cislo).ToList();
 		Put("10101", 3);
 		Put("10202", 5);
+		GD.Products.First(p => p.Katalog == "70101").OBJEDNAVKAPOPTAVKA_Nabidnout = 30;
 		var cut = Render<Page_T07_SouhrnObjednavkyPoptavkyNabidky>();
 		cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".cart-lines .price-cell").Count));
+		Assert.Contains("Nabízené komodity (1)", cut.Markup);
 		Assert.Contains((3 * GD.Products.First(p => p.Katalog == "10101").MojeCena + 5 * GD.Products.First(p => p.Katalog == "10202").MojeCena).ToString("N2"), cut.Find(".cart-total").TextContent);
 
 		Confirm(cut, "OBJEDNAT");
 
 		cut.WaitForAssertion(() => Assert.EndsWith("/objednavky/", Services.GetRequiredService<NavigationManager>().Uri), TimeSpan.FromSeconds(10));
 		var sent = Assert.Single(GD.ACTIVE_CompanyItem!.Objednavky, o => !before.Contains(o.Cislo));
-		Assert.Equal(new[] { ("10101", 3), ("10202", 5) }, sent.Radky.Select(r => (r.Product_POHODA_Katalog!, r.Mnozstvi)).OrderBy(r => r.Item1));
+		Assert.Equal(new[] { ("10101", 3), ("10202", 5), ("70101", 30) }, sent.Radky.Select(r => (r.Product_POHODA_Katalog!, r.Mnozstvi)).OrderBy(r => r.Item1));
 		Assert.Empty(await Store.LoadAsync<OBJEDNAVKAPOPTAVKA_SEND_State>(STOREDATA_DATATYPE.Orders));
 		Assert.All(GD.Products, p => Assert.Equal(0, p.OBJEDNAVKAPOPTAVKA_Objednat));
 		Assert.Empty(Newtonsoft.Json.JsonConvert.DeserializeObject<StoreDataService.OBJEDNAVKAPOPTAVKA_State>(Microsoft.Maui.Storage.Preferences.Get("demand_state", ""))!.ProductDetails);

@@ -168,8 +168,9 @@ namespace tech.pritenix.portal.Components.Pages
             await ApplyFilterAsync();
         }
         /// <summary>
-        /// Recommendations: recommended products not yet ordered, narrowed by the recommendations'
-        /// filters and search text. A product ordered from them joins the cart lines.
+        /// Recommendations: recommended products (not commodities, which are offered) not yet
+        /// ordered, narrowed by the recommendations' filters and search text. A product ordered from
+        /// them joins the cart lines.
         /// </summary>
         private async Task ApplyFilterAsync()
         {
@@ -177,7 +178,8 @@ namespace tech.pritenix.portal.Components.Pages
             var products = _globalData.Products?.ToList() ?? new List<ProductItem>();
             var text = (state.SearchText ?? string.Empty).Trim();
             state.LIST_FilteredProductItems = new System.Collections.ObjectModel.ObservableCollection<ProductItem>(products.Where(p =>
-                p.BitFilterUnlimited[PRITENIX.HUB.C.ciStaticBit_DOPORUCUREJME_vip_1_2] && p.OBJEDNAVKAPOPTAVKA_Objednat == 0
+                p.BitFilterUnlimited[PRITENIX.HUB.C.ciStaticBit_DOPORUCUREJME_vip_1_2] && !p.BitFilterUnlimited[PRITENIX.HUB.C.ciStaticBit_Menu_07_Komodity]
+                && p.OBJEDNAVKAPOPTAVKA_Objednat == 0
                 && state.FilterResult.AndFilters.All(f => f.Value == null || p.BitFilterUnlimited[f.Key] == f.Value)
                 && state.FilterResult.OrFilters.All(g => g.Value.Count == 0 || g.Value.Any(b => p.BitFilterUnlimited[b]))
                 && (text.Length == 0 || (p.Pripravek ?? string.Empty).Contains(text, StringComparison.CurrentCultureIgnoreCase))));

@@ -24,7 +24,8 @@ namespace PRITENIX.DATA
 	{
 		ZAK_bez_vyjadreni = 1,
 		Schvaleno = 2,
-		Zamitnuta = 3
+		Zamitnuta = 3,
+		ACCEPTED_CUSTOMER = Schvaleno, REFUSE_CUSTOMER = Zamitnuta
 	}
 
 	/// <summary>
@@ -95,7 +96,8 @@ namespace PRITENIX.DATA
 	{
 		K_Vyjadreni = 1,
 		Schvaleno = 2,
-		Zamitnuta = 3
+		Zamitnuta = 3,
+		Zamitnuto = Zamitnuta
 	}
 
 	/// <summary>
@@ -113,7 +115,8 @@ namespace PRITENIX.DATA
 	{
 		K_Vyjadreni = 1,
 		Schvaleno = 2,
-		Zamitnuta = 3
+		Zamitnuta = 3,
+		Zamitnuto = Zamitnuta, ACCEPTED_OZ = Schvaleno, REFUSE_OZ = Zamitnuta
 	}
 
 	public enum OrderState
@@ -185,7 +188,8 @@ namespace PRITENIX.DATA
 		POHODA_Pripraveno = 4,
 		POHODA_Odeslano = 5,
 		nepodporovany = 6,
-		processing = 7
+		processing = 7,
+		schvalenoOZ = OZ_Potvrzena_CekaNaVyjadreniLOGISTIKA, zamitnutoOZ = OZ_Odmitnuta, schvalenoLogistik = LOGISTIK_Potrzena, zamitnutoLogistik = LOGISTIK_Odmitnuta
 	}
 
 	/// <summary>
@@ -199,7 +203,9 @@ namespace PRITENIX.DATA
 		ZAK_Objednano = 40,
 		ZAK_Odmitnuto = 50,
 		nepodporovany = 66,
-		processing = 70
+		processing = 70,
+		evaluated = ZAK_ceka_na_rozhodnuti, OZ_schvalena_ceka_na_navrh = ZAK_ceka_na_rozhodnuti, cancelled = OZ_Odmitnuta, OZ_zamitnuta = OZ_Odmitnuta,
+		AcceptedByCustomer = ZAK_Objednano, RejectedOffline = ZAK_Odmitnuto
 	}
 
 	public enum Stav_PRO_Zakaznika

@@ -597,7 +597,7 @@ namespace tech.pritenix.portal.Components.Pages
                 empty.CloseComponent();
             }));
             // Each detail row renders the order passed in as the template context.
-            grid.AddAttribute(24, "DetailTemplate", (RenderFragment<object>)(objednavka => detail => RenderOrderDetail(detail, objednavka)));
+            grid.AddAttribute(24, "DetailTemplate", (RenderFragment<object>)(objednavka => detail => RenderObjednavkaDetail(detail, objednavka)));
             grid.CloseComponent();
 
             grid.OpenComponent<GridColumns>(25);
@@ -755,7 +755,7 @@ namespace tech.pritenix.portal.Components.Pages
                 columns.AddComponentParameter(82, "MaxWidth", "102px");
                 columns.AddComponentParameter(83, "Width", "102px");
                 columns.AddComponentParameter(84, "AllowResizing", false);
-                columns.AddAttribute(85, "Template", (RenderFragment<object>)(context => cell => RenderLogistikColumn(cell, context)));
+                columns.AddAttribute(85, "Template", (RenderFragment<object>)(context => LogistikaPotvrzeniTemplate(context)));
                 columns.CloseComponent();
             }
 
@@ -770,7 +770,7 @@ namespace tech.pritenix.portal.Components.Pages
                 columns.AddComponentParameter(89, "MaxWidth", "102px");
                 columns.AddComponentParameter(90, "Width", "102px");
                 columns.AddComponentParameter(91, "AllowResizing", false);
-                columns.AddAttribute(92, "Template", (RenderFragment<object>)(context => cell => RenderOzColumn(cell, context)));
+                columns.AddAttribute(92, "Template", (RenderFragment<object>)(context => OzPotvrzeniTemplate(context)));
                 columns.CloseComponent();
             }
 

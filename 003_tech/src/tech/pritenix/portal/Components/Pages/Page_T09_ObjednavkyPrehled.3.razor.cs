@@ -18,6 +18,13 @@ public partial class Page_T09_ObjednavkyPrehled : ProductFunctionsComponent_v2
     /// </summary>
     const string btnCP = "btn_copy_";
 
+    private void RenderActionsColumn(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder cell, object context)
+    {
+        cell.AddContent(0, KopieObjednavkyTemplate(context));
+        if (context is ObjednavkaItem { StavObjednavky_GLOBAL: not StavObjednavky_GLOBAL.processing } item)
+            cell.AddContent(1, EditButton("btn_edit_" + item.POHODA_OBJEDNAVKA_ID, () => OpenConfirmationDialog<ObjednavkaItem>(OBJEDNAVKA_OZ_MODIFIKOVAT_START, item, csOZ_MODIFIKACE_START)));
+    }
+
     private RenderFragment EditButton(string btnMD, Action onEdit) => builder =>
     {
         builder.OpenComponent<SfButton>(0);

@@ -308,6 +308,8 @@ namespace tech.pritenix.portal.Components.Pages
                     RedirectPath: OnSuccesNAvigateTo);
 
                 // Refilters only after the server call returned without throwing.
+                _PageState.LIST_Items = new(_globalData.ACTIVE_CompanyItem?.Poptavky ?? Enumerable.Empty<PoptavkaItem>());
+                BuildSearchIndex(_PageState.LIST_Items);
                 await ApplyFilterAsync();
             }
             catch (Exception ex)
@@ -341,6 +343,8 @@ namespace tech.pritenix.portal.Components.Pages
                    RedirectPath: OnSuccesNAvigateTo);
 
                 // Refilters only after the server call returned without throwing.
+                _PageState.LIST_Items = new(_globalData.ACTIVE_CompanyItem?.Poptavky ?? Enumerable.Empty<PoptavkaItem>());
+                BuildSearchIndex(_PageState.LIST_Items);
                 await ApplyFilterAsync();
             }
             catch (Exception ex)

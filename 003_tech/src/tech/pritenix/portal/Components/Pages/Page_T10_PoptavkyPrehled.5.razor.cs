@@ -21,6 +21,9 @@ namespace tech.pritenix.portal.Components.Pages
         /// approve/reject/edit buttons for power users while it awaits the sales rep's decision,
         /// and nothing otherwise.
         /// </summary>
+        private Task StavPoptavkyButton_Clicked_async(PoptavkaItem poptavka, StavPoptavky_GLOBAL stav) =>
+            stav == StavPoptavky_GLOBAL.OZ_schvalena_ceka_na_navrh ? POPTAVKA_OZ_SCHVALENA(poptavka) : POPTAVKA_OZ_ODMITNUTA(poptavka);
+
         private RenderFragment hydraulLogDetail(object context) => __builder =>
         {
             // A context that is not a PoptavkaItem yields null, and both null-conditional checks
@@ -119,9 +122,8 @@ namespace tech.pritenix.portal.Components.Pages
                     __child.AddComponentParameter(541, "ID", btnID_OZ_MODIFIKOVAT);
                     __child.AddComponentParameter(542, "IconCss", "fas fa-edit fa-sm");
                     __child.AddComponentParameter(543, "CssClass", "e-small e-primary ralign");
-                    // Editing currently only shows a work-in-progress alert and does not change
-                    // the inquiry's state.
-                    __child.AddComponentParameter(544, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => alert_WIP("wip.modifikovat")));
+                    // Editing asks first, then loads the inquiry into the cart.
+                    __child.AddComponentParameter(544, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OpenConfirmationDialog<PoptavkaItem>(POPTAVKA_OZ_MODIFIKOVAT, item, csOZ_MODIFIKACE_POPTAVKA_START)));
                     __child.CloseComponent();
                 }));
                 __builder.CloseComponent();

@@ -422,9 +422,11 @@ namespace tech.pritenix.portal.Components.Pages
             {
                 return;
             }
-            // This only loads the order's products into the application; it does not navigate or
-            // create the new order.
             _globalData.UpdateProductsFromObjednavka(objednavka); //úprava produktů v aplikaci pro modifikaci
+            var r = await _storeDataService.SaveObjednavka_As_SEND_OrderAsync(objednavka);
+            if (r.Result != ResultEnum__OK_Error.OK) { _toastService.ShowToast("NELZE VYTVOŘIT KOPII", r.Message); return; }
+            await _signalRService.CheckForPendingOrdersAsync(); // okamžitě spustím kontrolu nově přidané objednávky
+            await RefreshCloudData();
         }
 
         public async Task OBJEDNAVKA_LOGISTIK_SCHVALENA_YES_NO_COMMENT(ObjednavkaItem? objednavka)

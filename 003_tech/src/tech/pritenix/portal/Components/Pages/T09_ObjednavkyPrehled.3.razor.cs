@@ -263,6 +263,7 @@ namespace tech.pritenix.portal.Components.Pages
                     var GetProductState = cmd_RESULT.Result;
                     // The filter is re-applied after the refresh so the current search text also
                     // applies to the reloaded list.
+                    _PageState.LIST_Items = new(_globalData.ACTIVE_CompanyItem?.Objednavky ?? Enumerable.Empty<ObjednavkaItem>());
                     await ApplyFilterAsync();
                 }
                 catch (Exception ex)
@@ -283,7 +284,7 @@ namespace tech.pritenix.portal.Components.Pages
                 {
                     var cmd_RESULT = await _signalRService.RefreshClientAsync(null, user.USER_KEY, OnSuccesNAvigateTo);
                     var GetProductState = cmd_RESULT.Result;
-
+                    _PageState.LIST_Items = new(_globalData.ACTIVE_CompanyItem?.Objednavky ?? Enumerable.Empty<ObjednavkaItem>());
                     await ApplyFilterAsync();
                 }
                 catch (Exception ex)

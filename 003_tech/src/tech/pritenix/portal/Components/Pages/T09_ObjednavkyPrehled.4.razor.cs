@@ -17,9 +17,9 @@ namespace tech.pritenix.portal.Components.Pages
 			// further down, so renaming a key in only one place breaks that lookup. Each pair
 			// reads one line field as text, and the result decides whether the requested price,
 			// discount and customer note columns are shown.
-			IDictionary<string, bool> infos = ComputeFieldInfosNON_UNIFORM(item?.Radky, ((ValueTuple<string, System.Func<PRITENIX.DATA.ObjednavkaRadekItem, string>>)(ValueTuple.Create<string, System.Func<PRITENIX.DATA.ObjednavkaRadekItem, string>>("Polozka_Poznamka_Zakaznik", pi => pi.Polozka_Poznamka_Zakaznik))),
-                        ((ValueTuple<string, System.Func<PRITENIX.DATA.ObjednavkaRadekItem, string>>)(ValueTuple.Create<string, System.Func<PRITENIX.DATA.ObjednavkaRadekItem, string>>("Polozka_Pozadovana_Cena", pi => pi.Polozka_Pozadovana_Cena.ToString()))),
-                        ((ValueTuple<string, System.Func<PRITENIX.DATA.ObjednavkaRadekItem, string>>)(ValueTuple.Create<string, System.Func<PRITENIX.DATA.ObjednavkaRadekItem, string>>("Polozka_Pozadovana_Sleva_Procenta", pi => pi.Polozka_Pozadovana_Sleva_Procenta.ToString()))));
+			IDictionary<string, bool> infos = ComputeFieldInfosNON_UNIFORM(item?.Radky, ((ValueTuple<string, System.Func<ObjednavkaRadekItem, string>>)(ValueTuple.Create<string, System.Func<ObjednavkaRadekItem, string>>("Polozka_Poznamka_Zakaznik", pi => pi.Polozka_Poznamka_Zakaznik))),
+                        ((ValueTuple<string, System.Func<ObjednavkaRadekItem, string>>)(ValueTuple.Create<string, System.Func<ObjednavkaRadekItem, string>>("Polozka_Pozadovana_Cena", pi => pi.Polozka_Pozadovana_Cena.ToString()))),
+                        ((ValueTuple<string, System.Func<ObjednavkaRadekItem, string>>)(ValueTuple.Create<string, System.Func<ObjednavkaRadekItem, string>>("Polozka_Pozadovana_Sleva_Procenta", pi => pi.Polozka_Pozadovana_Sleva_Procenta.ToString()))));
 					// Every element opened in this method is closed in reverse order, and sequence
 					// numbers stay fixed per position so Blazor can diff renders. Reusing or
 					// reordering them would break that diffing.
@@ -152,9 +152,15 @@ namespace tech.pritenix.portal.Components.Pages
 									__builder3.AddAttribute(425, "b-oon8ntiv82"); 
 															// Rows come straight from the order's lines; with a
 															// null or non-order argument the grid receives null.
-															// The positional arguments pair a fixed sequence
-															// number with each parameter value.
-															__Blazor.tech.pritenix.portal.Components.Pages.Page_T09_ObjednavkyPrehled.TypeInference.CreateSfGrid_1(__builder3, 426, 427, (objednavka as PRITENIX.DATA.ObjednavkaItem)?.Radky, 428, true, 429, false, 430, true, 431, true, 432, true, 433, 24d, 434, (__builder4) => {
+															__builder3.OpenComponent<SfGrid<ObjednavkaRadekItem>>(426);
+															__builder3.AddComponentParameter(427, "DataSource", (objednavka as PRITENIX.DATA.ObjednavkaItem)?.Radky);
+															__builder3.AddComponentParameter(428, "AllowResizing", true);
+															__builder3.AddComponentParameter(429, "AllowSelection", false);
+															__builder3.AddComponentParameter(430, "AllowSorting", true);
+															__builder3.AddComponentParameter(431, "AllowScrolling", true);
+															__builder3.AddComponentParameter(432, "EnableAltRow", true);
+															__builder3.AddComponentParameter(433, "RowHeight", 24d);
+															__builder3.AddAttribute(434, "ChildContent", (RenderFragment)((__builder4) => {
 																					__builder4.OpenComponent<global::Syncfusion.Blazor.Grids.GridTextWrapSettings>(435);
 						// Wrapping both header and content keeps long descriptions and notes
 						// readable inside the fixed column widths.
@@ -269,7 +275,7 @@ namespace tech.pritenix.portal.Components.Pages
 								// The template context is untyped; the cast yields null for
 								// anything else, and the null-conditional below then renders an
 								// empty cell.
-								var radek = context as PRITENIX.DATA.ObjednavkaRadekItem;
+								var radek = context as ObjednavkaRadekItem;
 								__builder6.OpenElement(513, "div"); 
 								// Class sets the note cell's own wrapping and size, separate from
 								// the grid's wrap settings.
@@ -284,7 +290,8 @@ namespace tech.pritenix.portal.Components.Pages
 						));
 						__builder4.CloseComponent();
 					}
-					);
+					));
+					__builder3.CloseComponent();
 					// First close ends the grid wrapper, the second ends the outer detail
 					// container opened at the top; both are needed to keep the tree balanced.
 					__builder3.CloseElement(); 

@@ -54,6 +54,8 @@ public sealed class HubClient : IAsyncDisposable
 		var sp = new ServiceCollection()
 			.AddSingleton<IPathsService>(new TempPaths(_dir))
 			.AddSingleton<IPage_ObjednavkaPoptavkaNabidka_State, DATA_Page_ObjednavkaPoptavkaNabidka_State>()
+			.AddSingleton<IPage_Objednavky_State, DATA_Page_Objednavky_State>()
+			.AddSingleton<IPage_Poptavky_State, DATA_Page_Poptavky_State>()
 			.AddSingleton<GlobalData>()
 			.AddSingleton<StoreDataService>()
 			.BuildServiceProvider();

@@ -52,7 +52,7 @@ namespace Syncfusion.Blazor.Grids
         }
     }
 
-    public class SfGrid<TValue> : ComponentBase, IGrid
+    public class SfGrid<TValue> : ComponentBase, IGrid, IDisposable
     {
         [Parameter] public IEnumerable<TValue>? DataSource { get; set; }
         [Parameter] public RenderFragment? ChildContent { get; set; }
@@ -97,6 +97,21 @@ namespace Syncfusion.Blazor.Grids
         private int _page = 1;
         private int? _pageSize;
         private bool _busy;
+        private readonly HashSet<System.ComponentModel.INotifyPropertyChanged> _watched = new(ReferenceEqualityComparer.Instance);
+
+        /// <summary>Rows that report their own changes (INotifyPropertyChanged) redraw the grid, e.g. a row whose state the page sets after a hub answer.</summary>
+        protected override void OnParametersSet()
+        {
+            foreach (var row in (DataSource ?? Enumerable.Empty<TValue>()).OfType<System.ComponentModel.INotifyPropertyChanged>())
+                if (_watched.Add(row)) row.PropertyChanged += RowChanged;
+        }
+
+        private void RowChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e) => InvokeAsync(StateHasChanged);
+
+        public void Dispose()
+        {
+            foreach (var row in _watched) row.PropertyChanged -= RowChanged;
+        }
 
         private string Id => ID ?? _autoId;
 

@@ -16,14 +16,14 @@ namespace tech.pritenix.portal.Components.Pages
 {
     public partial class Page_T10_PoptavkyPrehled
     {
+        private Task StavPoptavkyButton_Clicked_async(PoptavkaItem poptavka, StavPoptavky_GLOBAL stav) =>
+            stav == StavPoptavky_GLOBAL.OZ_schvalena_ceka_na_navrh ? POPTAVKA_OZ_SCHVALENA(poptavka) : POPTAVKA_OZ_ODMITNUTA(poptavka);
+
         /// <summary>
         /// Builds one grid cell for an inquiry: a spinner while it is processing,
         /// approve/reject/edit buttons for power users while it awaits the sales rep's decision,
         /// and nothing otherwise.
         /// </summary>
-        private Task StavPoptavkyButton_Clicked_async(PoptavkaItem poptavka, StavPoptavky_GLOBAL stav) =>
-            stav == StavPoptavky_GLOBAL.OZ_schvalena_ceka_na_navrh ? POPTAVKA_OZ_SCHVALENA(poptavka) : POPTAVKA_OZ_ODMITNUTA(poptavka);
-
         private RenderFragment hydraulLogDetail(object context) => __builder =>
         {
             // A context that is not a PoptavkaItem yields null, and both null-conditional checks

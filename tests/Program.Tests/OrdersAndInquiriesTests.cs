@@ -22,7 +22,7 @@ public sealed class OrdersAndInquiriesTests(HubFixture hub) : BunitContext, ICla
 		JSInterop.Mode = JSRuntimeMode.Loose;
 		Services.AddSyncfusionBlazor();
 		Services.AddSingleton(c.Gd).AddSingleton(c.Store).AddSingleton(c.Hub).AddSingleton(new ToastService())
-			.AddSingleton<IPage_ObjednavkaPoptavkaNabidka_State, DATA_Page_ObjednavkaPoptavkaNabidka_State>();
+			.AddSingleton(c.Services.GetRequiredService<IPage_ObjednavkaPoptavkaNabidka_State>());
 		return c;
 	}
 
@@ -76,6 +76,7 @@ public sealed class OrdersAndInquiriesTests(HubFixture hub) : BunitContext, ICla
 		var cart = c.Gd.Products.Where(p => p.OBJEDNAVKAPOPTAVKA_Objednat > 0).ToList();
 		Assert.Equal("10202", Assert.Single(cart).Katalog);
 		Assert.Equal(5, cart[0].OBJEDNAVKAPOPTAVKA_Objednat);
+		Assert.Equal(1, Services.GetRequiredService<IPage_ObjednavkaPoptavkaNabidka_State>().OBJEDNAVKAPOPTAVKA_Count);
 	}
 
 	[Fact]

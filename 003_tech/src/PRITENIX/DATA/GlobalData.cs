@@ -19,6 +19,7 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 	private readonly IServiceProvider _sp;
 	private NavigationManager? _navigationManager;
 	private string? _pendingUrl;
+	private bool _pendingUrlShown;
 	private bool _explicitStartupNavigation;
 	private readonly SemaphoreSlim _loadLock = new(1, 1);
 
@@ -67,7 +68,7 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 
 	#region aktivní firma, uživatel, režim
 	private CompanyItem? _ACTIVE_CompanyItem;
-	public CompanyItem? ACTIVE_CompanyItem { get => _ACTIVE_CompanyItem; set => Set(ref _ACTIVE_CompanyItem, value, nameof(ACTIVE_CompanyItem)); }
+	public CompanyItem? ACTIVE_CompanyItem { get => _ACTIVE_CompanyItem; set { Set(ref _ACTIVE_CompanyItem, value, nameof(ACTIVE_CompanyItem)); Fill_Page_MojeFirma_State(value); } }
 	public UserItem? ACTIVE_UserItem { get; set; }
 	public PowerUserItem? ACTIVE_PowerUserItem { get; set; }
 	private AppUserMode _MOD_APLIKACE__AppUserMode;
@@ -178,6 +179,7 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 	#region stavy stránek (singletony z DI)
 	private T S<T>() where T : notnull => _sp.GetRequiredService<T>();
 	public IPage_Admin_State _Page_Admin_State => S<IPage_Admin_State>();
+	public IPage_Balicky_State _Page_Balicky_State => S<IPage_Balicky_State>();
 	public IPage_Doporucujeme_State _Page_Doporucujeme_State => S<IPage_Doporucujeme_State>();
 	public IPage_Faktury_State _Page_Faktury_State => S<IPage_Faktury_State>();
 	public IPage_Komodity_State _Page_Komodity_State => S<IPage_Komodity_State>();
@@ -195,6 +197,7 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 	public void SetNavigationManager(NavigationManager nm)
 	{
 		_navigationManager = nm;
+		_pendingUrlShown = _pendingUrl != null;
 		if (_pendingUrl is { } url)
 		{
 			_pendingUrl = null;
@@ -209,8 +212,8 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 		else _navigationManager.NavigateTo(url);
 	}
 
-	/// <summary>Start přišel s vlastním cílem (odkaz), výchozí navigace po načtení dat se vynechá.</summary>
-	public void ReserveExplicitStartupNavigation() => _explicitStartupNavigation = true;
+	/// <summary>Start přišel s vlastním cílem (odkaz), výchozí navigace po prvním načtení dat se vynechá.</summary>
+	public void ReserveExplicitStartupNavigation() { if (!FULL_APP_READY_Keys_data) _explicitStartupNavigation = true; }
 	#endregion
 
 	#region lokální data a stahování
@@ -303,6 +306,7 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 				IsOrderInquiryOfferSaveEnabled = false;
 				var (products, _) = await loader.ONLINE_LoadItemsFromFileAsync<ProductItem, ProductItemJSON>(productsKey, 0, false, (c, b, gd, j, ps) => new ProductItem(c, b, gd, j, ps), this, pageState);
 				Products = new ObservableCollection<ProductItem>(products);
+				foreach (var p in Products) p.NaplnKomponenty(Products);
 				try { StoreDataService.OBJEDNAVKAPOPTAVKA_LoadState(this, pageState); }
 				catch (Exception e) { Sentry.SentrySdk.CaptureException(e); IsOrderInquiryOfferSaveEnabled = true; }
 			}
@@ -312,6 +316,7 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 			AktualneChanged++;
 			if (!wasReady && !_explicitStartupNavigation && !string.IsNullOrEmpty(startUrl))
 				NavigateToUrl(startUrl);
+			_explicitStartupNavigation = false;
 			return new() { Result = ResultEnum__OK_Error.OK };
 		}
 		catch (Exception e)

@@ -32,7 +32,7 @@ public sealed class HubState
 	sealed class Session { public Guid Id, Inst, Active, Next; public long Revision; }
 
 	readonly object _lock = new();
-	readonly JArray _companies, _users, _powerUsers, _chats, _news;
+	readonly JArray _companies, _users, _powerUsers, _admins, _chats, _news;
 	readonly JObject _files;
 	public readonly Dictionary<string, byte[]> Docs = new();
 	readonly Dictionary<Guid, Binding> _bindings = new();
@@ -49,7 +49,7 @@ public sealed class HubState
 	{
 		_v1 = v1; _v2 = v2;
 		var seed = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
-		_companies = (JArray)seed["companies"]; _users = (JArray)seed["users"]; _powerUsers = (JArray)seed["powerUsers"];
+		_companies = (JArray)seed["companies"]; _users = (JArray)seed["users"]; _powerUsers = (JArray)seed["powerUsers"]; _admins = (JArray)seed["admins"];
 		_chats = (JArray)seed["chats"]; _news = (JArray)seed["news"]; _files = (JObject)seed["files"];
 		BuildDocs();
 	}
@@ -118,15 +118,19 @@ public sealed class HubState
 		if (Mid(key, C_local.DATAKEY_POWERUSER_welrovel_company_PREFIX, C_local.DATAKEY_POWERUSER_welrovel_company_SUFIX) is { } ck && Find(_companies, "OUTPUT_POHODA_COMPANY_KEY", ck) is { } co)
 			return new JArray(co);
 		if (Mid(key, C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_PREFIX, C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_SUFIX) is { } pk && Find(_powerUsers, "Key", pk) is { } p)
-			return new JArray(new JObject
-			{
-				["OUTPUT_POHODA_PowerUserID"] = p["PohodaId"], ["OUTPUT_POHODA_Name"] = p["Name"], ["OUTPUT_POHODA_Email"] = p["Email"],
-				["OUTPUT_POHODA_Telefon"] = p["Phone"], ["OUTPUT_POHODA_PowerUserKey"] = pk,
-				["OUTPUT_POHODA_RIGHT_OZ"] = p["RightOZ"], ["OUTPUT_POHODA_RIGHT_LOGA"] = p["RightLOGA"], ["OUTPUT_POHODA_RIGHT_LOGB"] = p["RightLOGB"], ["OUTPUT_POHODA_RIGHT_LOGC"] = p["RightLOGC"],
-				["OUTPUT_POHODA_Users"] = new JArray(p["Companies"].Select(k => Find(_companies, "OUTPUT_POHODA_COMPANY_KEY", (string)k)).Where(x => x != null)),
-			});
+			return new JArray(PowerUser(p));
+		if (key == C_local.DATAKEY_ADMIN_welrovel_powerusers)
+			return new JArray(_powerUsers.Cast<JObject>().Select(PowerUser));
 		return null;
 	}
+
+	JObject PowerUser(JObject p) => new()
+	{
+		["OUTPUT_POHODA_PowerUserID"] = p["PohodaId"], ["OUTPUT_POHODA_Name"] = p["Name"], ["OUTPUT_POHODA_Email"] = p["Email"],
+		["OUTPUT_POHODA_Telefon"] = p["Phone"], ["OUTPUT_POHODA_PowerUserKey"] = p["Key"],
+		["OUTPUT_POHODA_RIGHT_OZ"] = p["RightOZ"], ["OUTPUT_POHODA_RIGHT_LOGA"] = p["RightLOGA"], ["OUTPUT_POHODA_RIGHT_LOGB"] = p["RightLOGB"], ["OUTPUT_POHODA_RIGHT_LOGC"] = p["RightLOGC"],
+		["OUTPUT_POHODA_Users"] = new JArray(p["Companies"].Select(k => Find(_companies, "OUTPUT_POHODA_COMPANY_KEY", (string)k)).Where(x => x != null)),
+	};
 
 	static string Mid(string key, string prefix, string suffix) =>
 		key.StartsWith(prefix, StringComparison.Ordinal) && key.EndsWith(suffix, StringComparison.Ordinal) && key.Length > prefix.Length + suffix.Length
@@ -145,7 +149,7 @@ public sealed class HubState
 		return st;
 	}
 
-	static ASINAccessLevel Level(Binding bd) => bd == null ? ASINAccessLevel.public_user : bd.Kind == "power" ? ASINAccessLevel.power_user : ASINAccessLevel.basic_user;
+	static ASINAccessLevel Level(Binding bd) => bd == null ? ASINAccessLevel.public_user : bd.Kind == "power" ? ASINAccessLevel.power_user : bd.Kind == "admin" ? ASINAccessLevel.admin_user : ASINAccessLevel.basic_user;
 
 	IEnumerable<string> DataKeys(Binding bd)
 	{
@@ -153,6 +157,8 @@ public sealed class HubState
 		if (bd == null) yield break;
 		if (bd.Kind == "user")
 			yield return C_local.DATAKEY_USER_welrovel_user_PREFIX + bd.Key + C_local.DATAKEY_USER_welrovel_user_SUFIX;
+		else if (bd.Kind == "admin")
+			yield return C_local.DATAKEY_ADMIN_welrovel_powerusers;
 		else
 		{
 			yield return C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_PREFIX + bd.Key + C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_SUFIX;
@@ -166,6 +172,7 @@ public sealed class HubState
 	{
 		if (Find(_users, prop, value) is { } u) return new Binding { Kind = "user", Key = (string)u["Key"], Company = (string)u["Company"] };
 		if (Find(_powerUsers, prop, value) is { } p) return new Binding { Kind = "power", Key = (string)p["Key"] };
+		if (Find(_admins, prop, value) is { } a) return new Binding { Kind = "admin", Key = (string)a["Key"] };
 		return null;
 	}
 
@@ -244,6 +251,7 @@ public sealed class HubState
 				24 => ChatClosed(d, connectionId),
 				25 => ChatRead(d),
 				26 => Ask(d),
+				41 => Invite(d, bd),
 				_ => throw new HubError("method_unsupported", $"Metoda {method} není na hubu podporována."),
 			};
 		}
@@ -347,6 +355,18 @@ public sealed class HubState
 			?? throw new HubError("company_unknown", $"Firma {id} neexistuje.");
 		c["OUTPUT_POHODA_VPrPLIndiPodm"] = (string)x["b"] ?? "";
 		return new RESULT_UNIVERSAL_STATE_JSON { POHODA_ID = id, New_Status = true };
+	}
+
+	/// <summary>HUB_ActionType.EMAIL_InviteUser od administrátora: vytiskne e-mail s pozvánkou, který by poslal power userovi.</summary>
+	JObject Invite(JObject d, Binding bd)
+	{
+		if (bd?.Kind != "admin") throw new HubError("not_allowed", "Pozvánky posílá jen administrátor.");
+		if ((int?)V(d, "ActionType") != (int)HUB_ActionType.EMAIL_InviteUser) throw new HubError("action_unsupported", $"Akce {V(d, "ActionType")} není podporována.");
+		var key = S(d, "PowerUserKey");
+		var p = Find(_powerUsers, "Key", key) ?? throw new HubError("poweruser_unknown", $"Power user {key} neexistuje.");
+		Console.WriteLine($"----- e-mail (stand-in, not sent) -----\nTo: {p["Email"]}\nSubject: Pozvánka do aplikace – WELROVEL portál\n\nDobrý den, {p["Name"]},\n"
+			+ $"zveme vás do aplikace WELROVEL portál. Aktivujte ji svým e-mailem {p["Email"]}, aktivační kód vám přijde e-mailem.\n---------------------------------------");
+		return new JObject { ["PowerUserKey"] = p["Key"], ["Email"] = p["Email"] };
 	}
 
 	CompanyInfo Lookup(string ico)

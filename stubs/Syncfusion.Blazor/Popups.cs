@@ -39,7 +39,7 @@ namespace Syncfusion.Blazor.Popups
         public async Task ShowAsync()
         {
             if (Visible) return;
-            Visible = shown = true;
+            Visible = shown = opening = true;
             await VisibleChanged.InvokeAsync(true);
             StateHasChanged();
         }
@@ -53,8 +53,18 @@ namespace Syncfusion.Blazor.Popups
             StateHasChanged();
         }
 
+        private bool opening;
+
+        protected override async Task OnAfterRenderAsync(bool firstRender)
+        {
+            if (!opening || !Visible) return;
+            opening = false;
+            if (Events != null) await Events.Opened.InvokeAsync(new OpenEventArgs());
+        }
+
         protected override async Task OnParametersSetAsync()
         {
+            opening |= !shown && Visible;
             var closed = shown && !Visible;
             shown = Visible;
             if (closed && Events != null) await Events.Closed.InvokeAsync(new CloseEventArgs());
@@ -166,6 +176,7 @@ namespace Syncfusion.Blazor.Popups
     {
         [CascadingParameter] private SfDialog? Dialog { get; set; }
         [Parameter] public EventCallback<CloseEventArgs> Closed { get; set; }
+        [Parameter] public EventCallback<OpenEventArgs> Opened { get; set; }
 
         protected override void OnParametersSet() { if (Dialog != null) Dialog.Events = this; }
     }

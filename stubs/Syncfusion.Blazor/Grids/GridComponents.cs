@@ -49,6 +49,8 @@ namespace Syncfusion.Blazor.Grids
         [Parameter] public bool AllowSorting { get; set; } = true;
         [Parameter] public bool AllowResizing { get; set; } = true;
         [Parameter] public bool IsPrimaryKey { get; set; }
+        /// <summary>An IComparer&lt;object&gt; that sorts this column by comparing whole rows.</summary>
+        [Parameter] public object? SortComparer { get; set; }
         [Parameter] public RenderFragment<object>? Template { get; set; }
         [Parameter] public RenderFragment<object>? HeaderTemplate { get; set; }
     }
@@ -63,6 +65,7 @@ namespace Syncfusion.Blazor.Grids
         [Parameter] public EventCallback<RecordDoubleClickEventArgs<TValue>> OnRecordDoubleClick { get; set; }
         [Parameter] public EventCallback<DetailsExpandedEventArgs<TValue>> DetailsExpanded { get; set; }
         [Parameter] public EventCallback<DetailsCollapsedEventArgs<TValue>> DetailsCollapsed { get; set; }
+        [Parameter] public EventCallback<object> DataBound { get; set; }
     }
 
     public class GridTemplates : GridChild

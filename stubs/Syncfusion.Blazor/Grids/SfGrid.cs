@@ -99,6 +99,21 @@ namespace Syncfusion.Blazor.Grids
         private bool _busy;
 
         private string Id => ID ?? _autoId;
+        private object? _boundSource;
+        private bool _dataChanged = true;
+
+        protected override void OnParametersSet()
+        {
+            if (!ReferenceEquals(DataSource, _boundSource)) { _boundSource = DataSource; _dataChanged = true; }
+        }
+
+        /// <summary>DataBound follows the render that shows a new DataSource (and the first one).</summary>
+        protected override async Task OnAfterRenderAsync(bool firstRender)
+        {
+            if (!_dataChanged) return;
+            _dataChanged = false;
+            if (_events?.DataBound.HasDelegate == true) await _events.DataBound.InvokeAsync(DataSource);
+        }
 
         void IGrid.Register(object child)
         {
@@ -145,10 +160,12 @@ namespace Syncfusion.Blazor.Grids
             var cols = _cols.Where(c => c.Visible).ToList();
             IEnumerable<TValue> view = DataSource ?? Enumerable.Empty<TValue>();
             IOrderedEnumerable<TValue>? sorted = null;
-            var cmp = Comparer<object?>.Create(SfUtil.Compare);
+            var byValue = Comparer<object?>.Create(SfUtil.Compare);
             foreach (var s in _sorts)
             {
-                Func<TValue, object?> key = r => SfUtil.Val(r, s.Field);
+                var rowCmp = _cols.FirstOrDefault(c => c.Field == s.Field)?.SortComparer as IComparer<object>;
+                Func<TValue, object?> key = r => rowCmp != null ? r : SfUtil.Val(r, s.Field);
+                var cmp = rowCmp != null ? Comparer<object?>.Create((x, y) => rowCmp.Compare(x!, y!)) : byValue;
                 bool asc = s.Direction == SortDirection.Ascending;
                 sorted = sorted == null ? (asc ? view.OrderBy(key, cmp) : view.OrderByDescending(key, cmp)) : (asc ? sorted.ThenBy(key, cmp) : sorted.ThenByDescending(key, cmp));
             }

@@ -74,6 +74,15 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 	public AppUserMode MOD_APLIKACE__AppUserMode { get => _MOD_APLIKACE__AppUserMode; set => Set(ref _MOD_APLIKACE__AppUserMode, value, nameof(MOD_APLIKACE__AppUserMode)); }
 	public List<CompanyItem> COMPANIES_LIST { get; set; } = new();
 	public List<PowerUserItem> PowerUsers { get; set; } = new();
+	/// <summary>Data jsou uživatelova (soubor welrovel_user_*): jeho firmy se přepínají bez hubu.</summary>
+	public bool IsUserDataKey => RECEIVED_LOCAL_DATA_KEYS?.Keys.Any(k => k.StartsWith(C_local.DATAKEY_USER_welrovel_user_PREFIX, StringComparison.Ordinal)) == true;
+
+	/// <summary>Firma uživatele už je v ACTIVE_CompanyItem (její data jsou v lokálních souborech); další načtení ji podle klíče ponechá.</summary>
+	public Task SWITCH_USER_COMPANY_OFFLINE(string url)
+	{
+		NavigateToUrl(url);
+		return Task.CompletedTask;
+	}
 	#endregion
 
 	#region katalog a číselníky
@@ -173,6 +182,12 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 		CHAT_State.CurrentChatId = threadId;
 		NotifyPropertyChanged(nameof(CHAT_State));
 	}
+
+	public void OpenOrCreateObjednavkaChat(CompanyItem company, ObjednavkaItem item) =>
+		OpenOrCreateChatFromLink(ChatThreadKeyHelper.ForObjednavka(company.POHODA_CUSTOMER_ID, item.POHODA_OBJEDNAVKA_ID), $"Objednávka {item.Cislo} – {company.Firma}");
+
+	public void OpenOrCreatePoptavkaChat(CompanyItem company, PoptavkaItem item) =>
+		OpenOrCreateChatFromLink(ChatThreadKeyHelper.ForPoptavka(company.POHODA_CUSTOMER_ID, item.POHODA_POPTAVKA_ID), $"Poptávka {item.Cislo} – {company.Firma}");
 	#endregion
 
 	#region stavy stránek (singletony z DI)

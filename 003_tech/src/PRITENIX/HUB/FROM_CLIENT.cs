@@ -174,6 +174,12 @@ public class DATA_FROM_CLIENT__FOR_HUB_ChatMessage : senderBase_Version
 	public ChatMessage_DTO ChatMessage { get; set; }
 }
 
+public class DATA_FROM_CLIENT__FOR_HUB__Action : senderBase_Version
+{
+	public HUB_ActionType ActionType { get; set; }
+	public string PowerUserKey { get; set; }
+}
+
 public class DATA_FROM_CLIENT__FOR_HUB__Switch : senderBase_Version
 {
 	/// <summary>

@@ -380,6 +380,12 @@ public class SignalRService : IAsyncDisposable
 		{ DATA = new() { POHODA_ID_Firmy = pohodaCustomerId.ToString(), CompanyInternalNote = note } }));
 	#endregion
 
+	#region admin
+	/// <summary>Akce hubu pro power usera (EMAIL_InviteUser: hub mu pošle e-mail s pozvánkou); v2 ji klientovi nenabízí.</summary>
+	public async Task<ReturnValue__OK_Error> SEND_FROM_CLIENT__FOR_HUB_Action(HUB_ActionType action, string powerUserKey) =>
+		await SendAsync<JObject>(HubMethodType.FROM_SERVER__FOR_HUB_AKCE_SENDEMAIL_SendInvitation, Fill(new DATA_FROM_CLIENT__FOR_HUB__Action { ActionType = action, PowerUserKey = powerUserKey }));
+	#endregion
+
 	#region chat, AI
 	public async Task<ReturnValue__OK_Error> SendChatMessageAsync(ChatMessage_DTO message)
 	{

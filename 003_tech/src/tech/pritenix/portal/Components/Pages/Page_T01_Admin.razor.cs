@@ -23,6 +23,10 @@ namespace tech.pritenix.portal.Components.Pages
 
         [Inject]
         private GlobalData _globalData { get; set; } = default!;
+        [Inject]
+        private PRITENIX.HUB.SignalRService _signalRService { get; set; } = default!;
+        [Inject]
+        private PRITENIX.Service.ToastService _toastService { get; set; } = default!;
 
         private IPage_Admin_State _PageState;
 
@@ -118,6 +122,11 @@ namespace tech.pritenix.portal.Components.Pages
         // #######################################
         public async Task SEND_Invite_Async(PowerUserItem powerUser)
         {
+            var result = await _signalRService.SEND_FROM_CLIENT__FOR_HUB_Action(PRITENIX.HUB.HUB_ActionType.EMAIL_InviteUser, powerUser.PowerUserKey);
+            if (result.Result == PRITENIX.ReturnValues.ResultEnum__OK_Error.OK)
+                _toastService.ShowToast("OK", $"Pozvánka pro {powerUser.Name} ({powerUser.Email}) byla odeslána.");
+            else
+                _toastService.ShowToast("Chyba", "Pozvánku se nepodařilo odeslat: " + result.Message);
         }
 
         // #######################################

@@ -135,7 +135,7 @@ namespace tech.pritenix.portal.Components.Pages { public partial class Page_T02_
         /// Basic users refresh only their own USER_KEY, while power and admin users pass null to
         /// cover every client. Any other mode skips the cloud call, and result stays null.
         /// </summary>
-        private async Task RefreshFromCloudAsync() {
+        private async Task RefreshCloudDataInteractiveAsync() {
             PRITENIX.ReturnValues.ReturnValue__OK_Error? result = null;
             AddPowerUserBreadcrumb("Refresh.Start");
             var mode = _globalData.MOD_APLIKACE__AppUserMode;

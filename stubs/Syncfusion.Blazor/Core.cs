@@ -118,7 +118,7 @@ namespace Syncfusion.Blazor
 
         public async ValueTask DisposeAsync()
         {
-            if (watch != null) { try { await watch.InvokeVoidAsync("dispose"); await watch.DisposeAsync(); } catch (JSDisconnectedException) { } }
+            if (watch != null) { try { await watch.InvokeVoidAsync("dispose"); await watch.DisposeAsync(); } catch (JSDisconnectedException) { } catch (JSException) { } }
             self?.Dispose();
         }
     }

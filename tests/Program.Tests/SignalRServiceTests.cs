@@ -29,7 +29,7 @@ public sealed class HubFixture : IAsyncLifetime
 /// <summary>A client built as the app builds it: GlobalData and StoreDataService from DI, data in a temp folder.</summary>
 public sealed class HubClient : IAsyncDisposable
 {
-	private sealed class MemorySecureData : ISecureDataService
+	internal sealed class MemorySecureData : ISecureDataService
 	{
 		private AppUserMode _mode;
 		private Dictionary<string, string> _files = new();

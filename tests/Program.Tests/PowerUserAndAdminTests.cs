@@ -29,6 +29,7 @@ public sealed class PowerUserAndAdminTests : BunitContext, IClassFixture<HubFixt
 		Services.AddSingleton<IPage_ObjednavkaPoptavkaNabidka_State, DATA_Page_ObjednavkaPoptavkaNabidka_State>();
 		Services.AddSingleton<IPage_PowerUser_State, DATA_Page_PowerUser_State>();
 		Services.AddSingleton<IPage_Admin_State, DATA_Page_Admin_State>();
+		Services.AddSingleton<IPage_MojeFirma_State, Page_CompanyData_State>();
 		Services.AddSingleton<GlobalData>();
 		Services.AddSingleton<StoreDataService>();
 		Services.AddSingleton<ToastService>();

@@ -116,6 +116,7 @@ namespace Syncfusion.Blazor
             await OnBreakpointChanged.InvokeAsync(new BreakpointChangedEventArgs { ActiveBreakpoint = breakpoint });
         }
 
+        // a reloaded page no longer holds the watch (JSException), a closed one answers nothing
         public async ValueTask DisposeAsync()
         {
             if (watch != null) { try { await watch.InvokeVoidAsync("dispose"); await watch.DisposeAsync(); } catch (JSDisconnectedException) { } catch (JSException) { } }

@@ -136,7 +136,7 @@ public sealed class HubState
 		}
 		if (Mid(key, C_local.DATAKEY_POWERUSER_welrovel_company_PREFIX, C_local.DATAKEY_POWERUSER_welrovel_company_SUFIX) is { } ck && Find(_companies, "OUTPUT_POHODA_COMPANY_KEY", ck) is { } co)
 			return new JArray(co);
-		if (Mid(key, C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_PREFIX, C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_SUFIX) is { } pk && Find(_powerUsers, "Key", pk) is { } p)
+		if (Mid(key, C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_PREFIX, C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_SUFIX) is { } pk && (Find(_powerUsers, "Key", pk) ?? Find(_admins, "Key", pk)) is { } p)
 			return new JArray(PowerUser(p));
 		if (key == C_local.DATAKEY_ADMIN_welrovel_powerusers)
 			return new JArray(_powerUsers.Cast<JObject>().Select(PowerUser));
@@ -176,12 +176,11 @@ public sealed class HubState
 		if (bd == null) yield break;
 		if (bd.Kind == "user")
 			yield return C_local.DATAKEY_USER_welrovel_user_PREFIX + bd.Key + C_local.DATAKEY_USER_welrovel_user_SUFIX;
-		else if (bd.Kind == "admin")
-			yield return C_local.DATAKEY_ADMIN_welrovel_powerusers;
 		else
 		{
 			yield return C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_PREFIX + bd.Key + C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_SUFIX;
 			yield return C_local.DATAKEY_POWERUSER_welrovel_produkty;
+			if (bd.Kind == "admin") yield return C_local.DATAKEY_ADMIN_welrovel_powerusers;
 		}
 		if (bd.Company != null)
 			yield return C_local.DATAKEY_POWERUSER_welrovel_company_PREFIX + bd.Company + C_local.DATAKEY_POWERUSER_welrovel_company_SUFIX;
@@ -196,7 +195,7 @@ public sealed class HubState
 	}
 
 	IEnumerable<string> Companies(Binding bd) =>
-		bd.Kind == "user" ? [(string)Find(_users, "Key", bd.Key)["Company"]] : Find(_powerUsers, "Key", bd.Key)["Companies"].Select(k => (string)k);
+		bd.Kind == "user" ? [(string)Find(_users, "Key", bd.Key)["Company"]] : (Find(_powerUsers, "Key", bd.Key) ?? Find(_admins, "Key", bd.Key))["Companies"].Select(k => (string)k);
 
 	VerifiedIdentityV2 Verified(Guid inst)
 	{

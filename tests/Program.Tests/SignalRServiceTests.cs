@@ -58,6 +58,8 @@ public sealed class HubClient : IAsyncDisposable
 			.AddSingleton<IPage_ObjednavkaPoptavkaNabidka_State, DATA_Page_ObjednavkaPoptavkaNabidka_State>()
 			.AddSingleton<IPage_MojeFirma_State, Page_CompanyData_State>()
 			.AddSingleton<IPage_ZalvoVik_State, DATA_Page_ZalvoVik_State>()
+			.AddSingleton<IPage_Objednavky_State, DATA_Page_Objednavky_State>()
+			.AddSingleton<IPage_Poptavky_State, DATA_Page_Poptavky_State>()
 			.AddSingleton<GlobalData>()
 			.AddSingleton<StoreDataService>()
 			.BuildServiceProvider();

@@ -102,6 +102,7 @@ namespace Syncfusion.Blazor.Grids
         /// <summary>Rows that report their own changes (INotifyPropertyChanged) redraw the grid, e.g. a row whose state the page sets after a hub answer.</summary>
         protected override void OnParametersSet()
         {
+            if (!ReferenceEquals(DataSource, _boundSource)) { _boundSource = DataSource; _dataChanged = true; }
             foreach (var row in (DataSource ?? Enumerable.Empty<TValue>()).OfType<System.ComponentModel.INotifyPropertyChanged>())
                 if (_watched.Add(row)) row.PropertyChanged += RowChanged;
         }
@@ -116,11 +117,6 @@ namespace Syncfusion.Blazor.Grids
         private string Id => ID ?? _autoId;
         private object? _boundSource;
         private bool _dataChanged = true;
-
-        protected override void OnParametersSet()
-        {
-            if (!ReferenceEquals(DataSource, _boundSource)) { _boundSource = DataSource; _dataChanged = true; }
-        }
 
         /// <summary>DataBound follows the render that shows a new DataSource (and the first one).</summary>
         protected override async Task OnAfterRenderAsync(bool firstRender)

@@ -385,6 +385,7 @@ public sealed class HubState
 			messages.Add(msg);
 			var participants = (JArray)t["Participants"];
 			if (msg["SenderId"] is JValue { Value: string sid } && sid != "" && !participants.Any(p => (string)p == sid)) participants.Add(sid);
+			Console.WriteLine($"Chat {threadId}: {msg["SenderName"]} ({msg["SenderId"]}): {msg["Text"]}");
 			Push(120, msg.DeepClone(), conn);
 		}
 		return new { Ok = true, ThreadId = threadId, MessageId = id };
@@ -400,13 +401,21 @@ public sealed class HubState
 		return new { Ok = true, ThreadId = (string)t["ThreadId"], MessageId = id };
 	}
 
-	JArray ChatList(string userId) =>
-		new(_chats.Where(t => string.IsNullOrEmpty(userId) || t["Participants"].Any(p => string.Equals((string)p, userId, StringComparison.OrdinalIgnoreCase))).Select(t => t.DeepClone()));
+	static bool Has(JToken list, string userId) => list is JArray a && a.Any(p => string.Equals((string)p, userId, StringComparison.OrdinalIgnoreCase));
 
+	// a user's active threads: those he takes part in and has not closed
+	JArray ChatList(string userId) =>
+		new(_chats.Where(t => string.IsNullOrEmpty(userId) || Has(t["Participants"], userId) && !Has(t["ClosedBy"], userId)).Select(t => t.DeepClone()));
+
+	// a thread is closed for the user who closes it; IsClosed tells whether anyone has it closed
 	object ChatClosed(JObject d, string conn)
 	{
 		var t = Thread(S(d, "ThreadId"));
-		t["IsClosed"] = (bool?)V(d, "IsClosed") ?? false;
+		var user = S(d, "UserId") ?? "";
+		var closedBy = new JArray((t["ClosedBy"] as JArray ?? []).Where(p => !string.Equals((string)p, user, StringComparison.OrdinalIgnoreCase)));
+		if ((bool?)V(d, "IsClosed") ?? false) closedBy.Add(user);
+		t["ClosedBy"] = closedBy;
+		t["IsClosed"] = closedBy.Count > 0;
 		Push(121, new JArray(t.DeepClone()), conn);
 		return new { Ok = true, ThreadId = (string)t["ThreadId"], IsClosed = (bool)t["IsClosed"] };
 	}
@@ -443,11 +452,18 @@ public sealed class HubState
 	{
 		var q = S(d, "Question")?.Trim();
 		if (string.IsNullOrEmpty(q)) throw new HubError("question_required", "Chybí dotaz.");
-		var words = Words(q).Where(w => w.Length >= 4 && !StopWords.Contains(w)).Select(w => w.Length > 5 ? w[..5] : w).Distinct().ToList();
 		var products = _files[C_local.DATAKEY_ALL_welrovel_produkty].Cast<JObject>().ToList();
-		var hits = products
-			.Select(p => (p, score: words.Count(w => Words(string.Join(" ", new[] { "OUTPUT_MERGE_PRIPRAVEK", "OUTPUT_MERGE_poznamka1", "OUTPUT_MERGE_poznamka2", "OUTPUT_MDB_Pripravky_NazUcLatP", "OUTPUT_MDB_Pripravky_BioFunP" }.Select(f => (string)p[f]))).Any(t => t.StartsWith(w)))))
-			.Where(x => x.score > 0).OrderByDescending(x => x.score).Take(3).ToList();
+		List<(JObject p, int score)> Hits(string text)
+		{
+			var words = Words(text).Where(w => w.Length >= 4 && !StopWords.Contains(w)).Select(w => w.Length > 5 ? w[..5] : w).Distinct().ToList();
+			return products
+				.Select(p => (p, score: words.Count(w => Words(string.Join(" ", new[] { "OUTPUT_MERGE_PRIPRAVEK", "OUTPUT_MERGE_poznamka1", "OUTPUT_MERGE_poznamka2", "OUTPUT_MDB_Pripravky_NazUcLatP", "OUTPUT_MDB_Pripravky_BioFunP" }.Select(f => (string)p[f]))).Any(t => t.StartsWith(w)))))
+				.Where(x => x.score > 0).OrderByDescending(x => x.score).Take(3).ToList();
+		}
+		var hits = Hits(q);
+		// a follow-up question without a product of its own ("Kolik to stojí?") takes the subject of the latest earlier question that had one
+		foreach (var turn in (V(d, "History") as JArray ?? []).Reverse().Where(t => string.Equals((string)t["Role"], "user", StringComparison.OrdinalIgnoreCase)))
+			if (hits.Count == 0) hits = Hits((string)turn["Content"]);
 		var a = new WelrovelAiAnswerResponse();
 		if (hits.Count == 0)
 		{
@@ -457,7 +473,7 @@ public sealed class HubState
 		var sb = new StringBuilder($"K dotazu „{q}“ se v katalogu nejlépe hodí {(hits.Count == 1 ? "tento přípravek" : "tyto přípravky")}:\n");
 		foreach (var (p, score) in hits)
 		{
-			sb.Append($"\n- **{p["OUTPUT_MERGE_PRIPRAVEK"]}** (kat. č. {p["OUTPUT_MERGE_KATALOG"]}): {p["OUTPUT_MERGE_poznamka1"]}");
+			sb.Append($"\n- {p["OUTPUT_MERGE_PRIPRAVEK"]} (kat. č. {p["OUTPUT_MERGE_KATALOG"]}): {p["OUTPUT_MERGE_poznamka1"]}");
 			if ((string)p["OUTPUT_MDB_Pripravky_NazUcLatP"] is { Length: > 0 } ul) sb.Append($" Účinná látka: {ul}.");
 			if ((string)p["OUTPUT_MERGE_Sortiment_ProdejniCena"] is { Length: > 0 } price) sb.Append($" Cena: {price} Kč/{p["OUTPUT_POHODA_MJ"]}.");
 			if ((string)p["OUTPUT_MERGE_DOSTUPNOST"] is { Length: > 0 } av) sb.Append($" Dostupnost: {av}.");

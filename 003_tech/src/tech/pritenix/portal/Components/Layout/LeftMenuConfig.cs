@@ -17,6 +17,7 @@ public static class LeftMenuConfig
 			L(C.ciStaticBit_Menu_00_Vse, C.csMAINMENU_TEXT_Aktualne, C.csMAINMENU_URL_Aktualne, "fas fa-newspaper", TargetAudience.all),
 			L(C.ciStaticBit_Menu_01_ZalvoVikGold, C.csMAINMENU_TEXT_ZalvoVikGold, C.csMAINMENU_URL_ZalvoVikGold, "fas fa-star", TargetAudience.all),
 			L(C.ciStaticBit_Menu_00_Vse, C.csMAINMENU_TEXT_PoptavkaObjednavkaNabidka, C.csMAINMENU_URL_PoptavkaObjednavkaNabidka, "fas fa-shopping-basket", TargetAudience.basic_admin_or_power_user),
+			L(C.ciStaticBit_Menu_00_Vse, C.csMAINMENU_TEXT_Chat, C.csMAINMENU_URL_Chat, "fas fa-comments", TargetAudience.basic_admin_or_power_user),
 			L(C.ciStaticBit_Menu_00_Vse, C.csMAINMENU_TEXT_AiPoradna, C.csMAINMENU_URL_AiPoradna, "fas fa-robot", TargetAudience.power_user_or_admin),
 			L(C.ciStaticBit_Menu_00_Vse, C.csMAINMENU_TEXT_Admin, C.csMAINMENU_URL_Admin, "fas fa-user-shield", TargetAudience.only_admin),
 			L(C.ciStaticBit_Menu_00_Vse, C.csMAINMENU_TEXT_ZalvoVikKontakt, C.csMAINMENU_URL_ZalvoVikKontakt, "fas fa-globe", TargetAudience.all),

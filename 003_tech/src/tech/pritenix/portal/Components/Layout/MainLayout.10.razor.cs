@@ -14,7 +14,7 @@ public partial class MainLayout
 
     private bool IsActiveTopMenuLink(string url) => IsActiveUrl(url);
     private static string GetTopMenuLinkRenderIdentity(string url) => $"top-{url}";
-    private string GetTopMenuLinkStateIdentity(string url) => $"top-{url}-{IsActiveUrl(url)}";
+    private string GetTopMenuLinkStateIdentity(string url) => $"top-{url}-{IsActiveUrl(url)}-{GetTopMenuBadgeText(url)}";
     private string GetTopMenuButtonCssClass(string url) => GetTopNavigationButtonCss(url);
     private static string GetTopMenuMobileCaption(Item_LeftMenu link) => link.Label;
     private Task OpenTopMenuLink(Item_LeftMenu link) => OpenMenuLinkAsync(link);

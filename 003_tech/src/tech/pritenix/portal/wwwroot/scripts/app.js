@@ -34,3 +34,6 @@ window.mmOrderFooter = {
 };
 
 window.mm = { openInNewTab: url => { window.open(url, '_blank', 'noopener'); } };
+
+// AI poradna: Enter sends the question (the page's own keydown handler) and inserts no new line; Shift+Enter does
+document.addEventListener('keydown', e => { if (e.key === 'Enter' && !e.shiftKey && e.target.id === 'welrovel-ai-question') e.preventDefault(); });

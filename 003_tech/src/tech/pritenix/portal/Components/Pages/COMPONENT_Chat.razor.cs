@@ -22,7 +22,7 @@ namespace tech.pritenix.portal.Components.Pages
         private string _error = string.Empty;
 
         private CHAT_State State => _globalData.CHAT_State;
-        private ChatThread? CurrentThread => State.Chats.FirstOrDefault(t => t.ThreadId == State.CurrentChatId);
+        private ChatThread? CurrentThread { get { lock (State) return State.Chats.FirstOrDefault(t => t.ThreadId == State.CurrentChatId); } }
 
         // the chat user as the hub's messages name him: a power user by his Pohoda id, a user by his key
         private string UserId => _globalData.ACTIVE_PowerUserItem is { POHODA_PowerUserID.Length: > 0 } p ? p.POHODA_PowerUserID : _globalData.ACTIVE_UserItem?.USER_KEY ?? string.Empty;

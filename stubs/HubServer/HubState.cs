@@ -32,7 +32,7 @@ public sealed class HubState
 	sealed class Session { public Guid Id, Inst, Active, Next; public long Revision; }
 
 	readonly object _lock = new();
-	readonly JArray _companies, _users, _powerUsers, _chats, _news;
+	readonly JArray _companies, _users, _powerUsers, _admins, _chats, _news;
 	readonly JObject _files;
 	public readonly Dictionary<string, byte[]> Docs = new();
 	readonly Dictionary<Guid, Binding> _bindings = new();
@@ -49,7 +49,7 @@ public sealed class HubState
 	{
 		_v1 = v1; _v2 = v2;
 		var seed = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
-		_companies = (JArray)seed["companies"]; _users = (JArray)seed["users"]; _powerUsers = (JArray)seed["powerUsers"];
+		_companies = (JArray)seed["companies"]; _users = (JArray)seed["users"]; _powerUsers = (JArray)seed["powerUsers"]; _admins = (JArray)seed["admins"];
 		_chats = (JArray)seed["chats"]; _news = (JArray)seed["news"]; _files = (JObject)seed["files"];
 		BuildDocs();
 		BuildProductDocs((JArray)seed["productDocs"] ?? []);
@@ -136,16 +136,20 @@ public sealed class HubState
 		}
 		if (Mid(key, C_local.DATAKEY_POWERUSER_welrovel_company_PREFIX, C_local.DATAKEY_POWERUSER_welrovel_company_SUFIX) is { } ck && Find(_companies, "OUTPUT_POHODA_COMPANY_KEY", ck) is { } co)
 			return new JArray(co);
-		if (Mid(key, C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_PREFIX, C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_SUFIX) is { } pk && Find(_powerUsers, "Key", pk) is { } p)
-			return new JArray(new JObject
-			{
-				["OUTPUT_POHODA_PowerUserID"] = p["PohodaId"], ["OUTPUT_POHODA_Name"] = p["Name"], ["OUTPUT_POHODA_Email"] = p["Email"],
-				["OUTPUT_POHODA_Telefon"] = p["Phone"], ["OUTPUT_POHODA_PowerUserKey"] = pk,
-				["OUTPUT_POHODA_RIGHT_OZ"] = p["RightOZ"], ["OUTPUT_POHODA_RIGHT_LOGA"] = p["RightLOGA"], ["OUTPUT_POHODA_RIGHT_LOGB"] = p["RightLOGB"], ["OUTPUT_POHODA_RIGHT_LOGC"] = p["RightLOGC"],
-				["OUTPUT_POHODA_Users"] = new JArray(p["Companies"].Select(k => Find(_companies, "OUTPUT_POHODA_COMPANY_KEY", (string)k)).Where(x => x != null)),
-			});
+		if (Mid(key, C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_PREFIX, C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_SUFIX) is { } pk && (Find(_powerUsers, "Key", pk) ?? Find(_admins, "Key", pk)) is { } p)
+			return new JArray(PowerUser(p));
+		if (key == C_local.DATAKEY_ADMIN_welrovel_powerusers)
+			return new JArray(_powerUsers.Cast<JObject>().Select(PowerUser));
 		return null;
 	}
+
+	JObject PowerUser(JObject p) => new()
+	{
+		["OUTPUT_POHODA_PowerUserID"] = p["PohodaId"], ["OUTPUT_POHODA_Name"] = p["Name"], ["OUTPUT_POHODA_Email"] = p["Email"],
+		["OUTPUT_POHODA_Telefon"] = p["Phone"], ["OUTPUT_POHODA_PowerUserKey"] = p["Key"],
+		["OUTPUT_POHODA_RIGHT_OZ"] = p["RightOZ"], ["OUTPUT_POHODA_RIGHT_LOGA"] = p["RightLOGA"], ["OUTPUT_POHODA_RIGHT_LOGB"] = p["RightLOGB"], ["OUTPUT_POHODA_RIGHT_LOGC"] = p["RightLOGC"],
+		["OUTPUT_POHODA_Users"] = new JArray(p["Companies"].Select(k => Find(_companies, "OUTPUT_POHODA_COMPANY_KEY", (string)k)).Where(x => x != null)),
+	};
 
 	static string Mid(string key, string prefix, string suffix) =>
 		key.StartsWith(prefix, StringComparison.Ordinal) && key.EndsWith(suffix, StringComparison.Ordinal) && key.Length > prefix.Length + suffix.Length
@@ -164,7 +168,7 @@ public sealed class HubState
 		return st;
 	}
 
-	static ASINAccessLevel Level(Binding bd) => bd == null ? ASINAccessLevel.public_user : bd.Kind == "power" ? ASINAccessLevel.power_user : ASINAccessLevel.basic_user;
+	static ASINAccessLevel Level(Binding bd) => bd == null ? ASINAccessLevel.public_user : bd.Kind == "power" ? ASINAccessLevel.power_user : bd.Kind == "admin" ? ASINAccessLevel.admin_user : ASINAccessLevel.basic_user;
 
 	IEnumerable<string> DataKeys(Binding bd)
 	{
@@ -176,6 +180,7 @@ public sealed class HubState
 		{
 			yield return C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_PREFIX + bd.Key + C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_SUFIX;
 			yield return C_local.DATAKEY_POWERUSER_welrovel_produkty;
+			if (bd.Kind == "admin") yield return C_local.DATAKEY_ADMIN_welrovel_powerusers;
 		}
 		if (bd.Company != null)
 			yield return C_local.DATAKEY_POWERUSER_welrovel_company_PREFIX + bd.Company + C_local.DATAKEY_POWERUSER_welrovel_company_SUFIX;
@@ -185,11 +190,12 @@ public sealed class HubState
 	{
 		if (Find(_users, prop, value) is { } u) return new Binding { Kind = "user", Key = (string)u["Key"], Company = (string)u["Company"] };
 		if (Find(_powerUsers, prop, value) is { } p) return new Binding { Kind = "power", Key = (string)p["Key"] };
+		if (Find(_admins, prop, value) is { } a) return new Binding { Kind = "admin", Key = (string)a["Key"] };
 		return null;
 	}
 
 	IEnumerable<string> Companies(Binding bd) =>
-		bd.Kind == "user" ? [(string)Find(_users, "Key", bd.Key)["Company"]] : Find(_powerUsers, "Key", bd.Key)["Companies"].Select(k => (string)k);
+		bd.Kind == "user" ? [(string)Find(_users, "Key", bd.Key)["Company"]] : (Find(_powerUsers, "Key", bd.Key) ?? Find(_admins, "Key", bd.Key))["Companies"].Select(k => (string)k);
 
 	VerifiedIdentityV2 Verified(Guid inst)
 	{
@@ -263,6 +269,7 @@ public sealed class HubState
 				24 => ChatClosed(d, connectionId),
 				25 => ChatRead(d),
 				26 => Ask(d),
+				41 => Invite(d, bd),
 				_ => throw new HubError("method_unsupported", $"Metoda {method} není na hubu podporována."),
 			};
 		}
@@ -374,6 +381,18 @@ public sealed class HubState
 		return new RESULT_UNIVERSAL_STATE_JSON { POHODA_ID = id, New_Status = true };
 	}
 
+	/// <summary>HUB_ActionType.EMAIL_InviteUser od administrátora: vytiskne e-mail s pozvánkou, který by poslal power userovi.</summary>
+	JObject Invite(JObject d, Binding bd)
+	{
+		if (bd?.Kind != "admin") throw new HubError("not_allowed", "Pozvánky posílá jen administrátor.");
+		if ((int?)V(d, "ActionType") != (int)HUB_ActionType.EMAIL_InviteUser) throw new HubError("action_unsupported", $"Akce {V(d, "ActionType")} není podporována.");
+		var key = S(d, "PowerUserKey");
+		var p = Find(_powerUsers, "Key", key) ?? throw new HubError("poweruser_unknown", $"Power user {key} neexistuje.");
+		Console.WriteLine($"----- e-mail (stand-in, not sent) -----\nTo: {p["Email"]}\nSubject: Pozvánka do aplikace – WELROVEL portál\n\nDobrý den, {p["Name"]},\n"
+			+ $"zveme vás do aplikace WELROVEL portál. Aktivujte ji svým e-mailem {p["Email"]}, aktivační kód vám přijde e-mailem.\n---------------------------------------");
+		return new JObject { ["PowerUserKey"] = p["Key"], ["Email"] = p["Email"] };
+	}
+
 	CompanyInfo Lookup(string ico)
 	{
 		var c = Find(_companies, "OUTPUT_POHODA_ICO", ico?.Trim()) ?? throw new HubError("company_not_found", $"Firma s IČO {ico} nebyla nalezena.");
@@ -410,6 +429,7 @@ public sealed class HubState
 			messages.Add(msg);
 			var participants = (JArray)t["Participants"];
 			if (msg["SenderId"] is JValue { Value: string sid } && sid != "" && !participants.Any(p => (string)p == sid)) participants.Add(sid);
+			Console.WriteLine($"Chat {threadId}: {msg["SenderName"]} ({msg["SenderId"]}): {msg["Text"]}");
 			Push(120, msg.DeepClone(), conn);
 		}
 		return new { Ok = true, ThreadId = threadId, MessageId = id };
@@ -425,13 +445,21 @@ public sealed class HubState
 		return new { Ok = true, ThreadId = (string)t["ThreadId"], MessageId = id };
 	}
 
-	JArray ChatList(string userId) =>
-		new(_chats.Where(t => string.IsNullOrEmpty(userId) || t["Participants"].Any(p => string.Equals((string)p, userId, StringComparison.OrdinalIgnoreCase))).Select(t => t.DeepClone()));
+	static bool Has(JToken list, string userId) => list is JArray a && a.Any(p => string.Equals((string)p, userId, StringComparison.OrdinalIgnoreCase));
 
+	// a user's active threads: those he takes part in and has not closed
+	JArray ChatList(string userId) =>
+		new(_chats.Where(t => string.IsNullOrEmpty(userId) || Has(t["Participants"], userId) && !Has(t["ClosedBy"], userId)).Select(t => t.DeepClone()));
+
+	// a thread is closed for the user who closes it; IsClosed tells whether anyone has it closed
 	object ChatClosed(JObject d, string conn)
 	{
 		var t = Thread(S(d, "ThreadId"));
-		t["IsClosed"] = (bool?)V(d, "IsClosed") ?? false;
+		var user = S(d, "UserId") ?? "";
+		var closedBy = new JArray((t["ClosedBy"] as JArray ?? []).Where(p => !string.Equals((string)p, user, StringComparison.OrdinalIgnoreCase)));
+		if ((bool?)V(d, "IsClosed") ?? false) closedBy.Add(user);
+		t["ClosedBy"] = closedBy;
+		t["IsClosed"] = closedBy.Count > 0;
 		Push(121, new JArray(t.DeepClone()), conn);
 		return new { Ok = true, ThreadId = (string)t["ThreadId"], IsClosed = (bool)t["IsClosed"] };
 	}
@@ -468,11 +496,18 @@ public sealed class HubState
 	{
 		var q = S(d, "Question")?.Trim();
 		if (string.IsNullOrEmpty(q)) throw new HubError("question_required", "Chybí dotaz.");
-		var words = Words(q).Where(w => w.Length >= 4 && !StopWords.Contains(w)).Select(w => w.Length > 5 ? w[..5] : w).Distinct().ToList();
 		var products = _files[C_local.DATAKEY_ALL_welrovel_produkty].Cast<JObject>().ToList();
-		var hits = products
-			.Select(p => (p, score: words.Count(w => Words(string.Join(" ", new[] { "OUTPUT_MERGE_PRIPRAVEK", "OUTPUT_MERGE_poznamka1", "OUTPUT_MERGE_poznamka2", "OUTPUT_MDB_Pripravky_NazUcLatP", "OUTPUT_MDB_Pripravky_BioFunP" }.Select(f => (string)p[f]))).Any(t => t.StartsWith(w)))))
-			.Where(x => x.score > 0).OrderByDescending(x => x.score).Take(3).ToList();
+		List<(JObject p, int score)> Hits(string text)
+		{
+			var words = Words(text).Where(w => w.Length >= 4 && !StopWords.Contains(w)).Select(w => w.Length > 5 ? w[..5] : w).Distinct().ToList();
+			return products
+				.Select(p => (p, score: words.Count(w => Words(string.Join(" ", new[] { "OUTPUT_MERGE_PRIPRAVEK", "OUTPUT_MERGE_poznamka1", "OUTPUT_MERGE_poznamka2", "OUTPUT_MDB_Pripravky_NazUcLatP", "OUTPUT_MDB_Pripravky_BioFunP" }.Select(f => (string)p[f]))).Any(t => t.StartsWith(w)))))
+				.Where(x => x.score > 0).OrderByDescending(x => x.score).Take(3).ToList();
+		}
+		var hits = Hits(q);
+		// a follow-up question without a product of its own ("Kolik to stojí?") takes the subject of the latest earlier question that had one
+		foreach (var turn in (V(d, "History") as JArray ?? []).Reverse().Where(t => string.Equals((string)t["Role"], "user", StringComparison.OrdinalIgnoreCase)))
+			if (hits.Count == 0) hits = Hits((string)turn["Content"]);
 		var a = new WelrovelAiAnswerResponse();
 		if (hits.Count == 0)
 		{
@@ -482,7 +517,7 @@ public sealed class HubState
 		var sb = new StringBuilder($"K dotazu „{q}“ se v katalogu nejlépe hodí {(hits.Count == 1 ? "tento přípravek" : "tyto přípravky")}:\n");
 		foreach (var (p, score) in hits)
 		{
-			sb.Append($"\n- **{p["OUTPUT_MERGE_PRIPRAVEK"]}** (kat. č. {p["OUTPUT_MERGE_KATALOG"]}): {p["OUTPUT_MERGE_poznamka1"]}");
+			sb.Append($"\n- {p["OUTPUT_MERGE_PRIPRAVEK"]} (kat. č. {p["OUTPUT_MERGE_KATALOG"]}): {p["OUTPUT_MERGE_poznamka1"]}");
 			if ((string)p["OUTPUT_MDB_Pripravky_NazUcLatP"] is { Length: > 0 } ul) sb.Append($" Účinná látka: {ul}.");
 			if ((string)p["OUTPUT_MERGE_Sortiment_ProdejniCena"] is { Length: > 0 } price) sb.Append($" Cena: {price} Kč/{p["OUTPUT_POHODA_MJ"]}.");
 			if ((string)p["OUTPUT_MERGE_DOSTUPNOST"] is { Length: > 0 } av) sb.Append($" Dostupnost: {av}.");

@@ -86,6 +86,7 @@ public sealed class CartTests : BunitContext, IClassFixture<HubFixture>
 		Confirm(cut, "OBJEDNAT");
 
 		cut.WaitForAssertion(() => Assert.EndsWith("/objednavky/", Services.GetRequiredService<NavigationManager>().Uri), TimeSpan.FromSeconds(10));
+		Assert.False(GD.ObjednavkaVirtualExists); // delivered and in the data: no "odesílá se" row beside it
 		var sent = Assert.Single(GD.ACTIVE_CompanyItem!.Objednavky, o => !before.Contains(o.Cislo));
 		Assert.Equal(new[] { ("10101", 3), ("10202", 5), ("70101", 30) }, sent.Radky.Select(r => (r.Product_POHODA_Katalog!, r.Mnozstvi)).OrderBy(r => r.Item1));
 		Assert.Empty(await Store.LoadAsync<OBJEDNAVKAPOPTAVKA_SEND_State>(STOREDATA_DATATYPE.Orders));
@@ -104,6 +105,7 @@ public sealed class CartTests : BunitContext, IClassFixture<HubFixture>
 		Confirm(cut, "POPTAT");
 
 		cut.WaitForAssertion(() => Assert.EndsWith("/poptavky/", Services.GetRequiredService<NavigationManager>().Uri), TimeSpan.FromSeconds(10));
+		Assert.False(GD.PoptavkaVirtualExists);
 		var sent = Assert.Single(GD.ACTIVE_CompanyItem!.Poptavky, o => !before.Contains(o.Cislo));
 		Assert.Equal(("10303", 7), sent.Radky.Select(r => (r.Product_POHODA_Katalog, r.Mnozstvi)).Single());
 		Assert.Empty(await Store.LoadAsync<OBJEDNAVKAPOPTAVKA_SEND_State>(STOREDATA_DATATYPE.Inquiries));

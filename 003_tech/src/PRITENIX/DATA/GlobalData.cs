@@ -126,12 +126,17 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 	/// <summary>Vypnuto, dokud se neobnoví rozpracovaná objednávka (OBJEDNAVKAPOPTAVKA_LoadState).</summary>
 	public bool IsOrderInquiryOfferSaveEnabled { get; set; }
 
+	/// <summary>Doklady, které poslední kontrola fronty hubu nedoručila (SignalRService.CheckQueueAsync).</summary>
+	internal int PendingOrdersCount, PendingInquiriesCount;
+
 	/// <summary>
 	/// Odeslaná objednávka, kterou hub ještě nepotvrdil: v seznamu objednávek stojí jako řádek ve stavu processing,
-	/// dokud se počet objednávek firmy nezmění (CompanyItem pak příznak shodí).
+	/// dokud se počet objednávek firmy nezmění (CompanyItem pak příznak shodí). Doručenou objednávku už data po
+	/// kontrole fronty obsahují, virtuální řádek pak nevznikne.
 	/// </summary>
 	public void CreateVirtualObjednavka()
 	{
+		if (IsConnectedToHub && PendingOrdersCount == 0) return;
 		if (!ObjednavkaVirtualExists) PreviousObjednavkaCount = ACTIVE_CompanyItem?.Objednavky.Count ?? 0;
 		ObjednavkaVirtualExists = true;
 		var list = _Page_Objednavky_State.LIST_Items ??= new();
@@ -142,6 +147,7 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 	/// <summary>Jako CreateVirtualObjednavka pro poptávku.</summary>
 	public void CreateVirtualPoptavka()
 	{
+		if (IsConnectedToHub && PendingInquiriesCount == 0) return;
 		if (!PoptavkaVirtualExists) PreviousPoptavkaCount = ACTIVE_CompanyItem?.Poptavky.Count ?? 0;
 		PoptavkaVirtualExists = true;
 		var list = _Page_Poptavky_State.LIST_Items ??= new();

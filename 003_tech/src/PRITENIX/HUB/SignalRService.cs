@@ -340,7 +340,8 @@ public class SignalRService : IAsyncDisposable
 		try
 		{
 			var answered = new List<Guid>();
-			foreach (var item in await _storage.LoadAsync<OBJEDNAVKAPOPTAVKA_SEND_State>(type))
+			var items = await _storage.LoadAsync<OBJEDNAVKAPOPTAVKA_SEND_State>(type);
+			foreach (var item in items)
 			{
 				if (!PendingQueueRetryPolicy.ShouldRetry(item.OBJEDNAVKAPOPTAVKA_stav)) continue;
 				var r = await SubmitAsync(method, item);
@@ -349,6 +350,7 @@ public class SignalRService : IAsyncDisposable
 				answered.Add(item.OBJEDNAVKAPOPTAVKA_reference);
 			}
 			if (type == STOREDATA_DATATYPE.Inquiries) await _storage.CleanupInquiriesAsync(answered);
+			if (type == STOREDATA_DATATYPE.Orders) _gd.PendingOrdersCount = items.Count - answered.Count; else _gd.PendingInquiriesCount = items.Count - answered.Count;
 			if (answered.Count > 0) await InitDataAsync(string.Empty);
 		}
 		catch (Exception e) { Log($"Fronta {type} selhala", e); }

@@ -183,6 +183,8 @@ public partial class GlobalData
 	public string? SELECTED_Jednotka { get; set; }
 	/// <summary>Výška obsahové oblasti v px (mřížky s pevnou výškou).</summary>
 	public int currentHeight { get; set; } = 600;
+	/// <summary>Stav počítadla stránky /counter (přežije odchod ze stránky).</summary>
+	public int CounterState { get; set; }
 	#endregion
 }
 

@@ -37,3 +37,10 @@ window.mm = { openInNewTab: url => { window.open(url, '_blank', 'noopener'); } }
 
 // AI poradna: Enter sends the question (the page's own keydown handler) and inserts no new line; Shift+Enter does
 document.addEventListener('keydown', e => { if (e.key === 'Enter' && !e.shiftKey && e.target.id === 'welrovel-ai-question') e.preventDefault(); });
+
+// COMPONENT_div_size: size of an element, and its changes reported to .NET (ElementSizeComponent.OnResize)
+window.getElementSize = id => { const r = document.getElementById(id)?.getBoundingClientRect(); return { width: r?.width ?? 0, height: r?.height ?? 0 }; };
+window.observeElementResize = (id, dotNetRef) => {
+    const el = document.getElementById(id);
+    if (el) new ResizeObserver(() => dotNetRef.invokeMethodAsync('OnResize', window.getElementSize(id))).observe(el);
+};

@@ -31,4 +31,12 @@ public class MauiProgramTests
         }
         Assert.Empty(failed);
     }
+
+    [Fact]
+    public async Task TheRunIconTheStartWritesIsAnIcon()
+    {
+        var path = Path.Combine(Directory.CreateTempSubdirectory("icon").FullName, "welrovel.ico");
+        await PRITENIX.U.SaveIconToDisk("tech.pritenix.portal.Resources.AppIcon.green_transparent_logo.ico", path);
+        Assert.Equal(new byte[] { 0, 0, 1, 0 }, File.ReadAllBytes(path)[..4]);
+    }
 }

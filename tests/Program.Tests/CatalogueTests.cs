@@ -104,7 +104,7 @@ public sealed class CatalogueTests : BunitContext, IClassFixture<HubFixture>, IA
 		cut.FindAll(".unit-cell")[0].Click();
 		cut.WaitForElement(".unit-choice__button:contains('bal')").Click();
 
-		Assert.Equal("bal", product.SELECTED_Jednotka);
+		cut.WaitForAssertion(() => Assert.Equal("bal", product.SELECTED_Jednotka));
 		Assert.Equal(40, product.OBJEDNAVKAPOPTAVKA_Objednat);
 		cut.WaitForAssertion(() => Assert.Equal("2", cut.Find("#numericInput_80202").GetAttribute("value")));
 	}
@@ -116,7 +116,7 @@ public sealed class CatalogueTests : BunitContext, IClassFixture<HubFixture>, IA
 		Services.GetRequiredService<FileViewerService>().ShowRequested += r => { shown = r; return Task.CompletedTask; };
 		var cut = RenderGold();
 
-		cut.FindAll(".e-row .cell-two-rows__primary").Single(e => e.TextContent == "Biostim Kořen").Click();
+		cut.InvokeAsync(() => cut.FindAll(".e-row .cell-two-rows__primary").Single(e => e.TextContent == "Biostim Kořen").Click()).GetAwaiter().GetResult();
 		cut.WaitForElement(".product-full-detail__documents button").Click();
 
 		cut.WaitForAssertion(() => Assert.NotNull(shown));

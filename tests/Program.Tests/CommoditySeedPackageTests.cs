@@ -54,10 +54,11 @@ public sealed class CommoditySeedPackageTests : BunitContext, IClassFixture<HubF
 		cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("tr.e-row").Count));
 
 		Row(cut, "Pšenice").QuerySelector("td.e-c3 button")!.Click();
+		cut.WaitForAssertion(() => Assert.NotNull(Row(cut, "Pšenice").QuerySelector("td.e-c3 input")));
 		await Row(cut, "Pšenice").QuerySelector("td.e-c3 input")!.ChangeAsync(new() { Value = "4950" });
 		await cut.Find("#numericInput_70101").ChangeAsync(new() { Value = "10" });
 		await cut.Find("#numericInput_70101").BlurAsync(new());
-		cut.FindAll("button").Last(b => b.TextContent.Trim() == "Přidat do košíku").Click();
+		await cut.InvokeAsync(() => cut.FindAll("button").Last(b => b.TextContent.Trim() == "Přidat do košíku").Click());
 
 		var wheat = GD.Products.Single(p => p.Katalog == "70101");
 		Assert.Equal(10, wheat.OBJEDNAVKAPOPTAVKA_Nabidnout);
@@ -81,7 +82,7 @@ public sealed class CommoditySeedPackageTests : BunitContext, IClassFixture<HubF
 		cut.Render();
 		await cut.Find("#numericInput_70102").ChangeAsync(new() { Value = "0" });
 		await cut.Find("#numericInput_70102").BlurAsync(new());
-		cut.FindAll("button").Last(b => b.TextContent.Trim() == "Odebrat").Click();
+		await cut.InvokeAsync(() => cut.FindAll("button").Last(b => b.TextContent.Trim() == "Odebrat").Click());
 		Assert.Equal(0, Services.GetRequiredService<IPage_ObjednavkaPoptavkaNabidka_State>().NABIDKA_CountNakup);
 	}
 

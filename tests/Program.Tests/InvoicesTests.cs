@@ -64,7 +64,7 @@ public class InvoicesTests : BunitContext, IClassFixture<HubFixture>
 		var cut = Render<Page_T08_FakturyPrehled>();
 		cut.WaitForAssertion(() => Assert.Equal(4, cut.FindAll(".invoice-number").Count));
 
-		cut.FindAll(".invoices-filter-button").Single(b => b.TextContent == button).Click();
+		cut.InvokeAsync(() => cut.FindAll(".invoices-filter-button").Single(b => b.TextContent == button).Click()).GetAwaiter().GetResult();
 
 		cut.WaitForAssertion(() => Assert.Equal(expected, string.Join(" ", cut.FindAll(".invoice-number").Select(e => e.TextContent))));
 	}

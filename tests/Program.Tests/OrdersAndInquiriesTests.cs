@@ -29,7 +29,7 @@ public sealed class OrdersAndInquiriesTests(HubFixture hub) : BunitContext, ICla
 	private static void Confirm<T>(IRenderedComponent<T> cut, string text) where T : Microsoft.AspNetCore.Components.IComponent
 	{
 		cut.WaitForAssertion(() => Assert.Contains(cut.FindAll("button"), b => b.TextContent.Trim() == text), Wait);
-		cut.FindAll("button").First(b => b.TextContent.Trim() == text).Click();
+		cut.InvokeAsync(() => cut.FindAll("button").First(b => b.TextContent.Trim() == text).Click()).GetAwaiter().GetResult();
 	}
 
 	[Fact]
@@ -73,8 +73,8 @@ public sealed class OrdersAndInquiriesTests(HubFixture hub) : BunitContext, ICla
 		cut.Find("#btn_edit_502").Click();
 		Confirm(cut, "Pokračovat");
 
+		cut.WaitForAssertion(() => Assert.Equal("10202", Assert.Single(c.Gd.Products, p => p.OBJEDNAVKAPOPTAVKA_Objednat > 0).Katalog), Wait);
 		var cart = c.Gd.Products.Where(p => p.OBJEDNAVKAPOPTAVKA_Objednat > 0).ToList();
-		Assert.Equal("10202", Assert.Single(cart).Katalog);
 		Assert.Equal(5, cart[0].OBJEDNAVKAPOPTAVKA_Objednat);
 		Assert.Equal(1, Services.GetRequiredService<IPage_ObjednavkaPoptavkaNabidka_State>().OBJEDNAVKAPOPTAVKA_Count);
 	}

@@ -2,6 +2,9 @@ using PRITENIX.DATA;
 using PRITENIX.HUB;
 using PRITENIX.Paths;
 
+// the app keeps its state in statics (Essentials' Preferences, the saved cart): test classes run one after another
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Program.Tests;
 
 /// <summary>Every app folder points at one temp folder.</summary>

@@ -81,13 +81,13 @@ public sealed class PowerUserAndAdminTests : BunitContext, IClassFixture<HubFixt
 
 		Button(cut, "Horní Ves", "Poznámka").Click();
 		cut.WaitForElement("textarea").Input(note);
-		cut.FindAll("button").Single(b => b.TextContent == "Uložit").Click();
+		await cut.InvokeAsync(() => cut.FindAll("button").Single(b => b.TextContent == "Uložit").Click());
 		cut.WaitForAssertion(() => Assert.Contains(("OK", "Interní poznámka byla uložena."), _toasts), TimeSpan.FromSeconds(10));
 		cut.Find("#Button_RefreshCustomers").Click();
 
 		cut.WaitForAssertion(() => Assert.Equal(note, GD.COMPANIES_LIST.Single(c => c.COMPANY_KEY == "C1001").IndiPodm), TimeSpan.FromSeconds(10));
-		cut.FindAll(".e-grid tr.e-row").Single(r => r.TextContent.Contains("Horní Ves")).QuerySelector("td")!.Click();
-		cut.WaitForAssertion(() => Assert.Contains(note, cut.Find(".company-note").TextContent));
+		await cut.InvokeAsync(() => cut.FindAll(".e-grid tr.e-row").Single(r => r.TextContent.Contains("Horní Ves")).QuerySelector("td")!.Click());
+		cut.WaitForAssertion(() => Assert.Contains(note, cut.Find(".company-note").TextContent), TimeSpan.FromSeconds(10));
 	}
 
 	[Fact]
@@ -100,7 +100,7 @@ public sealed class PowerUserAndAdminTests : BunitContext, IClassFixture<HubFixt
 
 		Button(cut, "Agro Dolní Lhota", "Poznámka").Click();
 		cut.WaitForElement("textarea").Input("nová");
-		cut.FindAll("button").Single(b => b.TextContent == "Uložit").Click();
+		await cut.InvokeAsync(() => cut.FindAll("button").Single(b => b.TextContent == "Uložit").Click());
 
 		cut.WaitForAssertion(() => Assert.Contains(("Chyba", "Interní poznámku se nepodařilo uložit."), _toasts), TimeSpan.FromSeconds(10));
 		Assert.Equal("", company.IndiPodm);

@@ -139,12 +139,15 @@ public partial class GlobalData
 	private string? HubOrigin => RECEIVED_LOCAL_DATA_KEYS?.Values.Select(u => Uri.TryCreate(u, UriKind.Absolute, out var uri) ? uri.GetLeftPart(UriPartial.Authority) : null).FirstOrDefault(o => o != null);
 
 	/// <summary>Stáhne dokument {hub}/docs/{name}; poslední část názvu za '_' je MD5 stažených bajtů.</summary>
-	public async Task<ReturnValue_Property__OK_Error<byte[]>> DownloadFileFromWeb_WITHMD5_Async_ONLINE(string name, bool preferWasm)
+	public Task<ReturnValue_Property__OK_Error<byte[]>> DownloadFileFromWeb_WITHMD5_Async_ONLINE(string name, bool preferWasm)
+		=> DownloadCheckedAsync(name, name[(name.LastIndexOf('_') + 1)..]);
+
+	/// <summary>Stáhne dokument {hub}/docs/{name} a ověří, že stažené bajty mají dané MD5.</summary>
+	private async Task<ReturnValue_Property__OK_Error<byte[]>> DownloadCheckedAsync(string name, string md5)
 	{
 		try
 		{
 			var bytes = await _http.GetByteArrayAsync($"{HubOrigin}/docs/{Uri.EscapeDataString(name)}");
-			var md5 = name[(name.LastIndexOf('_') + 1)..];
 			if (!string.Equals(Convert.ToHexStringLower(MD5.HashData(bytes)), md5, StringComparison.OrdinalIgnoreCase))
 				return new() { Result = ResultEnum__OK_Error.ERROR, Message = $"MD5 souboru {name} nesouhlasí." };
 			return new() { Result = ResultEnum__OK_Error.OK, OkObject = bytes };
@@ -158,13 +161,12 @@ public partial class GlobalData
 	/// <summary>Stáhne dokument, ověří MD5 a uloží ho do targetPath.</summary>
 	public async Task<ReturnValue__OK_Error> DownloadFileFromWeb_WITHMD5_2_Async(string fileName, string targetPath, string md5)
 	{
+		var r = await DownloadCheckedAsync(fileName, md5);
+		if (r.Result != ResultEnum__OK_Error.OK) return new() { Result = ResultEnum__OK_Error.ERROR, Message = r.Message };
 		try
 		{
-			var bytes = await _http.GetByteArrayAsync($"{HubOrigin}/docs/{Uri.EscapeDataString(fileName)}");
-			if (!string.Equals(Convert.ToHexStringLower(MD5.HashData(bytes)), md5, StringComparison.OrdinalIgnoreCase))
-				return new() { Result = ResultEnum__OK_Error.ERROR, Message = $"MD5 souboru {fileName} nesouhlasí." };
 			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(targetPath))!);
-			await File.WriteAllBytesAsync(targetPath, bytes);
+			await File.WriteAllBytesAsync(targetPath, r.OkObject);
 			return new() { Result = ResultEnum__OK_Error.OK };
 		}
 		catch (Exception e)

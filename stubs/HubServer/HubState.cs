@@ -223,7 +223,7 @@ public sealed class HubState
 		const string alphabet = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
 		var newCode = string.Concat(Enumerable.Range(0, 4).Select(_ => alphabet[Random.Shared.Next(alphabet.Length)]));
 		_mailCodes[newCode] = who;
-		Console.WriteLine($"----- e-mail (stand-in, not sent) -----\nTo: {mail}\nSubject: Aktivační kód – WELROVEL portál\n\nDobrý den,\nváš aktivační kód je: {newCode}\n---------------------------------------");
+		Mail(mail, "Aktivační kód – WELROVEL portál", $"Dobrý den,\nváš aktivační kód je: {newCode}");
 		return Status(inst, b);
 	}
 
@@ -381,6 +381,10 @@ public sealed class HubState
 		return new RESULT_UNIVERSAL_STATE_JSON { POHODA_ID = id, New_Status = true };
 	}
 
+	/// <summary>Prints the e-mail the hub would send.</summary>
+	static void Mail(string to, string subject, string body) =>
+		Console.WriteLine($"----- e-mail (stand-in, not sent) -----\nTo: {to}\nSubject: {subject}\n\n{body}\n---------------------------------------");
+
 	/// <summary>HUB_ActionType.EMAIL_InviteUser od administrátora: vytiskne e-mail s pozvánkou, který by poslal power userovi.</summary>
 	JObject Invite(JObject d, Binding bd)
 	{
@@ -388,8 +392,8 @@ public sealed class HubState
 		if ((int?)V(d, "ActionType") != (int)HUB_ActionType.EMAIL_InviteUser) throw new HubError("action_unsupported", $"Akce {V(d, "ActionType")} není podporována.");
 		var key = S(d, "PowerUserKey");
 		var p = Find(_powerUsers, "Key", key) ?? throw new HubError("poweruser_unknown", $"Power user {key} neexistuje.");
-		Console.WriteLine($"----- e-mail (stand-in, not sent) -----\nTo: {p["Email"]}\nSubject: Pozvánka do aplikace – WELROVEL portál\n\nDobrý den, {p["Name"]},\n"
-			+ $"zveme vás do aplikace WELROVEL portál. Aktivujte ji svým e-mailem {p["Email"]}, aktivační kód vám přijde e-mailem.\n---------------------------------------");
+		Mail((string)p["Email"], "Pozvánka do aplikace – WELROVEL portál",
+			$"Dobrý den, {p["Name"]},\nzveme vás do aplikace WELROVEL portál. Aktivujte ji svým e-mailem {p["Email"]}, aktivační kód vám přijde e-mailem.");
 		return new JObject { ["PowerUserKey"] = p["Key"], ["Email"] = p["Email"] };
 	}
 
@@ -507,7 +511,10 @@ public sealed class HubState
 		var hits = Hits(q);
 		// a follow-up question without a product of its own ("Kolik to stojí?") takes the subject of the latest earlier question that had one
 		foreach (var turn in (V(d, "History") as JArray ?? []).Reverse().Where(t => string.Equals((string)t["Role"], "user", StringComparison.OrdinalIgnoreCase)))
-			if (hits.Count == 0) hits = Hits((string)turn["Content"]);
+		{
+			if (hits.Count > 0) break;
+			hits = Hits((string)turn["Content"]);
+		}
 		var a = new WelrovelAiAnswerResponse();
 		if (hits.Count == 0)
 		{

@@ -47,20 +47,23 @@ public sealed class OrdersAndInquiriesTests(HubFixture hub) : BunitContext, ICla
 	}
 
 	[Fact]
-	public async Task Copying_an_order_queues_it_and_the_hub_stores_a_new_one()
+	public async Task Copying_an_order_fills_the_cart_with_its_lines_and_sends_nothing()
 	{
 		await using var c = await ClientAsync("JANA");
 		var cut = Render<Page_T09_ObjednavkyPrehled>();
 		cut.WaitForAssertion(() => cut.Find("#btn_copy_501"), Wait);
 		var before = c.Gd.ACTIVE_CompanyItem!.Objednavky.Count;
-
+		var nav = Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>();
+		c.Gd.SetNavigationManager(nav);
 		cut.Find("#btn_copy_501").Click();
 		Confirm(cut, "Vytvořit kopii");
 
-		cut.WaitForAssertion(() => Assert.Equal(before + 1, c.Gd.ACTIVE_CompanyItem!.Objednavky.Count), Wait);
+		cut.WaitForAssertion(() => Assert.EndsWith("/objednavka/", nav.Uri), Wait);
+		var line = Assert.Single(c.Gd.Products, p => p.OBJEDNAVKAPOPTAVKA_Objednat > 0);
+		Assert.Equal(("10101", 20), (line.Katalog, line.OBJEDNAVKAPOPTAVKA_Objednat));
 		Assert.Empty(await c.Store.LoadAsync<OBJEDNAVKAPOPTAVKA_SEND_State>(STOREDATA_DATATYPE.Orders));
-		var copy = c.Gd.ACTIVE_CompanyItem!.Objednavky.Single(o => o.Cislo.StartsWith("OBJ" + DateTime.Now.Year) && o.HodnotaSDPH == 30250m);
-		cut.WaitForAssertion(() => Assert.Contains(copy.Cislo, cut.Markup), Wait);
+		await using var other = await HubClient.StartAsync(hub.Url, code: "PETR");
+		Assert.Equal(before, other.Gd.ACTIVE_CompanyItem!.Objednavky.Count);
 	}
 
 	[Fact]

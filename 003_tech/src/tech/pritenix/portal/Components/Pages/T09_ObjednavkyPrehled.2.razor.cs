@@ -423,10 +423,7 @@ namespace tech.pritenix.portal.Components.Pages
                 return;
             }
             _globalData.UpdateProductsFromObjednavka(objednavka); //úprava produktů v aplikaci pro modifikaci
-            var r = await _storeDataService.SaveObjednavka_As_SEND_OrderAsync(objednavka);
-            if (r.Result != ResultEnum__OK_Error.OK) { _toastService.ShowToast("NELZE VYTVOŘIT KOPII", r.Message); return; }
-            await _signalRService.CheckForPendingOrdersAsync(); // okamžitě spustím kontrolu nově přidané objednávky
-            await RefreshCloudData();
+            _globalData.NavigateToUrl("/objednavka/");
         }
 
         public async Task OBJEDNAVKA_LOGISTIK_SCHVALENA_YES_NO_COMMENT(ObjednavkaItem? objednavka)

@@ -39,6 +39,7 @@ public sealed class HubState
 	readonly Dictionary<string, Binding> _mailCodes = new(StringComparer.OrdinalIgnoreCase);
 	readonly Dictionary<Guid, RESULT_UNIVERSAL_GUID_JSON> _submitted = new();
 	readonly Dictionary<Guid, Session> _sessions = new();
+	readonly Dictionary<string, Guid> _connections = new();
 	readonly Dictionary<Guid, (string Hash, ResponseEnvelopeV2 Response)> _ops = new();
 	readonly Dictionary<string, int> _opToMethod = TransportV2ClientPolicy.AllRoutes.ToDictionary(r => r.Operation, r => r.LegacyMethodType);
 	readonly IHubContext<V1Hub> _v1;
@@ -253,6 +254,7 @@ public sealed class HubState
 			if (inst == Guid.Empty) inst = sessionInstallation;
 			if (inst == Guid.Empty) inst = G(d, "_GUID_Active");
 			_bindings.TryGetValue(inst, out var bd);
+			if (connectionId != null && inst != Guid.Empty) _connections[connectionId] = inst;
 			return (int)method switch
 			{
 				10 => Status(inst, b),
@@ -434,7 +436,7 @@ public sealed class HubState
 			var participants = (JArray)t["Participants"];
 			if (msg["SenderId"] is JValue { Value: string sid } && sid != "" && !participants.Any(p => (string)p == sid)) participants.Add(sid);
 			Console.WriteLine($"Chat {threadId}: {msg["SenderName"]} ({msg["SenderId"]}): {msg["Text"]}");
-			Push(120, msg.DeepClone(), conn);
+			Push(120, msg.DeepClone(), conn, participants);
 		}
 		return new { Ok = true, ThreadId = threadId, MessageId = id };
 	}
@@ -445,7 +447,7 @@ public sealed class HubState
 		ChatMessageIdPolicy.TryNormalize(S(d, "MessageId"), out var id);
 		var m = t["Messages"].FirstOrDefault(x => (string)x["Id"] == id) ?? throw new HubError("message_not_found", "Zpráva neexistuje.");
 		m["IsDeleted"] = true; m["DeletedAt"] = DateTime.UtcNow; m["DeletedBy"] = bd?.Key;
-		Push(121, new JArray(t.DeepClone()), conn);
+		Push(121, new JArray(t.DeepClone()), conn, t["Participants"]);
 		return new { Ok = true, ThreadId = (string)t["ThreadId"], MessageId = id };
 	}
 
@@ -464,7 +466,7 @@ public sealed class HubState
 		if ((bool?)V(d, "IsClosed") ?? false) closedBy.Add(user);
 		t["ClosedBy"] = closedBy;
 		t["IsClosed"] = closedBy.Count > 0;
-		Push(121, new JArray(t.DeepClone()), conn);
+		Push(121, new JArray(t.DeepClone()), conn, t["Participants"]);
 		return new { Ok = true, ThreadId = (string)t["ThreadId"], IsClosed = (bool)t["IsClosed"] };
 	}
 
@@ -480,10 +482,15 @@ public sealed class HubState
 		return new { Ok = true, ThreadId = (string)t["ThreadId"], UserId = user };
 	}
 
-	void Push(int type, JToken data, string exceptConnection)
+	// the id the app chats under: a user's key, a power user's or admin's POHODA id
+	string ChatUserId(Binding b) => b.Kind == "user" ? b.Key : (string)(Find(_powerUsers, "Key", b.Key) ?? Find(_admins, "Key", b.Key))?["PohodaId"];
+
+	// to the other connections of the users the thread lists as participants
+	void Push(int type, JToken data, string exceptConnection, JToken participants)
 	{
-		_ = _v1.Clients.AllExcept(exceptConnection).SendAsync("HubMethod", new ClientMethodRequest { CorrelationId = null, MethodType = (HubMethodType)type, Data = data });
-		_ = _v2.Clients.AllExcept(exceptConnection).SendAsync(TransportV2Constants.ClientNotifyMethod, new EventEnvelopeV2
+		var to = _connections.Where(c => c.Key != exceptConnection && _bindings.TryGetValue(c.Value, out var b) && Has(participants, ChatUserId(b))).Select(c => c.Key).ToList();
+		_ = _v1.Clients.Clients(to).SendAsync("HubMethod", new ClientMethodRequest { CorrelationId = null, MethodType = (HubMethodType)type, Data = data });
+		_ = _v2.Clients.Clients(to).SendAsync(TransportV2Constants.ClientNotifyMethod, new EventEnvelopeV2
 		{
 			Event = type == 120 ? "chat.message.received" : "chat.threads.changed",
 			PayloadSchema = type == 120 ? "welrovel.chat.message/1" : TransportSchemasV2.ChatThreadsResult,

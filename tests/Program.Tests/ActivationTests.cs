@@ -73,6 +73,7 @@ public sealed class ActivationTests : BunitContext, IClassFixture<HubFixture>, I
 		Assert.Contains("Zemědělské družstvo Horní Ves", company.Markup);
 		Assert.Contains("Karel Obchodník", company.Markup);
 		Assert.Contains("Návesní 12, 39301 Horní Ves", company.Markup);
+		Assert.DoesNotContain("Volat až po 14. hodině.", company.Markup); // the power users' internal note
 	}
 
 	[Fact]
@@ -107,6 +108,7 @@ public sealed class ActivationTests : BunitContext, IClassFixture<HubFixture>, I
 	{
 		await StartAsync("JANA");
 		_c.Gd.Products.First().OBJEDNAVKAPOPTAVKA_Objednat = 3;
+		await _c.Hub.GetActiveChatsAsync("U2001");
 		var shell = Render<MainLayout>(p => p.Add(l => l.Body, b => b.AddContent(0, "page")));
 
 		shell.Find(".lf-link-btn--logout").Click();
@@ -117,6 +119,14 @@ public sealed class ActivationTests : BunitContext, IClassFixture<HubFixture>, I
 		Assert.Contains("Přihlásit", shell.Markup);
 		Assert.DoesNotContain(">Faktury<", shell.Markup);
 		Assert.Equal("", _c.Gd._Page_MojeFirma_State.Firma);
+		Assert.DoesNotContain(_c.Gd.CHAT_State.Chats, t => t.ThreadId == "c1001-obj2025001");
+		// the deactivation's data load opens the login page before the shell clears the cart; wait for that (on the renderer, where the shell runs)
+		var full = true;
+		for (var i = 0; full && i < 100; i++)
+		{
+			await shell.InvokeAsync(() => full = _c.Gd.Products.Any(p => p.OBJEDNAVKAPOPTAVKA_Objednat > 0));
+			if (full) await Task.Delay(100);
+		}
 		Assert.Equal(ResultEnum__OK_Error.OK, (await _c.Hub.ActivateClientAsync_ByCode("JANA")).Result);
 		Assert.All(_c.Gd.Products, p => Assert.Equal(0, p.OBJEDNAVKAPOPTAVKA_Objednat));
 	}

@@ -166,6 +166,7 @@ public class SignalRService : IAsyncDisposable
 	{
 		var mode = st.Status == ASINStatusType.OK ? (AppUserMode)st.AccessLevel : AppUserMode.public_user;
 		_gd.MOD_APLIKACE__AppUserMode = mode;
+		if (mode == AppUserMode.public_user) { _gd.CHAT_State = new(); _gd.CHAT_UnreadMessageCount = 0; } // vlákna odhlášeného uživatele pryč
 		_gd.RECEIVED_LOCAL_DATA_KEYS = st.DataKeys;
 		try
 		{

@@ -547,7 +547,7 @@ public sealed class HubState
 
 	// ---------------------------------------------------------------- v2
 
-	public ClientWelcomeV2 Hello(ClientHelloV2 hello, string b)
+	public ClientWelcomeV2 Hello(ClientHelloV2 hello, string b, string connectionId)
 	{
 		var errors = TransportContractValidator.Validate(hello);
 		if (errors.Count > 0) return new ClientWelcomeV2 { Accepted = false, ServerTimeUtc = DateTimeOffset.UtcNow, MaxPayloadBytes = 1024 * 1024, HeartbeatSeconds = 30, Error = Err(errors[0], string.Join(",", errors)) };
@@ -555,6 +555,7 @@ public sealed class HubState
 		{
 			var se = new Session { Id = Guid.NewGuid(), Revision = 1, Inst = hello.InstallationId, Active = hello.ActiveId, Next = hello.NextId };
 			_sessions[se.Id] = se;
+			if (connectionId != null) _connections[connectionId] = se.Inst;
 			return Welcome(se, b);
 		}
 	}

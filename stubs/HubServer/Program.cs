@@ -53,7 +53,7 @@ namespace HubServer
 	public sealed class V2Hub(HubState s) : Hub
 	{
 		[HubMethodName(TransportV2Constants.ClientHelloMethod)]
-		public ClientWelcomeV2 HelloAsync(ClientHelloV2 hello) => s.Hello(hello, HubState.BaseOf(Context.GetHttpContext()));
+		public ClientWelcomeV2 HelloAsync(ClientHelloV2 hello) => s.Hello(hello, HubState.BaseOf(Context.GetHttpContext()), Context.ConnectionId);
 		[HubMethodName(TransportV2Constants.ClientRefreshIdentityMethod)]
 		public ClientWelcomeV2 RefreshIdentityAsync(ClientIdentityV2 identity) => s.Refresh(identity, HubState.BaseOf(Context.GetHttpContext()));
 		[HubMethodName(TransportV2Constants.ClientExecuteMethod)]

@@ -460,13 +460,14 @@ namespace tech.pritenix.portal.Components.Shared
             => CheckAsync(force: true);
 
         /// <summary>
-        /// This is skipped while the service is already checking, so a retry tap does not start a
-        /// second concurrent check. The component re-renders itself only on failure; success shows
-        /// through StateChanged.
+        /// A retry is skipped while the service is already checking, so a retry tap does not start a
+        /// second concurrent check. The first check runs even so: the initial state already reads as
+        /// checking, and the service coalesces a check in flight. The component re-renders itself
+        /// only on failure; success shows through StateChanged.
         /// </summary>
         private async Task CheckAsync(bool force)
         {
-            if (_disposed || State.IsChecking)
+            if (_disposed || (force && State.IsChecking))
             {
                 return;
             }

@@ -112,14 +112,21 @@ public partial class GlobalData
 		public bool IsInstalling { get; set; }
 		public bool IsCompleted { get; set; }
 	}
-	public MSIX_DisplayProgress MSIX_UpdateDisplayProgress { get; set; } = new();
+	/// <summary>Průběh podle toho, co zapisuje služba MSIX: procenta stahování, stažený soubor = stažení dokončeno; další údaje služba nemá.</summary>
+	public MSIX_DisplayProgress MSIX_UpdateDisplayProgress => new()
+	{
+		TotalProgressPercent = MSIX_FileReady ? 100 : MSIX_ProgressPercent,
+		DownloadProgress = MSIX_FileReady ? 100 : MSIX_ProgressPercent,
+		IsDownloading = MSIX_ProgressPercent > 0 && !MSIX_FileReady,
+	};
 	public bool MSIX_UpdateDetectionError { get; set; }
 	public bool MSIX_UpdateDetectionPending { get; set; }
 	public bool MSIX_UpdateAutomaticStartAwaiting { get; set; }
 	public bool MSIX_UpdateCanRunInBackground { get; set; }
 	public bool MSIX_UpdateAutoTriggerInProgress { get; set; }
 	public bool MSIX_UpdateHasError { get; set; }
-	public bool MSIX_UpdateReadyForRestart { get; set; }
+	/// <summary>Stažený soubor aktualizace (MSIX_FileReady) se instaluje restartem.</summary>
+	public bool MSIX_UpdateReadyForRestart => MSIX_FileReady;
 	public bool MSIX_RestartInProgress { get; set; }
 	public bool MSIX_UpdateShowsWarningIndicator { get; set; }
 	public string? MSIX_UpdateNavigationLabel { get; set; }

@@ -44,9 +44,13 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 	#region MSIX, instalace, čtečka
 	public string MSIX_UpdateFileName { get; set; } = string.Empty;
 	public bool MSIX_UpdateReady { get; set; }
-	public int MSIX_ProgressPercent { get; set; }
-	public bool MSIX_FileReady { get; set; }
-	public bool MSIX_UpdateRequired { get; set; }
+	// zápisy služby MSIX vyvolají události, které čte dialog aktualizace (MainLayout)
+	private int _MSIX_ProgressPercent;
+	public int MSIX_ProgressPercent { get => _MSIX_ProgressPercent; set { if (_MSIX_ProgressPercent == value) return; _MSIX_ProgressPercent = value; APP_UPDATE_PROGRESS_CHANGED?.Invoke(); } }
+	private bool _MSIX_FileReady;
+	public bool MSIX_FileReady { get => _MSIX_FileReady; set { if (_MSIX_FileReady == value) return; _MSIX_FileReady = value; APP_UPDATE_PROGRESS_CHANGED?.Invoke(); } }
+	private bool _MSIX_UpdateRequired;
+	public bool MSIX_UpdateRequired { get => _MSIX_UpdateRequired; set { if (_MSIX_UpdateRequired == value) return; _MSIX_UpdateRequired = value; UPDATE_DIALOG_VISIBLEChange?.Invoke(); } }
 	public Guid InstallationId { get; set; }
 	public Guid ActiveGuid { get; set; }
 	public Guid NextGuid { get; set; }

@@ -35,6 +35,8 @@ public sealed class HubState
 	readonly JArray _companies, _users, _powerUsers, _admins, _chats, _news;
 	readonly JObject _files;
 	public readonly Dictionary<string, byte[]> Docs = new();
+	/// <summary>Push devices registered at the notification server's stand-in (POST /api/devices/register), by device id.</summary>
+	public readonly System.Collections.Concurrent.ConcurrentDictionary<string, Dictionary<string, string>> Devices = new();
 	readonly Dictionary<Guid, Binding> _bindings = new();
 	readonly Dictionary<string, Binding> _mailCodes = new(StringComparer.OrdinalIgnoreCase);
 	readonly Dictionary<Guid, RESULT_UNIVERSAL_GUID_JSON> _submitted = new();

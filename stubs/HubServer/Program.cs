@@ -1,4 +1,5 @@
-// Stand-in hub for local runs: hosts the v1 and v2 SignalR hubs and serves the data files and documents.
+// Stand-in hub for local runs: hosts the v1 and v2 SignalR hubs, serves the data files and documents and stands in
+// for the notification server's push device registration (POST /api/devices/register).
 using HubServer;
 using Microsoft.AspNetCore.SignalR;
 using Newtonsoft.Json.Linq;
@@ -31,7 +32,17 @@ namespace HubServer
 				s.Data(key, HubState.BaseOf(c)) is { } json ? Results.Content(json, "application/json; charset=utf-8") : Results.NotFound());
 			app.MapGet("/docs/{name}", (string name, HubState s) =>
 				s.Docs.TryGetValue(name, out var b) ? Results.Bytes(b, name.EndsWith(".png") ? "image/png" : "application/octet-stream") : Results.NotFound());
-			app.MapGet("/", () => "Stand-in hub: v1 at /v1, v2 at " + TransportV2Constants.ClientEndpoint + ", GET /data/{key}, GET /docs/{name}");
+			// the notification server's registration (NotifyRegistrationService): project headers, every field, one device per id
+			app.MapPost("/api/devices/register", (HttpRequest r, Dictionary<string, string> body, HubState s) =>
+			{
+				if (r.Headers["X-Project-Code"] != "welrovel" || string.IsNullOrEmpty(r.Headers["X-Project-Api-Key"])) return Results.Unauthorized();
+				var missing = new[] { "identityValue", "platform", "provider", "token", "deviceId", "deviceLabel", "appVersion", "locale" }.Where(f => body.GetValueOrDefault(f) == null).ToList();
+				if (missing.Count > 0) return Results.BadRequest(new { error = "missing: " + string.Join(", ", missing) });
+				s.Devices[body["deviceId"]] = body;
+				Console.WriteLine($"Push device {body["deviceId"]} registered for {body["identityValue"]} ({body["platform"]}/{body["provider"]}, token {body["token"]}, {body["deviceLabel"]}, app {body["appVersion"]}, {body["locale"]})");
+				return Results.Ok(new { deviceId = body["deviceId"] });
+			});
+			app.MapGet("/", () => "Stand-in hub: v1 at /v1, v2 at " + TransportV2Constants.ClientEndpoint + ", GET /data/{key}, GET /docs/{name}, POST /api/devices/register");
 			app.Lifetime.ApplicationStarted.Register(() =>
 				Console.WriteLine("Stand-in hub listening on " + string.Join(", ", app.Urls) + "  (v1: /v1, v2: " + TransportV2Constants.ClientEndpoint + ")"));
 			return app;

@@ -1,8 +1,9 @@
-// Stand-in for the MAUI Essentials platform layer on Linux: Preferences, SecureStorage, FileSystem, Launcher/Browser, AppInfo.
+// Stand-in for the MAUI Essentials platform layer on Linux: Preferences, SecureStorage, FileSystem, Launcher/Browser, AppInfo, DeviceInfo.
 using System.Globalization;
 using System.Reflection;
 using System.Text.Json;
 using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.Devices;
 using Microsoft.Maui.Storage;
 
 namespace MauiLinuxHost
@@ -106,6 +107,18 @@ namespace MauiLinuxHost
 		public LayoutDirection RequestedLayoutDirection => LayoutDirection.LeftToRight;
 	}
 
+	sealed class LinuxDeviceInfo : IDeviceInfo
+	{
+		public string Model => "Linux";
+		public string Manufacturer => "";
+		public string Name => Environment.MachineName;
+		public string VersionString => Environment.OSVersion.VersionString;
+		public Version Version => Environment.OSVersion.Version;
+		public DevicePlatform Platform => DevicePlatform.Create("Linux");
+		public DeviceIdiom Idiom => DeviceIdiom.Desktop;
+		public DeviceType DeviceType => DeviceType.Physical;
+	}
+
 	static class Essentials
 	{
 		static void SetDefault(Type t, string method, object impl) =>
@@ -125,6 +138,8 @@ namespace MauiLinuxHost
 			SetDefault(typeof(Launcher), "SetDefault", launcher);
 			SetDefault(typeof(Browser), "SetDefault", launcher);
 			SetDefault(typeof(AppInfo), "SetCurrent", new LinuxAppInfo(name, version));
+			SetDefault(typeof(DeviceInfo), "SetCurrent", new LinuxDeviceInfo());
+			Fcm.IsAvailable = true;
 			typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, [isMainThread, beginInvoke]);
 		}
 	}

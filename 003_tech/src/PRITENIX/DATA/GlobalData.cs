@@ -313,6 +313,8 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 			var powerUser = (await Plain<PowerUserItemJSON, PowerUserItemJSON>(Prefixed(C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_PREFIX), j => j)).FirstOrDefault();
 			ACTIVE_PowerUserItem = powerUser == null ? null : new PowerUserItem(powerUser);
 			ACTIVE_UserItem = (await Plain<UserItem, UserItemJSON>(Prefixed(C_local.DATAKEY_USER_welrovel_user_PREFIX), j => new(j, true))).FirstOrDefault();
+			// přihlášený uživatel (po aktivaci i při startu aktivovaného zařízení, po deaktivaci nikdo) pro registraci push zařízení
+			_sp.GetService<PRITENIX.Service.PushRegistrationCoordinator>()?.SetActiveIdentity(ACTIVE_UserItem?.Email ?? ACTIVE_PowerUserItem?.Email);
 			// soubor firmy (vybraná firma) má přednost, uživatel bez něj má firmu ve svém souboru
 			var companyKeys = Prefixed(C_local.DATAKEY_POWERUSER_welrovel_company_PREFIX).ToList();
 			var companies = await Plain<CompanyItem, CompanyItemJSON>(companyKeys.Count > 0 ? companyKeys : Prefixed(C_local.DATAKEY_USER_welrovel_user_PREFIX), j => new(j, true, this));

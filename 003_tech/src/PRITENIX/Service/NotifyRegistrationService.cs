@@ -39,13 +39,19 @@ public sealed class NotifyRegistrationService
 
     private readonly IPushTokenProvider _pushTokenProvider;
     private readonly HttpClient _httpClient;
+    private readonly string _notifyBaseUrl;
     private readonly SemaphoreSlim _registrationGate = new(1, 1);
     private RegistrationFingerprint? _lastSuccessfulRegistration;
 
-    public NotifyRegistrationService(IPushTokenProvider pushTokenProvider, HttpClient httpClient)
+    /// <summary>
+    /// notifyBaseUrl comes from the setting Notify:BaseUrl (MauiProgram); without it the code's own
+    /// address is used.
+    /// </summary>
+    public NotifyRegistrationService(IPushTokenProvider pushTokenProvider, HttpClient httpClient, string? notifyBaseUrl = null)
     {
         _pushTokenProvider = pushTokenProvider;
         _httpClient = httpClient;
+        _notifyBaseUrl = (notifyBaseUrl ?? NotifyBaseUrl).TrimEnd('/');
     }
 
     /// <summary>
@@ -157,7 +163,7 @@ public sealed class NotifyRegistrationService
             var locale = CultureInfo.CurrentUICulture.Name;
             var deviceLabel = MauiDeviceInfo.Current.Name;
 
-            using var request = new HttpRequestMessage(HttpMethod.Post, $"{NotifyBaseUrl}/api/devices/register");
+            using var request = new HttpRequestMessage(HttpMethod.Post, $"{_notifyBaseUrl}/api/devices/register");
             request.Headers.Add("X-Project-Code", ProjectCode);
             request.Headers.Add("X-Project-Api-Key", ProjectApiKey);
             request.Content = JsonContent.Create(new

@@ -53,7 +53,8 @@ namespace tech.pritenix.portal
 
             builder.Services.AddMauiBlazorWebView();
             builder.Services.AddSingleton<IPushTokenProvider, PushTokenProvider>();
-            builder.Services.AddSingleton<NotifyRegistrationService>();
+            builder.Services.AddSingleton(sp => new NotifyRegistrationService(sp.GetRequiredService<IPushTokenProvider>(),
+                sp.GetRequiredService<HttpClient>(), builder.Configuration["Notify:BaseUrl"]));
             builder.Services.AddSingleton<PushRegistrationCoordinator>();
             builder.Services.AddSingleton<FileViewerService>();
             builder.Services.AddSingleton<IInvoiceLocalDeliveryService, InvoiceLocalDeliveryService>();

@@ -51,9 +51,9 @@ public sealed class HubClient : IAsyncDisposable
 	public IServiceProvider Services { get; }
 	public SignalRService Hub { get; }
 
-	private HubClient(string url, bool v2)
+	private HubClient(string url, bool v2, Action<IServiceCollection>? services)
 	{
-		var sp = new ServiceCollection()
+		var collection = new ServiceCollection()
 			.AddSingleton<IPathsService>(new TempPaths(_dir))
 			.AddSingleton<IPage_ObjednavkaPoptavkaNabidka_State, DATA_Page_ObjednavkaPoptavkaNabidka_State>()
 			.AddSingleton<IPage_MojeFirma_State, Page_CompanyData_State>()
@@ -61,8 +61,9 @@ public sealed class HubClient : IAsyncDisposable
 			.AddSingleton<IPage_Objednavky_State, DATA_Page_Objednavky_State>()
 			.AddSingleton<IPage_Poptavky_State, DATA_Page_Poptavky_State>()
 			.AddSingleton<GlobalData>()
-			.AddSingleton<StoreDataService>()
-			.BuildServiceProvider();
+			.AddSingleton<StoreDataService>();
+		services?.Invoke(collection);
+		var sp = collection.BuildServiceProvider();
 		Services = sp;
 		Gd = sp.GetRequiredService<GlobalData>();
 		Gd.InstallationId = Guid.NewGuid(); Gd.ActiveGuid = Guid.NewGuid(); Gd.NextGuid = Guid.NewGuid();
@@ -70,9 +71,10 @@ public sealed class HubClient : IAsyncDisposable
 		Hub = new SignalRService(url, Gd, new MemorySecureData(), new ToastService(), sp.GetRequiredService<IPage_ObjednavkaPoptavkaNabidka_State>(), Store, v2);
 	}
 
-	public static async Task<HubClient> StartAsync(string url, bool v2 = false, string? code = null)
+	/// <summary><paramref name="services"/> adds services of the app the client's GlobalData reaches (e.g. the push registration).</summary>
+	public static async Task<HubClient> StartAsync(string url, bool v2 = false, string? code = null, Action<IServiceCollection>? services = null)
 	{
-		var c = new HubClient(url, v2);
+		var c = new HubClient(url, v2, services);
 		await c.Hub.StartAsync();
 		if (code != null) Assert.Equal(ResultEnum__OK_Error.OK, (await c.Hub.ActivateClientAsync_ByCode(code)).Result);
 		return c;

@@ -44,9 +44,13 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 	#region MSIX, instalace, čtečka
 	public string MSIX_UpdateFileName { get; set; } = string.Empty;
 	public bool MSIX_UpdateReady { get; set; }
-	public int MSIX_ProgressPercent { get; set; }
-	public bool MSIX_FileReady { get; set; }
-	public bool MSIX_UpdateRequired { get; set; }
+	// zápisy služby MSIX vyvolají události, které čte dialog aktualizace (MainLayout)
+	private int _MSIX_ProgressPercent;
+	public int MSIX_ProgressPercent { get => _MSIX_ProgressPercent; set { if (_MSIX_ProgressPercent == value) return; _MSIX_ProgressPercent = value; APP_UPDATE_PROGRESS_CHANGED?.Invoke(); } }
+	private bool _MSIX_FileReady;
+	public bool MSIX_FileReady { get => _MSIX_FileReady; set { if (_MSIX_FileReady == value) return; _MSIX_FileReady = value; APP_UPDATE_PROGRESS_CHANGED?.Invoke(); } }
+	private bool _MSIX_UpdateRequired;
+	public bool MSIX_UpdateRequired { get => _MSIX_UpdateRequired; set { if (_MSIX_UpdateRequired == value) return; _MSIX_UpdateRequired = value; UPDATE_DIALOG_VISIBLEChange?.Invoke(); } }
 	public Guid InstallationId { get; set; }
 	public Guid ActiveGuid { get; set; }
 	public Guid NextGuid { get; set; }
@@ -309,6 +313,8 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 			var powerUser = (await Plain<PowerUserItemJSON, PowerUserItemJSON>(Prefixed(C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_PREFIX), j => j)).FirstOrDefault();
 			ACTIVE_PowerUserItem = powerUser == null ? null : new PowerUserItem(powerUser);
 			ACTIVE_UserItem = (await Plain<UserItem, UserItemJSON>(Prefixed(C_local.DATAKEY_USER_welrovel_user_PREFIX), j => new(j, true))).FirstOrDefault();
+			// přihlášený uživatel (po aktivaci i při startu aktivovaného zařízení, po deaktivaci nikdo) pro registraci push zařízení
+			_sp.GetService<PRITENIX.Service.PushRegistrationCoordinator>()?.SetActiveIdentity(ACTIVE_UserItem?.Email ?? ACTIVE_PowerUserItem?.Email);
 			// soubor firmy (vybraná firma) má přednost, uživatel bez něj má firmu ve svém souboru
 			var companyKeys = Prefixed(C_local.DATAKEY_POWERUSER_welrovel_company_PREFIX).ToList();
 			var companies = await Plain<CompanyItem, CompanyItemJSON>(companyKeys.Count > 0 ? companyKeys : Prefixed(C_local.DATAKEY_USER_welrovel_user_PREFIX), j => new(j, true, this));

@@ -305,6 +305,28 @@ public partial class GlobalData : INotifyPropertyChanged, PRITENIX.MSIX.IMSIXDat
 				.GroupBy(o => o.MDB_Sortiment_KeyPripravek).ToDictionary(g => g.Key, g => g.ToList());
 			if (Has(C_local.DATAKEY_UNIVERSAL_welrovel_appsettings_all))
 				appSettingsJSON = (await loader.ONLINE_LoadItemFromFileAsync<AppSettingsJSON>(C_local.DATAKEY_UNIVERSAL_welrovel_appsettings_all, false, this)).OkObject;
+			// informační poznámky stránek: dvojice OUTPUT_POHODA_PLstrom<stránka>1/2 z nastavení hubu (stav, který kontejner nemá, se vynechá)
+			void Info<T>(string? r1, string? r2) where T : IPage_default_info_base { if (_sp.GetService<T>() is { } s) { s.InfoRow1 = r1!; s.InfoRow2 = r2!; } }
+			if (appSettingsJSON is { } a)
+			{
+				Info<IPage_ZalvoVikGold_State>(a.OUTPUT_POHODA_PLstromNovCzGold1, a.OUTPUT_POHODA_PLstromNovCzGold2);
+				Info<IPage_OchranaRostlin_State>(a.OUTPUT_POHODA_PLstromOchrRostlin1, a.OUTPUT_POHODA_PLstromOchrRostlin2);
+				Info<IPage_Osiva_State>(a.OUTPUT_POHODA_PLstromOsiva1, a.OUTPUT_POHODA_PLstromOsiva2);
+				Info<IPage_Komodity_State>(a.OUTPUT_POHODA_PLstromKomodity1, a.OUTPUT_POHODA_PLstromKomodity2);
+				Info<IPage_Balicky_State>(a.OUTPUT_POHODA_PLstromBalProd1, a.OUTPUT_POHODA_PLstromBalProd2);
+				Info<IPage_ObjednavkaPoptavkaNabidka_State>(a.OUTPUT_POHODA_PLstromObjPopt1, a.OUTPUT_POHODA_PLstromObjPopt2);
+				Info<IPage_Objednavky_State>(a.OUTPUT_POHODA_PLstromSeznamObjednavek1, a.OUTPUT_POHODA_PLstromSeznamObjednavek2);
+				Info<IPage_Poptavky_State>(a.OUTPUT_POHODA_PLstromSeznamPoptavek1, a.OUTPUT_POHODA_PLstromSeznamPoptavek2);
+				Info<IPage_Faktury_State>(a.OUTPUT_POHODA_PLstromFaktury1, a.OUTPUT_POHODA_PLstromFaktury2);
+				Info<IPage_MojeFirma_State>(a.OUTPUT_POHODA_PLstromKontakt1, a.OUTPUT_POHODA_PLstromKontakt2);
+				Info<IPage_ZalvoVik_State>(a.OUTPUT_POHODA_PLstromZalvoVik1, a.OUTPUT_POHODA_PLstromZalvoVik2);
+				Info<IPage_Novinky_State>(a.OUTPUT_POHODA_PLstromAktualne1, a.OUTPUT_POHODA_PLstromAktualne2);
+				Info<IPage_Doporucujeme_State>(a.OUTPUT_POHODA_PLstromDoporuc1, a.OUTPUT_POHODA_PLstromDoporuc2);
+				Info<IPage_DlePouziti_State>(a.OUTPUT_POHODA_PLstromDlePouziti1, a.OUTPUT_POHODA_PLstromDlePouziti2);
+				Info<IPage_Hnojiva_State>(a.OUTPUT_POHODA_PLstromHnojiva1, a.OUTPUT_POHODA_PLstromHnojiva2);
+				Info<IPage_Biostimulanty_State>(a.OUTPUT_POHODA_PLstromBiostim1, a.OUTPUT_POHODA_PLstromBiostim2);
+				Info<IPage_Akce_State>(a.OUTPUT_POHODA_PLstromAkce1, a.OUTPUT_POHODA_PLstromAkce2);
+			}
 
 			var powerUser = (await Plain<PowerUserItemJSON, PowerUserItemJSON>(Prefixed(C_local.DATAKEY_POWERUSER_welrovel_users_poweruser_PREFIX), j => j)).FirstOrDefault();
 			ACTIVE_PowerUserItem = powerUser == null ? null : new PowerUserItem(powerUser);

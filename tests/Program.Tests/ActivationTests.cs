@@ -35,18 +35,25 @@ public sealed class ActivationTests : BunitContext, IClassFixture<HubFixture>, I
 	private async Task StartAsync(string? code = null)
 	{
 		_c = await HubClient.StartAsync(_hub.Url, code: code);
+		AddShellServices(this, _c, this);
+	}
+
+	/// <summary>The shell's services: the client's own GlobalData, SignalRService and states, <paramref name="platform"/> for the platform's services.</summary>
+	internal static void AddShellServices<T>(BunitContext ctx, HubClient c, T platform) where T : ICloudRefreshBackgroundService, ILinkOpener, IMSIXService
+	{
+		var services = ctx.Services;
 		foreach (var t in new[] { typeof(GlobalData), typeof(StoreDataService), typeof(IPage_ObjednavkaPoptavkaNabidka_State), typeof(IPage_MojeFirma_State), typeof(PRITENIX.Paths.IPathsService) })
-			Services.AddSingleton(t, _c.Services.GetRequiredService(t));
-		Services.AddSingleton(_c.Hub);
-		Services.AddSingleton<ToastService>();
-		Services.AddSingleton<FileViewerService>();
-		Services.AddSingleton(new HttpClient());
-		Services.AddSingleton<ICloudRefreshBackgroundService>(this);
-		Services.AddSingleton<ILinkOpener>(this);
-		Services.AddSingleton<IMSIXService>(this);
-		Services.AddSingleton<IDeactivationService, DeactivationService>();
-		Services.AddSingleton((MainPage)RuntimeHelpers.GetUninitializedObject(typeof(MainPage)));
-		_c.Gd.SetNavigationManager(Nav);
+			services.AddSingleton(t, c.Services.GetRequiredService(t));
+		services.AddSingleton(c.Hub);
+		services.AddSingleton<ToastService>();
+		services.AddSingleton<FileViewerService>();
+		services.AddSingleton(new HttpClient());
+		services.AddSingleton<ICloudRefreshBackgroundService>(platform);
+		services.AddSingleton<ILinkOpener>(platform);
+		services.AddSingleton<IMSIXService>(platform);
+		services.AddSingleton<IDeactivationService, DeactivationService>();
+		services.AddSingleton((MainPage)RuntimeHelpers.GetUninitializedObject(typeof(MainPage)));
+		c.Gd.SetNavigationManager(services.GetRequiredService<NavigationManager>());
 	}
 
 	private static void Activate(IRenderedComponent<Page_T14_Activate> cut, string email, string code)

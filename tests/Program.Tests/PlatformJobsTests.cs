@@ -1,12 +1,10 @@
 extern alias hub;
-using System.Runtime.CompilerServices;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using PRITENIX.AppUpdates;
 using PRITENIX.DATA;
 using PRITENIX.MSIX;
-using PRITENIX.Paths;
 using PRITENIX.Service;
 using Syncfusion.Blazor;
 using tech.pritenix.portal;
@@ -30,22 +28,10 @@ public sealed class PlatformJobsTests : BunitContext, IClassFixture<HubFixture>,
 		Services.AddSyncfusionBlazor();
 	}
 
-	/// <summary>The shell's services from a client of the stand-in hub, as ActivationTests gives them.</summary>
 	private async Task StartShellAsync()
 	{
 		_c = await HubClient.StartAsync(_hub.Url);
-		foreach (var t in new[] { typeof(GlobalData), typeof(StoreDataService), typeof(IPage_ObjednavkaPoptavkaNabidka_State), typeof(IPage_MojeFirma_State), typeof(IPathsService) })
-			Services.AddSingleton(t, _c.Services.GetRequiredService(t));
-		Services.AddSingleton(_c.Hub);
-		Services.AddSingleton<ToastService>();
-		Services.AddSingleton<FileViewerService>();
-		Services.AddSingleton(new HttpClient());
-		Services.AddSingleton<ICloudRefreshBackgroundService>(this);
-		Services.AddSingleton<ILinkOpener>(this);
-		Services.AddSingleton<IMSIXService>(this);
-		Services.AddSingleton<IDeactivationService, DeactivationService>();
-		Services.AddSingleton((MainPage)RuntimeHelpers.GetUninitializedObject(typeof(MainPage)));
-		_c.Gd.SetNavigationManager(Services.GetRequiredService<NavigationManager>());
+		ActivationTests.AddShellServices(this, _c, this);
 	}
 
 	private sealed class SupportedUpdates(MobileAppUpdateStatus result) : IMobileAppUpdateService

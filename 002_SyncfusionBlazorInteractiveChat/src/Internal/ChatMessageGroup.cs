@@ -44,10 +44,10 @@ namespace Syncfusion.Blazor.InteractiveChat.Internal
             // Stored on the parent rather than locally, so it is shared state that every group
             // overwrites during its own render; the Attachment parameters below read it.
             Parent.isCurrentUser = Parent.User.ID == firstMessage.Author?.ID;
-            // Compares against the last message time left by the previously rendered group, so
-            // groups must render in message order for date breaks to be correct.
-            bool sameDay = SfChatUI.CheckSameDate(firstMessage.Timestamp, Parent.lastMessageTime);
             int groupIndex = SfChatUI.GetIndexById(firstMessage.ID, Parent.Messages);
+            // Compares against the message just before this group in the full list, so a group
+            // rendering on its own still gets the right date break.
+            bool sameDay = SfChatUI.CheckSameDate(firstMessage.Timestamp, groupIndex > 0 ? Parent.Messages[groupIndex - 1].Timestamp : Parent.lastMessageTime);
 
             if (Parent.ShowTimeBreak)
             {
@@ -290,8 +290,8 @@ namespace Syncfusion.Blazor.InteractiveChat.Internal
                 }
 
                 __builder.CloseElement();
-                // Updated after each message so the next group's date-break check compares against
-                // the last message shown.
+                // Updated after each message; the next group's date-break check falls back to it
+                // when that group's first message is not in Messages.
                 Parent.lastMessageTime = groupMessage.Timestamp;
             }
 

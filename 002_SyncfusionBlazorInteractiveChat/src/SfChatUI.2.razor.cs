@@ -155,6 +155,7 @@ namespace Syncfusion.Blazor.InteractiveChat
                     msg.Timestamp = Message.Timestamp;
                     msg.TimestampFormat = Message.TimestampFormat;
                     msg.Status = Message.Status;
+                    msg.IsPinned = Message.IsPinned;
                     break;
                 }
             }

@@ -293,13 +293,16 @@ namespace Syncfusion.Blazor.InteractiveChat
                     eventArgs.Message.AttachedFile
                 );
                 messageOptions = GetMessageOptionsToolbarItems(eventMessage);
-                // IsCancel is stored on the component, and the next MessageSent call consumes it
-                // by returning early and resetting it. When the send is cancelled, the entry added
-                // above stays in Messages unchanged.
+                // IsCancel is stored on the component and holds the outcome of the latest send.
+                // When the send is cancelled, the entry added above is removed from Messages.
                 IsCancel = eventArgs.Cancel;
                 if (!IsCancel)
                 {
                     Messages[currentMessageCount] = eventMessage;
+                }
+                else
+                {
+                    Messages.Remove(messageModel);
                 }
             }
             else
@@ -333,12 +336,12 @@ namespace Syncfusion.Blazor.InteractiveChat
 
         /// <summary>
         /// Sends the current footer content. Nothing is sent while the mention popup is open. A
-        /// cancel left over from the previous send also swallows this call, and only this call.
+        /// cancel left over from the previous send does not affect this call.
         /// </summary>
         private async Task MessageSent()
         {
             bool isMention = await InvokeMethod<bool>("sfBlazor.ChatUI.isMentionPopupOpen", false, dataId);
-            if (isMention || IsCancel)
+            if (isMention)
             {
                 IsCancel = false;
                 return;

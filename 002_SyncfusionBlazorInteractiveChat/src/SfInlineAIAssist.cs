@@ -1396,7 +1396,7 @@ namespace Syncfusion.Blazor.InteractiveChat
             }
             else
             {
-                currentResponse = response;
+                currentResponse = htmlResponse ?? response;
                 if (EnableStreaming && htmlResponse != null && !startStreaming)
                 {
                     await StreamResponse(htmlResponse);

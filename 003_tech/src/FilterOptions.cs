@@ -4,7 +4,7 @@ using System.Collections;
 /// Each member is one bit, so values combine with bitwise OR. None (0) means no bit is set.
 /// </summary>
 [Flags]
-public enum FilterOptions
+public enum FilterOptions : long
 {
 	None = 0,
 	Option000 = 1,
@@ -29,13 +29,13 @@ public enum FilterOptions
 	Option019 = 524288,
 	Option020 = 1048576,
 	Option030 = 1073741824,
-	Option040 = 256,
-	Option050 = 262144,
+	Option040 = 1099511627776,
+	Option050 = 1125899906842624,
 	Option060 = 268435456
 }
 
 /// <summary>
-/// A filter that owns one bit position in a mask. BitArray can hold more bits than a 32-bit flags
+/// A filter that owns one bit position in a mask. BitArray can hold more bits than a 64-bit flags
 /// enum.
 /// </summary>
 public interface IObjectFilter

@@ -309,6 +309,9 @@ namespace PRITENIX.DATA
             if (packToBase <= 0m || IsBaleni(selected)) return next;
 
             // 2) zvyšovat, dokud převod na Base nesedí na násobek packToBase
+            var packsNeeded = decimal.Ceiling(UnitsToBaseEx(next, baseUnit, selected, packToBase) / packToBase);
+            var jump = QtyInSelectedEx(packsNeeded * packToBase, baseUnit, selected, packToBase);
+            if (jump >= next && jump == decimal.Ceiling(jump)) next = jump;
             int guard = 0;
             // Each step adds one selected unit until the base amount is a whole number of packs.
             // For base g, a 25000 g pack and selected kg, 13 kg steps up to 25 kg.

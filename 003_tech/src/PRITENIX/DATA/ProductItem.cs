@@ -686,7 +686,7 @@ public class ProductItem : INotifyPropertyChanged //PRODUKT
             {
                 _POPTAVKA_pozadovana_sleva = value;
                 // sleva v procentech přepočítá požadovanou cenu
-                _POPTAVKA_pozadovana_cena = Cena * (1 - _POPTAVKA_pozadovana_sleva / 100);
+                _POPTAVKA_pozadovana_cena = value == 0 ? MojeCena : Cena * (1 - _POPTAVKA_pozadovana_sleva / 100);
                 NotifyPropertyChanged(nameof(OBJEDNAVKAPOPTAVKA_pozadovana_sleva));
                 NotifyPropertyChanged(nameof(OBJEDNAVKAPOPTAVKA_pozadovana_cena));
                 OBJEDNAVKAPOPTAVKA_TotalPrice_demand__UPDATE();

@@ -225,13 +225,14 @@ internal sealed class TransportV2DurableOperationLedger
             return;
         }
 
-        _document = JsonConvert.DeserializeObject<TransportV2LedgerDocument>(json, JsonSettings)
+        var document = JsonConvert.DeserializeObject<TransportV2LedgerDocument>(json, JsonSettings)
             ?? throw new InvalidDataException("V2 operation ledger má neplatný formát.");
         // Only version 1 is accepted; any other value stops loading instead of reading an unknown
         // layout.
-        if (_document.Version != 1)
+        if (document.Version != 1)
             throw new InvalidDataException(
-                $"Nepodporovaná verze v2 operation ledgeru: {_document.Version}.");
+                $"Nepodporovaná verze v2 operation ledgeru: {document.Version}.");
+        _document = document;
     }
 
     private void Prune(DateTimeOffset now)

@@ -59,8 +59,9 @@ public class DeactivationService : IDeactivationService
             };
         }
 
-        // These flags are set before the server call and are not restored on error or exception,
-        // so a failed deactivation leaves the app marked as deactivating and not ready.
+        // These flags are set before the server call and are restored on error or exception.
+        var previousAppReadyType = _globalData.AppReadyType;
+        var previousKeysDataReady = _globalData.FULL_APP_READY_Keys_data;
         _globalData.AppReadyType = AppReadyType.DEAKTIVACE;
         _globalData.FULL_APP_READY_Keys_data = false;
 
@@ -78,6 +79,8 @@ public class DeactivationService : IDeactivationService
                 };
             }
 
+            _globalData.AppReadyType = previousAppReadyType;
+            _globalData.FULL_APP_READY_Keys_data = previousKeysDataReady;
             var message = "Došlo k chybě při deaktivaci.";
             _toastService.ShowToast("CHYBA", message);
             return new ReturnValue__OK_Error
@@ -88,6 +91,8 @@ public class DeactivationService : IDeactivationService
         }
         catch (Exception ex)
         {
+            _globalData.AppReadyType = previousAppReadyType;
+            _globalData.FULL_APP_READY_Keys_data = previousKeysDataReady;
             var message = $"Výjimka: {ex.Message}";
             _toastService.ShowToast("CHYBA", message);
             return new ReturnValue__OK_Error

@@ -1348,10 +1348,10 @@ namespace tech.pritenix.portal.Components.Layout
             // Until the tree has rendered and has field settings there is nothing to select.
             if (_leftTreeRef == null || _leftTreeRef.FieldsSettings == null) return;
 
-            // The array holds the name of the Id field mapping (for example "Id"), not a node id.
+            // The array holds the node ids of the currently resolved entity selection.
             // SelectAsync is passed exactly that.
-            string[]? ids = _leftTreeRef.FieldsSettings.Id != null
-                ? new[] { _leftTreeRef.FieldsSettings.Id }
+            string[]? ids = _globalData.ENTITY_SELECT_INDEX_CURRENT != null
+                ? _globalData.ENTITY_SELECT_INDEX_CURRENT.ToStringArray()
                 : null;
 
             InvokeAsync(async () =>

@@ -241,10 +241,14 @@ public partial class MainLayout : LayoutComponentBase, IDisposable
             }
         }
 
-        // This runs after every render while a dialog is visible. updateProgressDialog calls
-        // StateHasChanged, which triggers another render and another call.
-        if (IsDataUpdateVisible)
-            await updateProgressDialog();
+        // This runs after renders while a dialog is visible. updateProgressDialog calls
+        // StateHasChanged, so only one polling loop is allowed to run at a time.
+        if (IsDataUpdateVisible && !_progressDialogRunning)
+        {
+            _progressDialogRunning = true;
+            try { await updateProgressDialog(); }
+            finally { _progressDialogRunning = false; }
+        }
 
         await base.OnAfterRenderAsync(firstRender);
         // Runs after every render, so the observer also covers elements added by the latest
@@ -317,6 +321,8 @@ public partial class MainLayout : LayoutComponentBase, IDisposable
         if (idFaktura > 0)
         {
             WelrovelFaktury fak = _globalData.GetRecordById<WelrovelFaktury>(idFaktura);
+            if (fak == null)
+                return;
             fak.Nahledxml = _globalData.GenerateFakturaXml(fak);
 
             _globalData.UpdateConfigurationDataIntoDatabase(fak, false);
@@ -525,6 +531,8 @@ public partial class MainLayout : LayoutComponentBase, IDisposable
     }
 
     public int TotalNdata;
+
+    private bool _progressDialogRunning;
 
     ConcurrentDictionary<string, byte> _knownNotificationIds = [];
 

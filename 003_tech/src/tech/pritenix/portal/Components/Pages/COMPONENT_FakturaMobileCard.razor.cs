@@ -87,7 +87,7 @@ public class COMPONENT_FakturaMobileCard : ComponentBase
         builder.AddAttribute(6, "type", "button");
         builder.AddAttribute(7, "class", "invoice-mobile-card__main");
         // aria-pressed reflects Selected, so assistive tech announces the card as a toggle.
-        builder.AddAttribute(8, "aria-pressed", Selected);
+        builder.AddAttribute(8, "aria-pressed", Selected ? "true" : "false");
         builder.AddAttribute(9, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, SelectItem));
         builder.AddAttribute(10, Scope);
 

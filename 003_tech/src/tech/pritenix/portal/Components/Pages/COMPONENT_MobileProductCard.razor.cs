@@ -311,7 +311,7 @@ namespace tech.pritenix.portal.Components.Pages
             __builder.AddAttribute(76, "value", 
 #nullable restore
 #line 103 "H:\Welrovel.Portal-Dev\Components\Pages\MAIN_Eshop.razor.cs"
-                                QuantitySelected
+                                _typedQuantity ?? (object)QuantitySelected
 
 #line default
 #line hidden
@@ -653,8 +653,16 @@ namespace tech.pritenix.portal.Components.Pages
         await SaveSelectedQuantity(next);
     }
 
+    // The raw text is rendered once before the stored quantity, so the value attribute always
+    // changes and the field is rewritten.
+    string? _typedQuantity;
+
     async Task SetQuantityFromInput(ChangeEventArgs args)
     {
+        _typedQuantity = args.Value?.ToString() ?? string.Empty;
+        StateHasChanged();
+        await Task.Yield();
+        _typedQuantity = null;
         // Input that cannot be parsed is not saved. Rerendering puts the field back to the stored
         // quantity, so the bad text does not stay in the input.
         if (!int.TryParse(args.Value?.ToString(), NumberStyles.Integer, CultureInfo.CurrentCulture, out var value))

@@ -21,7 +21,7 @@ public class COMPONENT_OrderFooter : Microsoft.AspNetCore.Components.ComponentBa
     [Inject] IPage_ObjednavkaPoptavkaNabidka_State _DATA_Page_State { get; set; }
     [Inject] GlobalData _globalData { get; set; } = default!;
 
-    private bool bDevel = true;
+    private bool bDevel = false;
     
     // Texty potvrzení
     private string csPUBLIC_USER_DOTAZ = "Skutečně chcete poslat poptávku na uvedené zboží?";

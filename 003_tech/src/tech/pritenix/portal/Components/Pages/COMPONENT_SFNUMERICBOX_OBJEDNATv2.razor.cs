@@ -230,6 +230,8 @@ namespace tech.pritenix.portal.Components.Pages
         /// </summary>
         private async Task OnNumericBlurHandler(Microsoft.AspNetCore.Components.Web.FocusEventArgs args)
         {
+            // An untouched shown value keeps the stored quantity as it is.
+            if (_selInt == _originalSelInt) return;
             var (nextSel, nextBase) = ComputeCandidate(_selInt);
             // Compares in base units, so typing a value that snaps back to the same pack count
             // skips the dialog and only shows the snapped value.

@@ -58,13 +58,13 @@ public partial class COMPONENT_div_size : ComponentBase, IDisposable
 
 
     /// <summary>
-    /// Only stores the values; no StateHasChanged is called, so the displayed numbers update on the
-    /// next render for another reason.
+    /// Stores the values and requests a re-render so the displayed numbers update.
     /// </summary>
     public void OnResize(ElementSize size)
     {
         currentWidth = size.Width;
         currentHeight = size.Height;
+        _ = InvokeAsync(StateHasChanged);
     }
 
     /// <summary>

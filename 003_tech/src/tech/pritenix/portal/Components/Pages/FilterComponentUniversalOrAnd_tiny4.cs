@@ -35,10 +35,18 @@ public class FilterComponentUniversalOrAnd_tiny4 : ComponentBase
 		short index = 0;
 		foreach (var item in UniversalItems)
 		{
-			// Only items present at initialization get a state; a BitPosition added later has no
-			// key and its button lookup would throw.
+			// Items present at initialization get a state here; a BitPosition added later gets
+			// its state in OnParametersSet.
 			filterStatuses[item.BitPosition] = null; // Inicializace na "nevybráno"
 			index++;
+		}
+	}
+
+	protected override void OnParametersSet()
+	{
+		foreach (var item in UniversalItems)
+		{
+			filterStatuses.TryAdd(item.BitPosition, null);
 		}
 	}
 

@@ -1106,10 +1106,11 @@ namespace tech.pritenix.portal.Components.Pages
 
         private void BuildSearchIndex(IEnumerable<ProductItem> items)
         {
-            // ToDictionary throws ArgumentException when two products share a Katalog. Products
-            // without a Katalog all map to the empty key, so two of them also collide.
+            // When two products share a Katalog, only the first one is indexed. Products
+            // without a Katalog all map to the empty key, so they share one entry.
             _searchIndexByKatalog = (items ?? Enumerable.Empty<ProductItem>())
                 .Where(p => p is not null)
+                .DistinctBy(p => p.Katalog ?? string.Empty)
                 .ToDictionary(
                     p => p.Katalog ?? string.Empty,
                     p =>

@@ -17,7 +17,7 @@ namespace tech.pritenix.portal.Components.Pages
     // ##### 03
     // ##### ADM
     [Route("/admin")]
-    public partial class Page_T01_Admin : ProductFunctionsComponent
+    public partial class Page_T01_Admin : ProductFunctionsComponent, IDisposable
     {
         private SfGrid<PowerUserItem> GRID_List;
 
@@ -55,7 +55,8 @@ namespace tech.pritenix.portal.Components.Pages
             await InvokeAsync(StateHasChanged);
             // The handler is attached only after the first filter pass, so a connection change
             // during loading does not redraw a half-initialized page.
-            _globalData.PropertyChanged += OnGlobalDataChanged;
+            if (!_disposed)
+                _globalData.PropertyChanged += OnGlobalDataChanged;
 
 
 
@@ -130,8 +131,12 @@ namespace tech.pritenix.portal.Components.Pages
         }
 
         // #######################################
+        private bool _disposed;
+
         public void Dispose()
         {
+            _disposed = true;
+            _globalData.PropertyChanged -= OnGlobalDataChanged;
         }
 
         // #######################################

@@ -114,6 +114,7 @@ namespace tech.pritenix.portal.Components.Pages
 
             // Subscribing after the first load means change notifications raised during the
             // initial refresh do not trigger a second filter pass.
+            if (_pageDisposed) return;
             _globalData.PropertyChanged += OnGlobalDataChanged;
             AddPowerUserBreadcrumb("Init.Done");
         }
@@ -134,12 +135,15 @@ namespace tech.pritenix.portal.Components.Pages
             await InvokeAsync(StateHasChanged);
         }
 
+        private bool _pageDisposed;
+
         /// <summary>
         /// The search token source is cancelled and disposed so a pending debounced search cannot
         /// touch page state after the page is gone.
         /// </summary>
         public void Dispose()
         {
+            _pageDisposed = true;
             _globalData.PropertyChanged -= OnGlobalDataChanged;
             _searchCts?.Cancel();
             _searchCts?.Dispose();
@@ -223,6 +227,7 @@ namespace tech.pritenix.portal.Components.Pages
             // Task.Yield gives the renderer a chance to paint it before the long SignalR call.
             if (company != null)
             {
+                var wasKeysDataReady = _globalData.FULL_APP_READY_Keys_data;
                 _globalData.AppReadyType = AppReadyType.PREPNUTI_FIRMY;
                 _globalData.FULL_APP_READY_Keys_data = false;
 
@@ -241,15 +246,22 @@ namespace tech.pritenix.portal.Components.Pages
                     {
                         success = true;
                     }
+                    else
+                    {
+                        _toastService.ShowToast("Chyba", "Nepodařilo se přepnout firmu: " + switchResult.Message);
+                        _globalData.AppReadyType = AppReadyType.AKTUALIZACE_DAT;
+                        _globalData.FULL_APP_READY_Keys_data = wasKeysDataReady;
+                    }
 
                 }
                 catch (Exception ex)
                 {
                     SentrySdk.CaptureException(ex);
                     _toastService.ShowToast("Chyba", "Nepodařilo se přepnout firmu: " + ex.Message);
-                    // On an exception the ready type is set back, but FULL_APP_READY_Keys_data
-                    // stays false; navigation only happens on an OK result.
+                    // On an exception the ready type and FULL_APP_READY_Keys_data are set back;
+                    // navigation only happens on an OK result.
                     _globalData.AppReadyType = AppReadyType.AKTUALIZACE_DAT;
+                    _globalData.FULL_APP_READY_Keys_data = wasKeysDataReady;
 
                 }
 

@@ -42,9 +42,9 @@ namespace tech.pritenix.portal.Components.Pages {
                     __builder.AddAttribute(9, "class", "gallery-item");
                     __builder.AddAttribute(10, "role", "listitem");
                     // Keying by the data URI lets Blazor keep an existing img element when the
-                    // list is rebuilt, instead of reloading the image. Two identical images would
-                    // produce duplicate keys.
-                    __builder.SetKey(src);
+                    // list is rebuilt, instead of reloading the image. Identical images are told
+                    // apart by how many times the same URI occurred before them.
+                    __builder.SetKey((src, _imagesSrc.Take(index).Count(s => string.Equals(s, src, StringComparison.Ordinal))));
                     __builder.OpenElement(11, "img");
                     __builder.AddAttribute(12, "src", src);
                     __builder.AddAttribute(13, "alt", "Grafika z portálu");

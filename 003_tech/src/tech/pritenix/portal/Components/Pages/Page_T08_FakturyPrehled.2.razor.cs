@@ -695,7 +695,13 @@ namespace tech.pritenix.portal.Components.Pages
             {
                 // The crypto module import starts on the first render. PreferJsCryptoAsync imports
                 // it again if it is still null when needed.
-                _cryptoJs = await JS.InvokeAsync<IJSObjectReference>("import", "./scripts/crypto.js?v=4");
+                try
+                {
+                    _cryptoJs = await JS.InvokeAsync<IJSObjectReference>("import", "./scripts/crypto.js?v=4");
+                }
+                catch
+                {
+                }
             }
 
             if (_focusDetailRequested && SelectedInvoice != null)

@@ -117,7 +117,8 @@ namespace tech.pritenix.portal.Components.Pages
             await InvokeAsync(StateHasChanged);
 
             // Subscribe only after loading finishes; Dispose removes this handler.
-            _globalData.PropertyChanged += OnGlobalDataChanged;
+            if (!_disposed)
+                _globalData.PropertyChanged += OnGlobalDataChanged;
         }
 
 
@@ -360,7 +361,12 @@ namespace tech.pritenix.portal.Components.Pages
         public async Task List_OnRowDeselected(RowDeselectEventArgs<PoptavkaItem> args)
         {
             var rr = await GRID_ListPoptavka.GetSelectedRecordsAsync();
-            if (rr.Count > 0)
+            if (rr.Count == 0)
+            {
+                _PageState.SELECTED_Item = null;
+                this.StateHasChanged();
+            }
+            else
             {
                 if (_PageState.SELECTED_Item == rr[0])
                     _PageState.SELECTED_Item = null;

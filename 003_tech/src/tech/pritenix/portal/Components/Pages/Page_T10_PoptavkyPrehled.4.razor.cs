@@ -115,15 +115,15 @@ namespace tech.pritenix.portal.Components.Pages
                 if (ResultServer.Result == PRITENIX.ReturnValues.ResultEnum__OK_Error.OK)
                 {
                     // ALL OK -- data was successfully updated on server - refresh this locally also -- REFRESH ONLY LOCAL DATA - server data is synchronized by others...
-                    nalezenaPoptavka.OZ_VyjadreniText = OZCommentPublic;
-                    nalezenaPoptavka.OZ_VyjadreniInterniText = OZCommentInternal;
+                    nalezenaPoptavka.OZ_VyjadreniText = OZCommentPublic_local;
+                    nalezenaPoptavka.OZ_VyjadreniInterniText = OZCommentInternal_local;
                     // Local device time, set only after the server confirmed the decision.
                     nalezenaPoptavka.OZ_DatumVyjadreni = DateTime.Now;
                     // An approval ends as evaluated, accepted by the sales rep and accepted for
                     // the customer. A refusal ends as cancelled with both refuse states.
-                    nalezenaPoptavka.StavPoptavky_GLOBAL = bPOPTAVKA_OZ_SCHVALENA ? PRITENIX.DATA.StavPoptavky_GLOBAL.evaluated : PRITENIX.DATA.StavPoptavky_GLOBAL.cancelled;
-                    nalezenaPoptavka.OZ_StavVyjadreni = bPOPTAVKA_OZ_SCHVALENA ? PRITENIX.DATA.OZ_Stav.ACCEPTED_OZ : PRITENIX.DATA.OZ_Stav.REFUSE_OZ;
-                    nalezenaPoptavka.USER_StavVyjadreni = bPOPTAVKA_OZ_SCHVALENA ? PRITENIX.DATA.Customer_Stav.ACCEPTED_CUSTOMER : PRITENIX.DATA.Customer_Stav.REFUSE_CUSTOMER;
+                    nalezenaPoptavka.StavPoptavky_GLOBAL = bOBJEDNAVKA_OZ_SCHVALENA_local ? PRITENIX.DATA.StavPoptavky_GLOBAL.evaluated : PRITENIX.DATA.StavPoptavky_GLOBAL.cancelled;
+                    nalezenaPoptavka.OZ_StavVyjadreni = bOBJEDNAVKA_OZ_SCHVALENA_local ? PRITENIX.DATA.OZ_Stav.ACCEPTED_OZ : PRITENIX.DATA.OZ_Stav.REFUSE_OZ;
+                    nalezenaPoptavka.USER_StavVyjadreni = bOBJEDNAVKA_OZ_SCHVALENA_local ? PRITENIX.DATA.Customer_Stav.ACCEPTED_CUSTOMER : PRITENIX.DATA.Customer_Stav.REFUSE_CUSTOMER;
                 }
                 else
                 {
@@ -135,7 +135,8 @@ namespace tech.pritenix.portal.Components.Pages
                 }
 
                 // FINISH
-                CloseOZCommentDialog();
+                if (!IsOZCommentDialogVisible)
+                    CloseOZCommentDialog();
             }
         }
 

@@ -5,6 +5,7 @@ using PRITENIX.DATA;
 using Syncfusion.Blazor.Cards;
 using Syncfusion.Blazor.Notifications;
 using Syncfusion.Blazor.Popups;
+using System;
 using System.ComponentModel;
 
 
@@ -14,7 +15,7 @@ namespace tech.pritenix.portal.Components.Pages;
 /// Route for this page.
 /// </summary>
 [Route("/zalvovik")]
-public class Page_T12_ZalvoVik : ProductFunctionsComponent
+public class Page_T12_ZalvoVik : ProductFunctionsComponent, IDisposable
 {
     private IPage_ZalvoVik_State? _PageState;
 

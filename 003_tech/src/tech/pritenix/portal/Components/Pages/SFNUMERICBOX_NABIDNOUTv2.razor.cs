@@ -213,10 +213,10 @@ namespace tech.pritenix.portal.Components.Pages
             var origSel = BaseToUnitsEx(_originalBaseQty, _baseUnit, _selUnit, _packBase);
             _selInt = (int)Math.Round(origSel, 0, MidpointRounding.AwayFromZero);
 
-            // On load the value is rounded down to the step, but on blur it is rounded up.
-            // Example: with step 3, a stored 7 shows as 6.
+            // On load the value is rounded up to the step, the same way as on blur.
+            // Example: with step 3, a stored 7 shows as 9.
             if (_stepInt > 1 && _selInt % _stepInt != 0)
-                _selInt -= (_selInt % _stepInt);
+                _selInt += _stepInt - (_selInt % _stepInt);
 
             if (_selInt < 0) _selInt = 0;
 
@@ -228,6 +228,7 @@ namespace tech.pritenix.portal.Components.Pages
         private void OnNumericFocusHandler(Microsoft.AspNetCore.Components.Web.FocusEventArgs args)
         {
             // Snapshot on focus, so a cancel returns to the value from before this edit.
+            if (SelectedItem == null) return;
             _originalBaseQty = SelectedItem.OBJEDNAVKAPOPTAVKA_Nabidnout;
             _originalSelInt = _selInt;
         }
@@ -282,11 +283,13 @@ namespace tech.pritenix.portal.Components.Pages
         /// </summary>
         private async Task OnNumericBlurHandler(Microsoft.AspNetCore.Components.Web.FocusEventArgs args)
         {
+            if (SelectedItem == null) return;
+
             // 1) spočítat kandidáta (normalizace dle kroků/dílčí jednotky)
             var (cand, candBase) = ComputeCandidate(_selInt);
 
             // 2) pokud se nic fakticky nezměnilo, jen uložit UI a hotovo
-            if (candBase == _originalBaseQty)
+            if (candBase == _originalBaseQty || _selInt == _originalSelInt)
             {
                 // Even with no change, the typed value is replaced by its step-rounded form.
                 _selInt = cand; // někdy chceme i normalizovat UI
@@ -457,7 +460,7 @@ namespace tech.pritenix.portal.Components.Pages
 
         /// <summary>
         /// Smallest selected-unit step whose base equivalent is a whole number of packs. Example:
-        /// pack 8, 0.5 per unit gives a gcd of 0.5 and a step of 16.
+        /// pack 8, 0.5 base per unit gives a step of 16.
         /// </summary>
         private static int StepIntForSelected(PRITENIX.DATA.ProductItem p, string baseUnit, string selected)
         {
@@ -472,12 +475,12 @@ namespace tech.pritenix.portal.Components.Pages
             // dílčí: IP/IJ/SA (BASE→SEL = SEL/BASE) → krok_sel = PackSizeBASE / GCD(PackSizeBASE, SEL_na_BASE)
             decimal selPerBase =
                 PRITENIX.DATA.C.TryGetFactor(baseUnit, selected, out var fBaseToSel) && fBaseToSel > 0m
-                    ? (1m / fBaseToSel)
+                    ? fBaseToSel
                     : 1m;
 
-            var gcd = GcdDecimal(packBase, selPerBase);
+            var gcd = GcdDecimal(packBase * selPerBase, 1m);
             // The step is at least 1 and rounded up if the division is not whole.
-            var step = (int)Math.Max(1, Math.Ceiling(packBase / gcd));
+            var step = (int)Math.Max(1, Math.Ceiling(packBase * selPerBase / gcd));
             return step;
         }
 

@@ -282,9 +282,9 @@ namespace tech.pritenix.portal.Components.Pages
         public async Task List_OnRowDeselected(RowDeselectEventArgs<ObjednavkaItem> args)
         {
             var selectedRecords = await GRID_List.GetSelectedRecordsAsync();
-            // Clear the selection only when it still points at the grid's first selected record;
-            // otherwise a selection made elsewhere is kept.
-            if (selectedRecords.Count > 0 && _PageState.SELECTED_Item == selectedRecords[0])
+            // Clear the selection when no row remains selected or when it still points at the grid's
+            // first selected record; otherwise a selection made elsewhere is kept.
+            if (selectedRecords.Count == 0 || _PageState.SELECTED_Item == selectedRecords[0])
             {
                 _PageState.SELECTED_Item = null;
             }

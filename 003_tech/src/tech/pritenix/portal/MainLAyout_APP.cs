@@ -7,7 +7,7 @@ namespace tech.pritenix.portal;
 
 /// <summary>
 /// Implementace <see cref="IMainLayout"/> pro Android/Windows nativní aplikaci.
-/// Stahuje ZIP soubory a rozbaluje je do kořenové složky.
+/// Stahuje ZIP soubory a rozbaluje je do složky dat aplikace.
 /// </summary>
 public class MainLAyout_APP : IMainLayout
 {
@@ -45,7 +45,7 @@ public class MainLAyout_APP : IMainLayout
 		try
 		{
 			// Stažení ZIP souboru a rozbalení kvůli aktualizacím html appky
-			string appDataPath = "/";
+			string appDataPath = FileSystem.AppDataDirectory;
 			string zipFileName = Path.GetFileName(zipUrl);
 			string zipFilePath = Path.Combine(appDataPath, zipFileName);
 

@@ -101,20 +101,30 @@ public class ObjednavkaRadekItem
             Mnozstvi = (int?)qtyEntered ?? 0;
             return;
         }
-        // Looks the product up by id or catalogue code. If none is found, Mnozstvi stays 0 and
-        // Jednotka stays null, while the raw unit price is kept.
+        // Looks the product up by id or catalogue code. If none is found, the quantity and the raw
+        // unit price are kept in the document unit.
         var product = GlobalData.TryFindProduct(globalData, item?.OUTPUT_POHODA_ProductID, item?.OUTPUT_POHODA_ProductKod);
-        if (product == null) return;
-        Jednotka = product.ZAKLADNI_Jednotka;
+        if (product == null)
+        {
+            Mnozstvi = (int)qtyEntered;
+            Jednotka = item.OUTPUT_POHODA_DOKLAD_MJ;
+            return;
+        }
         // Falls back to "ks" and one base unit per package when the product lacks these. Both
-        // conversions must succeed; otherwise quantity stays 0 and the price stays raw, although
-        // Jednotka is already set.
+        // conversions must succeed; otherwise the quantity and the raw price are kept in the
+        // document unit.
         if (C.TryConvertQtyToBase(qtyEntered, item.OUTPUT_POHODA_DOKLAD_MJ, product.ZAKLADNI_Jednotka ?? "ks", product.ZAKLADNICH_JEDNOTEK_v_JEDNOM_BALENI ?? 1, out var qtyBase)
             && C.TryConvertUnitPriceToBase(item.OUTPUT_POHODA_KcJedn ?? 0m, item.OUTPUT_POHODA_DOKLAD_MJ, product.ZAKLADNI_Jednotka ?? "ks", product.ZAKLADNICH_JEDNOTEK_v_JEDNOM_BALENI ?? 1, out var priceBase))
         {
             // Rounds half away from zero, so 2.5 becomes 3 and -2.5 becomes -3.
             Mnozstvi = (int)Math.Round(qtyBase, 0, MidpointRounding.AwayFromZero);
             OUTPUT_POHODA_KcJedn = priceBase;
+            Jednotka = product.ZAKLADNI_Jednotka;
+        }
+        else
+        {
+            Mnozstvi = (int)qtyEntered;
+            Jednotka = item.OUTPUT_POHODA_DOKLAD_MJ;
         }
     }
 

@@ -70,11 +70,12 @@ namespace tech.pritenix.welrovel.portal.Shared.Filters
                 Mnozstvi = (int?)qtyEntered ?? 0;
                 return;
             }
-            // Without a matching product, Mnozstvi stays 0, Jednotka stays null and the unit price
-            // stays raw.
+            // Without a matching product or conversion, Mnozstvi keeps the entered quantity in the document
+            // unit and the unit price stays raw.
+            Mnozstvi = (int)qtyEntered;
+            Jednotka = item.OUTPUT_POHODA_DOKLAD_MJ;
             var product = GlobalData.TryFindProduct(globalData, item?.OUTPUT_POHODA_ProductID, item?.OUTPUT_POHODA_ProductKod);
             if (product == null) return;
-            Jednotka = product.ZAKLADNI_Jednotka;
             // Uses "ks" and one unit per package as defaults. Both conversions must succeed before
             // either result is applied.
             if (C.TryConvertQtyToBase(qtyEntered, item.OUTPUT_POHODA_DOKLAD_MJ, product.ZAKLADNI_Jednotka ?? "ks", product.ZAKLADNICH_JEDNOTEK_v_JEDNOM_BALENI ?? 1, out var qtyBase)
@@ -83,6 +84,7 @@ namespace tech.pritenix.welrovel.portal.Shared.Filters
                 // Half rounds away from zero, so 2.5 becomes 3.
                 Mnozstvi = (int)Math.Round(qtyBase, 0, MidpointRounding.AwayFromZero);
                 OUTPUT_POHODA_KcJedn = priceBase;
+                Jednotka = product.ZAKLADNI_Jednotka;
             }
         }
 

@@ -99,7 +99,7 @@ public class BiologickaFunkceItem : System.ComponentModel.INotifyPropertyChanged
         else throw new ArgumentOutOfRangeException(nameof(bitPosition), "Bit position must be within the range of bit count.");
 
         // Initialize other properties
-        Name = (name ?? string.Empty) + " name";
+        Name = name ?? string.Empty;
         Code = code ?? string.Empty;
         Id = id;
     }

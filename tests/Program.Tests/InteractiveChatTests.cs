@@ -39,6 +39,21 @@ public class InteractiveChatTests : BunitContext
     }
 
     [Fact]
+    public void A_send_cancelled_by_MessageSend_is_not_kept_and_the_next_send_goes_out()
+    {
+        var sent = new List<string>();
+        var messages = new List<ChatMessage>();
+        JSInterop.Setup<string>("sfBlazor.ChatUI.syncFooterNow", _ => true).SetResult("Seed order for Monday");
+        var cut = Render<SfChatUI>(p => p.Add(c => c.User, Me).Add(c => c.Messages, messages).Add(c => c.MessageSend, a => { a.Cancel = sent.Count == 0; sent.Add(a.Message.Text); }));
+
+        cut.Find(".e-chat-textarea").KeyDown(new KeyboardEventArgs { Key = "Enter" });
+        cut.Find(".e-chat-textarea").KeyDown(new KeyboardEventArgs { Key = "Enter" });
+
+        Assert.Equal(2, sent.Count);
+        Assert.Equal("Seed order for Monday", Assert.Single(messages).Text);
+    }
+
+    [Fact]
     public void A_prompt_in_the_assist_view_raises_PromptRequested_and_shows_the_response()
     {
         string? asked = null;

@@ -33,6 +33,7 @@ public class UnitConversionTests
     [Theory]
     [InlineData(13000, "g", "kg", 25000, 25)]
     [InlineData(13000, "g", "bal", 25000, 1)]
+    [InlineData(13000, "g", "g", 25000, 25000)]
     public void NextOrderableQuantityIsWholeInSelectedUnitAndPacks(decimal qtyBase, string baseUnit, string selected, decimal pack, decimal expected) =>
         Assert.Equal(expected, C.NextValidIntegerSelectedQty(qtyBase, baseUnit, selected, pack));
 }

@@ -189,12 +189,14 @@ public class Page_T13_Deactivate : ComponentBase
         // attempt.
         message = string.Empty;
         isError = false;
+        var previousAppReadyType = _globalData.AppReadyType;
+        var previousKeysDataReady = _globalData.FULL_APP_READY_Keys_data;
         try
         {
             if (_globalData.MOD_APLIKACE__AppUserMode != PRITENIX.HUB.AppUserMode.public_user)
             {
-                // Ready state is reset before the server call, so it stays reset even if the call
-                // throws or the server answers with an error.
+                // Ready state is reset before the server call and restored if the call throws or
+                // the server answers with an error.
                 _globalData.AppReadyType = PRITENIX.HUB.AppReadyType.DEAKTIVACE;
                 _globalData.FULL_APP_READY_Keys_data = false;
 
@@ -207,6 +209,8 @@ public class Page_T13_Deactivate : ComponentBase
                 }
                 else
                 {
+                    _globalData.AppReadyType = previousAppReadyType;
+                    _globalData.FULL_APP_READY_Keys_data = previousKeysDataReady;
                     message = "Došlo k chybě při deaktivaci.";
                     isError = true;
                 }
@@ -224,6 +228,8 @@ public class Page_T13_Deactivate : ComponentBase
         {
             // Any exception from the server call becomes an on-page error message instead of
             // escaping the click handler.
+            _globalData.AppReadyType = previousAppReadyType;
+            _globalData.FULL_APP_READY_Keys_data = previousKeysDataReady;
             message = $"Chyba při deaktivaci: {ex.Message}";
             isError = true;
         }

@@ -35,4 +35,18 @@ public class TransportV2DurableOperationLedgerTests
 
         Assert.Equal(reused, retry.OperationId == original);
     }
+
+    [Fact]
+    public async Task LedgerOfUnsupportedVersionIsRejectedOnEveryCallAndKeptOnDisk()
+    {
+        var path = Path.Combine(Directory.CreateTempSubdirectory("ledger").FullName, "ops.json");
+        const string stored = "{\"version\":2,\"entries\":[]}";
+        File.WriteAllText(path, stored);
+        var ledger = new TransportV2DurableOperationLedger(path);
+
+        await Assert.ThrowsAsync<InvalidDataException>(() => ledger.AcquireAsync("order.submit", "h", Guid.NewGuid(), true, default));
+        await Assert.ThrowsAsync<InvalidDataException>(() => ledger.AcquireAsync("order.submit", "h", Guid.NewGuid(), true, default));
+
+        Assert.Equal(stored, File.ReadAllText(path));
+    }
 }

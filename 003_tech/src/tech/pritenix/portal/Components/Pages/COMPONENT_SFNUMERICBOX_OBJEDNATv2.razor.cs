@@ -200,9 +200,9 @@ namespace tech.pritenix.portal.Components.Pages
             // gives 0.5, rounds away from zero to 1.
             _selInt = (int)Math.Round(shown, 0, MidpointRounding.AwayFromZero);
 
-            // Snap to multiples of the step
+            // Snap up to multiples of the step, the same way as on blur
             if (_stepInt > 1 && _selInt % _stepInt != 0)
-                _selInt -= _selInt % _stepInt;
+                _selInt += _stepInt - (_selInt % _stepInt);
 
             if (_selInt < 0) _selInt = 0;
             // Baseline for the change dialog and for reverting on cancel.
@@ -471,15 +471,15 @@ namespace tech.pritenix.portal.Components.Pages
 
             decimal stepSelected;
             if (PRITENIX.DATA.C.TryGetFactor(baseUnit, selected, out var k) && k > 0)
-                stepSelected = 1m / k;   // selected units per 1 base
+                stepSelected = k;   // selected units per 1 base
             else
                 stepSelected = 1m;
 
             // smallest integer number of selected steps to make a multiple of pack
-            decimal g = GcdDecimal(pack, stepSelected);
-            // Example: pack 6, stepSelected 1 gives gcd 6 and a step of 1. Pack 6, stepSelected 4
-            // gives gcd 2 and a step of 3.
-            decimal needed = pack / g;
+            decimal g = GcdDecimal(pack * stepSelected, 1m);
+            // Example: pack 6, stepSelected 1 gives gcd 1 and a step of 6. Pack 6, stepSelected 0.25
+            // (4 base per unit) gives gcd 0.5 and a step of 3.
+            decimal needed = pack * stepSelected / g;
             return Math.Max((int)Math.Ceiling(needed), 1);
         }
 

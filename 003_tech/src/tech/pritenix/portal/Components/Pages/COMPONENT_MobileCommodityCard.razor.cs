@@ -174,7 +174,7 @@ namespace tech.pritenix.portal.Components.Pages
                 builder.AddAttribute(60, "inputmode", "decimal");
                 // Invariant culture keeps a dot decimal, which the number input requires
                 // regardless of UI culture.
-                builder.AddAttribute(61, "value", OfferPriceSelected.ToString("0.##", CultureInfo.InvariantCulture));
+                builder.AddAttribute(61, "value", _typedPrice ?? OfferPriceSelected.ToString("0.##", CultureInfo.InvariantCulture));
                 builder.AddAttribute(62, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, SetOfferPrice));
                 builder.AddAttribute(63, "aria-label", "Nabídková cena komodity " + Title + " v korunách za " + SelectedUnit);
                 builder.CloseElement();
@@ -226,7 +226,7 @@ namespace tech.pritenix.portal.Components.Pages
             builder.AddAttribute(94, "step", "1");
             builder.AddAttribute(95, "inputmode", "numeric");
             // Boxed so the attribute takes the object overload and renders the number.
-            builder.AddAttribute(96, "value", (object)QuantitySelected);
+            builder.AddAttribute(96, "value", _typedQuantity ?? (object)QuantitySelected);
             builder.AddAttribute(97, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, SetQuantityFromInput));
             builder.AddAttribute(98, "aria-label", "Nabízené množství komodity " + Title + " v jednotce " + SelectedUnit);
             builder.CloseElement();
@@ -332,6 +332,10 @@ namespace tech.pritenix.portal.Components.Pages
         private async Task SetOfferPrice(ChangeEventArgs args)
         {
             var raw = args.Value?.ToString();
+            _typedPrice = raw ?? string.Empty;
+            StateHasChanged();
+            await Task.Yield();
+            _typedPrice = null;
             if (!decimal.TryParse(raw, NumberStyles.Number, CultureInfo.InvariantCulture, out var selectedPrice)
                 && !decimal.TryParse(raw, NumberStyles.Number, CultureInfo.CurrentCulture, out selectedPrice))
             {
@@ -357,8 +361,17 @@ namespace tech.pritenix.portal.Components.Pages
             await SaveSelectedQuantity(next);
         }
 
+        // The raw text is rendered once before the stored value, so the value attribute always
+        // changes and the field is rewritten.
+        private string? _typedPrice;
+        private string? _typedQuantity;
+
         private async Task SetQuantityFromInput(ChangeEventArgs args)
         {
+            _typedQuantity = args.Value?.ToString() ?? string.Empty;
+            StateHasChanged();
+            await Task.Yield();
+            _typedQuantity = null;
             if (!int.TryParse(args.Value?.ToString(), NumberStyles.Integer, CultureInfo.CurrentCulture, out var requested))
             {
                 await InvokeAsync(StateHasChanged);

@@ -42,6 +42,15 @@ public class FilterComponentUniversalOrAnd_tiny2 : ComponentBase
 		}
 	}
 
+	// A BitPosition added by a later item list gets its state here.
+	protected override void OnParametersSet()
+	{
+		foreach (var item in UniversalItems)
+		{
+			filterStatuses.TryAdd(item.BitPosition, null);
+		}
+	}
+
 	// Metoda pro přepínání stavu filtru při kliknutí
 	private void ToggleFilter(short bitPosition)
 	{

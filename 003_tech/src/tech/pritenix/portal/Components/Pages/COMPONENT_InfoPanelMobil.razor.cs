@@ -96,7 +96,7 @@ namespace tech.pritenix.portal.Components.Pages
                         content.AddAttribute(22, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Toggle));
                         // Rendered from the same flag as the class name, so assistive tech and
                         // layout always agree.
-                        content.AddAttribute(23, "aria-expanded", _expanded);
+                        content.AddAttribute(23, "aria-expanded", _expanded ? "true" : "false");
                         content.AddAttribute(24, "aria-controls", _contentId);
                         content.AddContent(25, _expanded ? CollapseLabel : ExpandLabel);
                         content.CloseElement();

@@ -127,6 +127,16 @@ public sealed class CartTests : BunitContext, IClassFixture<HubFixture>
 	}
 
 	[Fact]
+	public async Task Customer_cart_footer_offers_ordering_but_not_the_sales_rep_steps()
+	{
+		await ActivateAsync("JANA");
+		var cut = Render<Page_T07_SouhrnObjednavkyPoptavkyNabidky>();
+		cut.WaitForElement("section.cart-lines");
+
+		Assert.Equal(new[] { "Poznámka", "OBJEDNAT", "POPTAT", "SMAZAT" }, cut.FindAll(".orderlist-footer button").Select(b => b.TextContent.Trim()));
+	}
+
+	[Fact]
 	public async Task Sales_rep_sending_a_modified_order_refuses_the_original_with_a_comment()
 	{
 		var hub = await ActivateAsync("OZ01");

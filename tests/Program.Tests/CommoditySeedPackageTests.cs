@@ -87,6 +87,22 @@ public sealed class CommoditySeedPackageTests : BunitContext, IClassFixture<HubF
 	}
 
 	[Fact]
+	public async Task Leaving_the_box_untouched_over_an_offer_below_one_shown_unit_asks_nothing()
+	{
+		await LoadCatalogueAsync();
+		var rapeseed = GD.Products.Single(p => p.Katalog == "70102");
+		rapeseed.OBJEDNAVKAPOPTAVKA_Nabidnout = 250;
+		var cut = Render<Page_L7_Komodity>();
+		cut.WaitForAssertion(() => cut.Find("#numericInput_70102"));
+
+		await cut.Find("#numericInput_70102").FocusAsync(new());
+		await cut.Find("#numericInput_70102").BlurAsync(new());
+
+		Assert.DoesNotContain("Odebrat z košíku", cut.Markup);
+		Assert.Equal(250, rapeseed.OBJEDNAVKAPOPTAVKA_Nabidnout);
+	}
+
+	[Fact]
 	public async Task Seeds_page_lists_only_products_with_the_seed_bit()
 	{
 		await LoadCatalogueAsync();

@@ -535,7 +535,8 @@ namespace tech.pritenix.portal.Components.Pages
 
             // Subscribing only after the first load keeps a hub-triggered reload from running
             // alongside the initial one.
-            _globalData.PropertyChanged += OnGlobalDataChanged;
+            if (!_disposed)
+                _globalData.PropertyChanged += OnGlobalDataChanged;
         }
 
         protected override async Task OnAfterRenderAsync(bool firstRender)
@@ -553,8 +554,11 @@ namespace tech.pritenix.portal.Components.Pages
             }
         }
 
+        private bool _disposed;
+
         public void Dispose()
         {
+            _disposed = true;
             _globalData.PropertyChanged -= OnGlobalDataChanged;
 
             if (_infoState is not null)

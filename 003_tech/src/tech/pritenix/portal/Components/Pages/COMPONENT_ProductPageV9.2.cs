@@ -254,7 +254,8 @@ public partial class COMPONENT_ProductPageV9<TPageState> : ProductFunctionsCompo
 
         // Subscribed only after the first load, so a global change cannot start a second reload
         // while the first is still running.
-        _globalData.PropertyChanged += OnGlobalDataChanged;
+        if (!_disposed)
+            _globalData.PropertyChanged += OnGlobalDataChanged;
     }
 
     private string GetCssClassForRowSelected(ProductItem item, ProductItem SelectedItem)

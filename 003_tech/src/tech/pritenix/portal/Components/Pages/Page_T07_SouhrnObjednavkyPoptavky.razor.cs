@@ -645,7 +645,8 @@ namespace tech.pritenix.portal.Components.Pages
 
             // The global data handler is attached only after the lists exist, so a change event
             // cannot act on lists that are not yet built.
-            _globalData.PropertyChanged += OnGlobalDataChanged;
+            if (!_disposed)
+                _globalData.PropertyChanged += OnGlobalDataChanged;
         }
 
         private void OnInfoStateChanged(object sender, PropertyChangedEventArgs e)

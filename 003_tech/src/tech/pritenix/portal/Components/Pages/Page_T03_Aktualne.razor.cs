@@ -94,8 +94,15 @@ namespace tech.pritenix.portal.Components.Pages {
                 // The JS module can only be imported after the first render, because JS interop is
                 // unavailable during prerender. ReloadAsync returns early until _cryptoJs is set,
                 // so an AktualneChanged event that arrives sooner is ignored.
-                var js = await JS.InvokeAsync<IJSObjectReference>("import", "./scripts/crypto.js?v=4");
-                _cryptoJs = js;
+                try {
+                    var js = await JS.InvokeAsync<IJSObjectReference>("import", "./scripts/crypto.js?v=4");
+                    _cryptoJs = js;
+                } catch {
+                    // Without the module nothing can be decrypted: the cached images stay, otherwise
+                    // the error state shows.
+                    _isLoading = false;
+                    _loadFailed = _imagesSrc.Count == 0;
+                }
                 await ReloadAsync();                 // ← JEN JEDNO KOLO
                 await InvokeAsync(StateHasChanged);
             }

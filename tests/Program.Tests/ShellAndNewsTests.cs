@@ -63,6 +63,19 @@ public class ShellAndNewsTests : BunitContext, IPathsService, ICloudRefreshBackg
 		Assert.All(cut.FindAll(".gallery-item img"), img => Assert.StartsWith("data:image/png;base64,", img.GetAttribute("src")));
 	}
 
+	[Fact]
+	public void News_page_shows_two_news_files_with_the_same_image_both()
+	{
+		Directory.CreateDirectory(Path.Combine(_dir, "aktualne_cache"));
+		File.WriteAllBytes(Path.Combine(_dir, "aktualne_cache", "aa11.image"), [0x89, 0x50, 0x4E, 0x47]);
+		GD.appSettingsJSON = new AppSettingsJSON { OUTPUT_HDD_FileKeys = new() { Key("AKTUA_jaro_001_00ff_aa11.png"), Key("AKTUA_leto_002_00ff_aa11.png") } };
+		JSInterop.SetupModule("./scripts/crypto.js?v=4");
+
+		var cut = Render<Page_T03_Aktualne>();
+
+		cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".gallery-item img").Count));
+	}
+
 	private static FileItemJSON Key(string name) => new() { OUTPUT_HDD_FileKey = name };
 
 	[Theory]

@@ -73,6 +73,20 @@ public sealed class PowerUserAndAdminTests : BunitContext, IClassFixture<HubFixt
 	}
 
 	[Fact]
+	public async Task A_switch_the_hub_refuses_shows_an_error_and_leaves_the_app_ready()
+	{
+		await ActivateAsync("OZ01");
+		var cut = RenderCustomers();
+		GD.COMPANIES_LIST.Single(c => c.COMPANY_KEY == "C1002").COMPANY_KEY = "C9999";
+
+		Button(cut, "Agro Dolní Lhota", "Přepnout").Click();
+
+		cut.WaitForAssertion(() => Assert.Contains(_toasts, t => t.Title == "Chyba" && t.Text.StartsWith("Nepodařilo se přepnout firmu")), TimeSpan.FromSeconds(10));
+		Assert.True(GD.FULL_APP_READY_Keys_data);
+		Assert.Equal(AppReadyType.AKTUALIZACE_DAT, GD.AppReadyType);
+	}
+
+	[Fact]
 	public async Task Internal_note_is_stored_by_the_hub_and_comes_back_with_the_company()
 	{
 		await ActivateAsync("OZ01");

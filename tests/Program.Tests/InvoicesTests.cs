@@ -89,6 +89,27 @@ public class InvoicesTests : BunitContext, IClassFixture<HubFixture>
 	}
 
 	[Fact]
+	public async Task Without_the_crypto_script_the_PDF_opens_through_the_file_path()
+	{
+		JSInterop.AddInvocationHandler(new FailingImport());
+		var origin = _hub.Url[..^"/v1".Length];
+		var key = C_local.DATAKEY_POWERUSER_welrovel_company_PREFIX + "C1001" + C_local.DATAKEY_POWERUSER_welrovel_company_SUFIX;
+		var company = JsonConvert.DeserializeObject<List<CompanyItemJSON>>(await new HttpClient().GetStringAsync(origin + "/data/" + key))![0];
+		GD.RECEIVED_LOCAL_DATA_KEYS = new() { [key] = origin + "/data/" + key };
+		GD.ACTIVE_CompanyItem = new CompanyItem(company, false, GD);
+		var cut = Render<Page_T08_FakturyPrehled>();
+
+		cut.WaitForAssertion(() => cut.FindAll("button.invoice-grid-pdf")[0].Click());
+
+		cut.WaitForAssertion(() => Assert.Single(_viewer), TimeSpan.FromSeconds(10));
+	}
+
+	private sealed class FailingImport : JSRuntimeInvocationHandler<Microsoft.JSInterop.IJSObjectReference>
+	{
+		public FailingImport() : base(i => i.Identifier == "import", false) => SetException(new Microsoft.JSInterop.JSException("import failed"));
+	}
+
+	[Fact]
 	public async Task Delivery_writes_the_PDF_where_the_service_says()
 	{
 		MauiProgramTests.InstallEssentials();

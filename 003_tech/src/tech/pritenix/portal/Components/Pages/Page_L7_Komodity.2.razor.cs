@@ -33,6 +33,7 @@ namespace tech.pritenix.portal.Components.Pages
 
         private PRITENIX.DATA.IPage_Komodity_State _PageState;
         private INotifyPropertyChanged? _infoState;
+        private bool _disposed;
         /// <summary>
         /// Holds the hex hash of the last dismissed info text. Null means nothing is dismissed.
         /// </summary>
@@ -310,7 +311,8 @@ namespace tech.pritenix.portal.Components.Pages
             await InvokeAsync(StateHasChanged);
 
             // The subscription is made only after the first load. Dispose removes it again.
-            _globalData.PropertyChanged += OnGlobalDataChanged;
+            if (!_disposed)
+                _globalData.PropertyChanged += OnGlobalDataChanged;
         }
 
 
@@ -669,6 +671,7 @@ namespace tech.pritenix.portal.Components.Pages
 
         public void Dispose()
         {
+            _disposed = true;
             _globalData.PropertyChanged -= OnGlobalDataChanged;
             if (_infoState is not null)
                 _infoState.PropertyChanged -= OnInfoStateChanged;

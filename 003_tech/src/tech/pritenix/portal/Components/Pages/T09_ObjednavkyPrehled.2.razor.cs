@@ -94,7 +94,8 @@ namespace tech.pritenix.portal.Components.Pages
 
             // Subscribed last, so hub connection changes cannot trigger a render while the initial
             // load is still running.
-            _globalData.PropertyChanged += OnGlobalDataChanged; // pro detekci živosti
+            if (!_disposed)
+                _globalData.PropertyChanged += OnGlobalDataChanged; // pro detekci živosti
         }
         void OnGlobalDataChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
@@ -564,7 +565,8 @@ namespace tech.pritenix.portal.Components.Pages
                 if (returnValue_LOCAL_AddOrderAs_Order.Result != ResultEnum__OK_Error.OK)
                 {
                     _toastService.ShowToast("NELZE POTVRDIT - předat objednávku", returnValue_LOCAL_AddOrderAs_Order.Message); // upozornění
-                    OBJEDNAVKA_LOGISTIK_VYJADRENI_Zavrit(); // Konec průběhu
+                    if (!IsOZCommentDialogVisible && !IsLOGISTIKCommentDialogVisible)
+                        OBJEDNAVKA_LOGISTIK_VYJADRENI_Zavrit(); // Konec průběhu
                     return;
                 }
                 await _signalRService.CheckForPendingOrdersAsync(); // okamžitě spustím kontrolu nově přidané objednávky
@@ -594,7 +596,8 @@ namespace tech.pritenix.portal.Components.Pages
                 _toastService.ShowToast("NELZE POTVRDIT", result.Message);
             }
 
-            OBJEDNAVKA_LOGISTIK_VYJADRENI_Zavrit(); // Konec průběhu (i v případě ERROR)
+            if (!IsOZCommentDialogVisible && !IsLOGISTIKCommentDialogVisible)
+                OBJEDNAVKA_LOGISTIK_VYJADRENI_Zavrit(); // Konec průběhu (i v případě ERROR)
         }
 
         private async void ODESLAT_OBJEDNAVKA_OZ_VYJADRENI()
@@ -639,7 +642,8 @@ namespace tech.pritenix.portal.Components.Pages
                 _toastService.ShowToast("NELZE POTVRDIT", result.Message);
             }
 
-            OBJEDNAVKA_OZ_VYJADRENI_Zavrit(); // Konec průběhu (i v případě ERROR)
+            if (!IsOZCommentDialogVisible && !IsLOGISTIKCommentDialogVisible)
+                OBJEDNAVKA_OZ_VYJADRENI_Zavrit(); // Konec průběhu (i v případě ERROR)
         }
         #endregion
     }

@@ -103,6 +103,16 @@ public sealed class CommoditySeedPackageTests : BunitContext, IClassFixture<HubF
 	}
 
 	[Fact]
+	public async Task Commodity_page_lists_two_products_without_a_catalogue_number()
+	{
+		await LoadCatalogueAsync();
+		foreach (var p in GD.Products.Where(p => p.Katalog is "70101" or "70102")) p.Katalog = "";
+		var cut = Render<Page_L7_Komodity>();
+
+		cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("tr.e-row").Count));
+	}
+
+	[Fact]
 	public async Task Seeds_page_lists_only_products_with_the_seed_bit()
 	{
 		await LoadCatalogueAsync();

@@ -1637,6 +1637,9 @@ namespace tech.pritenix.portal.Components.Pages
             var pack = packToBase;
             if (pack <= 0m || IsBaleni(selected)) return qtySel;
 
+            var packsNeeded = decimal.Ceiling(UnitsToBaseEx(qtySel, baseUnit, selected, pack) / pack);
+            var jump = QtyInSelectedEx(packsNeeded * pack, baseUnit, selected, pack);
+            if (jump >= qtySel && jump == decimal.Ceiling(jump)) qtySel = jump;
             int guard = 0; // bez inkrementu – jen ochrana
             while (!IsMultipleOf(UnitsToBaseEx(qtySel, baseUnit, selected, pack), pack))
             {

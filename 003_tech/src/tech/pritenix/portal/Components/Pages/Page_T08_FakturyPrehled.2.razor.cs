@@ -241,7 +241,7 @@ namespace tech.pritenix.portal.Components.Pages
             builder.OpenElement(0, "button");
             builder.AddAttribute(1, "type", "button");
             builder.AddAttribute(2, "class", GetFilterButtonClass(filter));
-            builder.AddAttribute(3, "aria-pressed", _statusFilter == filter);
+            builder.AddAttribute(3, "aria-pressed", _statusFilter == filter ? "true" : "false");
             builder.AddAttribute(4, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => SetStatusFilterAsync(filter)));
             builder.AddContent(5, label);
             builder.CloseElement();

@@ -746,6 +746,7 @@ namespace tech.pritenix.portal.Components.Pages
         {
             _searchIndexByKatalog = (items ?? Enumerable.Empty<ProductItem>())
                 .Where(p => p != null && !string.IsNullOrWhiteSpace(p.Katalog))
+                .DistinctBy(p => p.Katalog)
                 .ToDictionary(
                     p => p.Katalog ?? string.Empty,  // klíč = kód (unikát)
                     p => {

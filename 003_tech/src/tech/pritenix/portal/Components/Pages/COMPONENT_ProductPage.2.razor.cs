@@ -301,6 +301,7 @@ public partial class COMPONENT_ProductPageV9<TPageState> : ProductFunctionsCompo
         // is rebuilt on every call.
         _searchIndexByKatalog = (items ?? Enumerable.Empty<ProductItem>())
             .Where(p => p != null && !string.IsNullOrWhiteSpace(p.Katalog))
+            .DistinctBy(p => p.Katalog)
             .ToDictionary(
                 p => p.Katalog!,
                 p =>

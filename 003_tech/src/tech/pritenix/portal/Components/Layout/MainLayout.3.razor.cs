@@ -258,7 +258,7 @@ namespace tech.pritenix.portal.Components.Layout
                 // dropped first. If there is no Info and the newcomer is Info, the newcomer is
                 // discarded. Otherwise the oldest queued toast, at index 0, gives way to the new
                 // Warning, Success or Error.
-                if (_pendingToasts.Count >= 3)
+                if (_pendingToasts.Count >= MaxPendingToasts)
                 {
                     var droppableIndex = _pendingToasts.FindIndex(item => item.Severity == AppToastSeverity.Info);
                     if (droppableIndex >= 0)
@@ -466,7 +466,7 @@ namespace tech.pritenix.portal.Components.Layout
             }
 
             _versionTapCount++;
-            if (_versionTapCount < 7)
+            if (_versionTapCount < DeveloperMenuRequiredTapCount)
                 return;
 
             _versionTapCount = 0;

@@ -195,7 +195,7 @@ namespace tech.pritenix.portal.Components.Pages
 
             // Base -> selected for display/editing
             _originalBaseQty = SelectedItem.OBJEDNAVKAPOPTAVKA_Objednat;
-            decimal shown = BaseToUnitsEx((decimal)_originalBaseQty, _baseUnit, _selUnit, _packBase);
+            decimal shown = BaseToUnitsEx(_originalBaseQty, _baseUnit, _selUnit, _packBase);
             // Example: 250 base with 1000 base per selected unit shows 0.25, rounds to 0; 500
             // gives 0.5, rounds away from zero to 1.
             _selInt = (int)Math.Round(shown, 0, MidpointRounding.AwayFromZero);

@@ -659,7 +659,7 @@ namespace tech.pritenix.portal.Components.Pages
         {
             if (count <= 0) return string.Empty;
             if (!ShouldHighlightRole(label)) return string.Empty; // neutrální šedá
-            if (!IsCritical(first, 7)) return "todo-badge--attention";
+            if (!IsCritical(first, CriticalAgeDays)) return "todo-badge--attention";
             return "todo-badge--critical";
         }
 

@@ -480,8 +480,7 @@ namespace tech.pritenix.portal.Components.Pages
 
             var gcd = GcdDecimal(packBase * selPerBase, 1m);
             // The step is at least 1 and rounded up if the division is not whole.
-            var step = (int)Math.Max(1, Math.Ceiling(packBase * selPerBase / gcd));
-            return step;
+            return (int)Math.Max(1, Math.Ceiling(packBase * selPerBase / gcd));
         }
 
         private static decimal GetPackSize(object count)

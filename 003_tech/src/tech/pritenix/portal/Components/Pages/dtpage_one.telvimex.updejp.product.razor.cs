@@ -48,9 +48,9 @@ public partial class COMPONENT_ProductPageV9<TPageState>
 
     private string _catalogBreakpoint = "Large";
 
-    private int _mobileVisibleCount = 30;
+    private int _mobileVisibleCount = MobileBatchSize;
 
-    private int _desktopVisibleCount = 50;
+    private int _desktopVisibleCount = DesktopBatchSize;
 
     private readonly HashSet<ProductItem> _expandedDesktopProducts = new();
     private readonly HashSet<OznaceniItem> _expandedDesktopUsageGroups = new();

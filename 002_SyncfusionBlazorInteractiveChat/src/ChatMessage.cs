@@ -70,7 +70,7 @@ namespace Syncfusion.Blazor.InteractiveChat
         internal bool IsCopied { get; set; }
 
         /// <summary>
-        /// Members read by SfChatUI.UpdateMessageAsync (missing from the first commit); MessageID is the message's ID.
+        /// Members read by SfChatUI.UpdateMessageAsync; MessageID is the message's ID.
         /// </summary>
         public string MessageID { get => ID; set => ID = value; }
 

@@ -4,7 +4,7 @@ using Microsoft.AspNetCore.Components;
 namespace Syncfusion.Blazor.InteractiveChat
 {
     /// <summary>
-    /// Shared rendering helpers of the chat components (missing from the first commit; written from its callers).
+    /// Shared rendering helpers of the chat components.
     /// </summary>
     internal class InteractiveChatBase
     {

@@ -4,7 +4,7 @@ using Microsoft.AspNetCore.Components.Web;
 namespace Syncfusion.Blazor.InteractiveChat
 {
     /// <summary>
-    /// Members of SfAIAssistView that its attachment list calls but the first commit lacks, written from those callers.
+    /// Members of SfAIAssistView that its attachment list calls.
     /// </summary>
     public partial class SfAIAssistView
     {

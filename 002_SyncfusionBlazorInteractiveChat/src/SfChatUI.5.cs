@@ -11,7 +11,7 @@ using Syncfusion.Blazor.SplitButtons;
 namespace Syncfusion.Blazor.InteractiveChat
 {
     /// <summary>
-    /// Members of SfChatUI that its other parts call but the first commit lacks, written from those callers.
+    /// Members of SfChatUI that its other parts call.
     /// </summary>
     public partial class SfChatUI : SfBaseComponent
     {

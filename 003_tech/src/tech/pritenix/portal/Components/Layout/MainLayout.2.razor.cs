@@ -1153,32 +1153,32 @@ namespace tech.pritenix.portal.Components.Layout
 
 
 
-        public COMPONENT_PRITENIX? UPDATE_PROGREESS_mandatory_COMPONENT { get; set; } = null;
+        public COMPONENT_PRITENIX? UPDATE_PROGRESS_mandatory_COMPONENT { get; set; } = null;
 
-        public bool UPDATE_PROGREESS_mandatory_SHOW
+        public bool UPDATE_PROGRESS_mandatory_SHOW
         {
             get
             {
                 // Returns false or 0 while no shared component is attached.
-                if (UPDATE_PROGREESS_mandatory_COMPONENT == null)
+                if (UPDATE_PROGRESS_mandatory_COMPONENT == null)
                 {
                     return false;
                 }
 
-                return UPDATE_PROGREESS_mandatory_COMPONENT.Progress_Show;
+                return UPDATE_PROGRESS_mandatory_COMPONENT.Progress_Show;
             }
         }
 
-        public int UPDATE_PROGREESS_mandatory_COMPLETED
+        public int UPDATE_PROGRESS_mandatory_COMPLETED
         {
             get
             {
-                if (UPDATE_PROGREESS_mandatory_COMPONENT == null)
+                if (UPDATE_PROGRESS_mandatory_COMPONENT == null)
                 {
                     return 0;
                 }
 
-                return UPDATE_PROGREESS_mandatory_COMPONENT.Progress_PERCENT;
+                return UPDATE_PROGRESS_mandatory_COMPONENT.Progress_PERCENT;
             }
         }
 
@@ -1192,10 +1192,10 @@ namespace tech.pritenix.portal.Components.Layout
 
             // The component is created elsewhere and only shared through GlobalData. It can be
             // null, and the guard below handles that despite the null-forgiving operator.
-            UPDATE_PROGREESS_mandatory_COMPONENT = GetExistingFromGlobal()!;
-            if (UPDATE_PROGREESS_mandatory_COMPONENT is not null)
+            UPDATE_PROGRESS_mandatory_COMPONENT = GetExistingFromGlobal()!;
+            if (UPDATE_PROGRESS_mandatory_COMPONENT is not null)
             {
-                Type componentType = UPDATE_PROGREESS_mandatory_COMPONENT.GetType();
+                Type componentType = UPDATE_PROGRESS_mandatory_COMPONENT.GetType();
 
                 // The events are looked up by reflection, and a handler is attached only when the
                 // delegate type matches exactly. A renamed event or a changed signature silently
@@ -1209,14 +1209,14 @@ namespace tech.pritenix.portal.Components.Layout
                     {
                         // The same handler serves both the progress and the completion event.
                         // Either one just triggers a redraw.
-                        UPDATE_PROGREESS_mandatory_COMPONENT!.Updated += component_mandatory_progress_updated;
+                        UPDATE_PROGRESS_mandatory_COMPONENT!.Updated += component_mandatory_progress_updated;
                     }
                 }
                 if ((newROW_completedEvent != null))
                 {
                     if (newROW_completedEvent!.EventHandlerType == typeof(EventHandler<mandatory_progress_args>))
                     {
-                        UPDATE_PROGREESS_mandatory_COMPONENT!.Updated_Completed += component_mandatory_progress_updated;
+                        UPDATE_PROGRESS_mandatory_COMPONENT!.Updated_Completed += component_mandatory_progress_updated;
                     }
                 }
             }
@@ -1334,9 +1334,9 @@ namespace tech.pritenix.portal.Components.Layout
         {
             try
             {
-                if (UPDATE_PROGREESS_mandatory_COMPONENT != null)
+                if (UPDATE_PROGRESS_mandatory_COMPONENT != null)
                 {
-                    Console.WriteLine($"UPDATE_PROGREESS_mandatory_COMPONENT (main layout) {UPDATE_PROGREESS_mandatory_COMPONENT.Progress_PERCENT}", ConsoleColor.Magenta);
+                    Console.WriteLine($"UPDATE_PROGRESS_mandatory_COMPONENT (main layout) {UPDATE_PROGRESS_mandatory_COMPONENT.Progress_PERCENT}", ConsoleColor.Magenta);
                     InvokeAsync(() => StateHasChanged());
                 }
             }

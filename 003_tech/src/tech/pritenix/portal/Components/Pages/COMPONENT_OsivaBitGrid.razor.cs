@@ -457,7 +457,7 @@ namespace tech.pritenix.portal.Components.Pages
         /// <summary>
         /// Method for toggling TOP panel visibility
         /// </summary>
-        public Task ToggleTopTanel()
+        public Task ToggleTopPanel()
         {
             if (_PageState is null)
                 return Task.CompletedTask;

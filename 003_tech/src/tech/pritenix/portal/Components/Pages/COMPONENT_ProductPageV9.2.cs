@@ -484,7 +484,7 @@ public partial class COMPONENT_ProductPageV9<TPageState> : ProductFunctionsCompo
         }
     }
 
-    public Task ToggleTopTanel()
+    public Task ToggleTopPanel()
     {
         if (_PageState == null) return Task.CompletedTask;
 

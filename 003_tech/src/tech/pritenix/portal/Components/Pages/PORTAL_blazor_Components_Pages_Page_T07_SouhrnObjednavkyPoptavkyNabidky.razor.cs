@@ -57,17 +57,17 @@ namespace tech.pritenix.portal.Components.Pages
         /// </summary>
         public async Task ResetGridOrder()
         {
-            if (GRID_POPOTAVKA_LIST == null)
+            if (GRID_POPTAVKA_LIST == null)
                 return;
 
 
-            await GRID_POPOTAVKA_LIST.ClearSortingAsync();
+            await GRID_POPTAVKA_LIST.ClearSortingAsync();
             var sortList = new List<SortColumn>
             {
                 new SortColumn { Field = nameof(ProductItem.Poradi), Direction = SortDirection.Ascending },
                 new SortColumn { Field = nameof(ProductItem.Pripravek), Direction = SortDirection.Ascending }
             };
-            await GRID_POPOTAVKA_LIST.SortColumnsAsync(sortList);
+            await GRID_POPTAVKA_LIST.SortColumnsAsync(sortList);
         }
         /// <summary>
         /// This handles an event, so it is async void. InvokeAsync moves the re-render onto the
@@ -91,10 +91,10 @@ namespace tech.pritenix.portal.Components.Pages
         /// </summary>
         public async Task DoporucujemeList_OnRowSelected(RowSelectEventArgs<ProductItem> args)
         {
-            if (GRID_POPOTAVKA_LIST == null)
+            if (GRID_POPTAVKA_LIST == null)
                 return;
 
-            var selectedRecords = await GRID_POPOTAVKA_LIST.GetSelectedRecordsAsync();
+            var selectedRecords = await GRID_POPTAVKA_LIST.GetSelectedRecordsAsync();
 
             if (selectedRecords.Count > 0)
             {
@@ -219,7 +219,7 @@ namespace tech.pritenix.portal.Components.Pages
             _globalData._Page_Doporucujeme_State.SearchText = e.Value?.ToString() ?? string.Empty;
             await ApplyFilterAsync();
         }
-        public Task ToggleTopTanel()
+        public Task ToggleTopPanel()
         {
             if (_PageState != null)
             {
@@ -583,10 +583,10 @@ namespace tech.pritenix.portal.Components.Pages
         async Task OnUnitPickerChanged(ProductItem a)
         {
             // refresh gridu (nebo celé stránky, pokud přepočítáš i sumáře mimo grid)
-            if (GRID_POPOTAVKA_LIST != null)
+            if (GRID_POPTAVKA_LIST != null)
             {
-                await GRID_POPOTAVKA_LIST.Refresh(flag: false);
-                await GRID_POPOTAVKA_LIST.RefreshColumnsAsync();
+                await GRID_POPTAVKA_LIST.Refresh(flag: false);
+                await GRID_POPTAVKA_LIST.RefreshColumnsAsync();
             }
             if (GRID_OBJEDNAVKA_LIST != null)
             {

@@ -578,7 +578,7 @@ namespace tech.pritenix.portal.Components.Pages
 
 
 
-        public Task ToggleTopTanel()
+        public Task ToggleTopPanel()
         {
             if (_PageState is null) return Task.CompletedTask;
             if (ShouldShowInfoPanel)

@@ -198,7 +198,7 @@ namespace tech.pritenix.portal.Components.Pages
         {
             if (user != null)
             {
-                bShowSpinnerInUserGriD = true;
+                bShowSpinnerInUserGrid = true;
                 await InvokeAsync(StateHasChanged);
 
                 try
@@ -212,7 +212,7 @@ namespace tech.pritenix.portal.Components.Pages
                 }
                 finally
                 {
-                    bShowSpinnerInUserGriD = false;
+                    bShowSpinnerInUserGrid = false;
                 }
             }
         }
@@ -220,7 +220,7 @@ namespace tech.pritenix.portal.Components.Pages
         // --------------------------
         // POWER_USER nebo ADMIN
         // --------------------------
-        public async Task SWITCH_Company_POWERUSER_ONLINE__Async(PRITENIX.DATA.CompanyItem company, string OnSuccesNAvigateTo)
+        public async Task SWITCH_Company_POWERUSER_ONLINE__Async(PRITENIX.DATA.CompanyItem company, string OnSuccessNavigateTo)
         {
 
             // Before the switch the app is marked not ready and the header progress is rendered;
@@ -236,11 +236,11 @@ namespace tech.pritenix.portal.Components.Pages
                 await Task.Yield();  // Přinutí Blazor reálně vykreslit změny na grafiku
 
                 bool success = false;
-                bShowSpinnerInUserGriD = true;
+                bShowSpinnerInUserGrid = true;
 
                 try
                 {
-                    var switchResult = await _signalRService.SwitchClientAsync(company.COMPANY_KEY, null, OnSuccesNAvigateTo);
+                    var switchResult = await _signalRService.SwitchClientAsync(company.COMPANY_KEY, null, OnSuccessNavigateTo);
 
                     if (switchResult.Result == ReturnValues.ResultEnum__OK_Error.OK)
                     {
@@ -268,10 +268,10 @@ namespace tech.pritenix.portal.Components.Pages
                 if (success)
                 {
                     _globalData.FULL_APP_READY_Keys_data = true;
-                    _globalData.NavigateToUrl(OnSuccesNAvigateTo);
+                    _globalData.NavigateToUrl(OnSuccessNavigateTo);
                 }
 
-                bShowSpinnerInUserGriD = false;
+                bShowSpinnerInUserGrid = false;
             }
         }
 
@@ -746,14 +746,14 @@ namespace tech.pritenix.portal.Components.Pages
 
 
         // Přepnutí zákazníka
-        private async Task OnSwitchSelectedCompanyAsync_Open(CompanyItem company, string OnSuccesNAvigateTo)
+        private async Task OnSwitchSelectedCompanyAsync_Open(CompanyItem company, string OnSuccessNavigateTo)
         {
             if (company == null) return;
 
             // Pokud už je tenhle zákazník přihlášen, pouze jdeme na info a nic neřešíme
             if (IsCompanyActive(company))
             {
-                _globalData.NavigateToUrl(OnSuccesNAvigateTo);
+                _globalData.NavigateToUrl(OnSuccessNavigateTo);
                 return;
             }
 
@@ -769,7 +769,7 @@ namespace tech.pritenix.portal.Components.Pages
                 }
                 else if (mode == AppUserMode.power_user || mode == AppUserMode.admin_user)
                 {
-                    await SWITCH_Company_POWERUSER_ONLINE__Async(company, OnSuccesNAvigateTo);
+                    await SWITCH_Company_POWERUSER_ONLINE__Async(company, OnSuccessNavigateTo);
                 }
             }
             catch (Exception ex)

@@ -20,7 +20,7 @@ namespace tech.pritenix.portal.Components.Pages
         private bool _isCustomerGridReady;
         private bool _isCustomerLayoutChanging;
         private SfTextBox searchBoxRef;
-        bool bShowSpinnerInUserGriD;
+        bool bShowSpinnerInUserGrid;
         /// <summary>
         /// CancellationTokenSource is IDisposable, and this class declares IDisposable, so each
         /// replaced source and the last one must be disposed.

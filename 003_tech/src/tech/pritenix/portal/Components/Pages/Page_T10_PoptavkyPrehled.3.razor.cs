@@ -334,7 +334,7 @@ namespace tech.pritenix.portal.Components.Pages
             // Nastavení nového pořadí sloupců v gridu
             await GRID_ListPoptavka.SortColumnsAsync(sortByUser);
         }
-        public Task ToggleTopTanel()
+        public Task ToggleTopPanel()
         {
             if (_PageState != null)
                 _PageState.IsTopPanelVisible = !_PageState.IsTopPanelVisible;

@@ -291,7 +291,7 @@ namespace tech.pritenix.portal.Components.Pages
         /// <returns></returns>
         public async Task SWITCH_Company_POWERUSER_ONLINE__Async(
                PRITENIX.DATA.CompanyItem company,
-               string OnSuccesNAvigateTo)
+               string OnSuccessNavigateTo)
         {
             // check input values
             if (company == null)
@@ -306,7 +306,7 @@ namespace tech.pritenix.portal.Components.Pages
                 var resultHub = await _signalRService.RefreshClientAsync(
                     COMPANY_KEY: company.COMPANY_KEY,
                     USER_KEY: null,
-                    RedirectPath: OnSuccesNAvigateTo);
+                    RedirectPath: OnSuccessNavigateTo);
 
                 // Refilters only after the server call returned without throwing.
                 _PageState.LIST_Items = new(_globalData.ACTIVE_CompanyItem?.Poptavky ?? Enumerable.Empty<PoptavkaItem>());
@@ -326,7 +326,7 @@ namespace tech.pritenix.portal.Components.Pages
         /// <returns></returns>
         public async Task REFRESH_Company_USER_ONLINE__Async(
                PRITENIX.DATA.UserItem user,
-               string OnSuccesNAvigateTo)
+               string OnSuccessNavigateTo)
         {
             // check input values
             if (user == null)
@@ -341,7 +341,7 @@ namespace tech.pritenix.portal.Components.Pages
                 var resultHub = await _signalRService.RefreshClientAsync(
                    COMPANY_KEY: null,
                    USER_KEY: user.USER_KEY,
-                   RedirectPath: OnSuccesNAvigateTo);
+                   RedirectPath: OnSuccessNavigateTo);
 
                 // Refilters only after the server call returned without throwing.
                 _PageState.LIST_Items = new(_globalData.ACTIVE_CompanyItem?.Poptavky ?? Enumerable.Empty<PoptavkaItem>());

@@ -71,7 +71,7 @@ namespace tech.pritenix.portal.Components.Pages { public partial class Page_T02_
         };
 
         /// <summary>
-        /// Instance method rather than static because it reads IsSmall and bShowSpinnerInUserGriD.
+        /// Instance method rather than static because it reads IsSmall and bShowSpinnerInUserGrid.
         /// A null company counts as access disabled.
         /// </summary>
         private RenderFragment PortalAccessTemplate(object context) => __builder4 =>
@@ -95,7 +95,7 @@ namespace tech.pritenix.portal.Components.Pages { public partial class Page_T02_
 
             // While the grid spinner flag is set, the cell shows only the spinner and returns
             // before any element is opened, which keeps the open and close calls balanced.
-            if (bShowSpinnerInUserGriD)
+            if (bShowSpinnerInUserGrid)
             {
                 __builder4.OpenComponent<COMPONENT_Spinner>(1106);
                 __builder4.CloseComponent();

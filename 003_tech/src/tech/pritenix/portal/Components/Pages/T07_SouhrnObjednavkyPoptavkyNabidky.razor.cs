@@ -30,7 +30,7 @@ namespace tech.pritenix.portal.Components.Pages
         private const string csUSER_OBJEDNAT = "Opravdu chcete odeslat OBJEDNÁVKU?";
         private const string csUSER_POPTAT = "Opravdu chcete odeslat POPTÁVKU?";
         private const string csDELETE = "Opravdu chcete vymazat rozpracovanou objednávku/poptávku?";
-        private SfGrid<ProductItem> GRID_POPOTAVKA_LIST = null!;
+        private SfGrid<ProductItem> GRID_POPTAVKA_LIST = null!;
         private SfGrid<ProductItem> GRID_OBJEDNAVKA_LIST = null!;
         /// <summary>
         /// Preference key under which the signature of the dismissed information notice is stored.

@@ -271,7 +271,7 @@ namespace tech.pritenix.portal.Components.Pages
 
         #region Akce uživatele
 
-        public Task ToggleTopTanel()
+        public Task ToggleTopPanel()
         {
             if (_PageState is not null)
             {

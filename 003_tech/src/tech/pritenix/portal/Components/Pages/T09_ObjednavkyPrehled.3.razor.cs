@@ -249,7 +249,7 @@ namespace tech.pritenix.portal.Components.Pages
 
 
 
-        public async Task SWITCH_Company_POWERUSER_ONLINE__Async(CompanyItem company, string OnSuccesNAvigateTo)
+        public async Task SWITCH_Company_POWERUSER_ONLINE__Async(CompanyItem company, string OnSuccessNavigateTo)
         {
             if (company != null)
             {
@@ -259,7 +259,7 @@ namespace tech.pritenix.portal.Components.Pages
                 {
                     // The company key is sent with a null user key; the user variant below does
                     // the reverse.
-                    var cmd_RESULT = await _signalRService.RefreshClientAsync(company.COMPANY_KEY, null, OnSuccesNAvigateTo);
+                    var cmd_RESULT = await _signalRService.RefreshClientAsync(company.COMPANY_KEY, null, OnSuccessNavigateTo);
                     var GetProductState = cmd_RESULT.Result;
                     // The filter is re-applied after the refresh so the current search text also
                     // applies to the reloaded list.
@@ -273,7 +273,7 @@ namespace tech.pritenix.portal.Components.Pages
             }
         }
 
-        public async Task REFRESH_Company_USER_ONLINE__Async(UserItem user, string OnSuccesNAvigateTo)
+        public async Task REFRESH_Company_USER_ONLINE__Async(UserItem user, string OnSuccessNavigateTo)
         {
 
             if (user != null)
@@ -282,7 +282,7 @@ namespace tech.pritenix.portal.Components.Pages
 
                 try
                 {
-                    var cmd_RESULT = await _signalRService.RefreshClientAsync(null, user.USER_KEY, OnSuccesNAvigateTo);
+                    var cmd_RESULT = await _signalRService.RefreshClientAsync(null, user.USER_KEY, OnSuccessNavigateTo);
                     var GetProductState = cmd_RESULT.Result;
                     _PageState.LIST_Items = new(_globalData.ACTIVE_CompanyItem?.Objednavky ?? Enumerable.Empty<ObjednavkaItem>());
                     await ApplyFilterAsync();

@@ -63,7 +63,7 @@ public class Component_Topbar_MenuButton : ComponentBase, IDisposable
 }
 
 /// <summary>Oznámení o změně tlačítka horní lišty.</summary>
-public class ChangeNPCB : EventArgs
+public class TopbarButtonChangeEventArgs : EventArgs
 {
 	public bool Finished { get; set; }
 	public bool NotifyPC { get; set; }

@@ -1432,7 +1432,7 @@ namespace tech.pritenix.portal.Components.Layout
         /// Progress notifications redraw the sending component through its own InvokeAsync.
         /// Finished notifications only log.
         /// </summary>
-        static void Component_updated(object? sender, ChangeNPCB e)
+        static void Component_updated(object? sender, TopbarButtonChangeEventArgs e)
         {
             try
             {

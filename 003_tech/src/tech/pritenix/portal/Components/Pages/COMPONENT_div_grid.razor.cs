@@ -69,7 +69,7 @@ public partial class COMPONENT_div_grid : ComponentBase, IDisposable
     public void OnResize(ElementSize size)
     {
         currentHeight = size.Height;
-        var BEZ = _globalData.currentHeight;
+        var previousHeight = _globalData.currentHeight;
 
         if(_globalData.currentHeight != (int)currentHeight)
         {
@@ -78,7 +78,7 @@ public partial class COMPONENT_div_grid : ComponentBase, IDisposable
         }
         // The grid is refreshed only when the stored height really changed, so repeated resize
         // reports of the same size cause no re-render.
-        if(BEZ != _globalData.currentHeight)
+        if(previousHeight != _globalData.currentHeight)
         {
             
 

@@ -24,7 +24,7 @@ namespace tech.pritenix.portal.Components.Pages
         /// approve/reject/edit buttons for power users while it awaits the sales rep's decision,
         /// and nothing otherwise.
         /// </summary>
-        private RenderFragment hydraulLogDetail(object context) => __builder =>
+        private RenderFragment InquiryActionsTemplate(object context) => __builder =>
         {
             // A context that is not a PoptavkaItem yields null, and both null-conditional checks
             // then fail, so the cell renders empty instead of throwing.

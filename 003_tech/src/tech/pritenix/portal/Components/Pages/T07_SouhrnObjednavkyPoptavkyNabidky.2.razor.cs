@@ -62,11 +62,11 @@ namespace tech.pritenix.portal.Components.Pages
             __builder.CloseElement();
         };
 
-        private Task<ReturnValue__OK_Error> SendOrder(OrderStatus state) => FinishOrderHODD(state);
-        private Task<ReturnValue__OK_Error> SendInquiry(UserContactModel usercontact = null) => FinishInquiryHODD(usercontact);
+        private Task<ReturnValue__OK_Error> SendOrder(OrderStatus state) => FinishOrderAsync(state);
+        private Task<ReturnValue__OK_Error> SendInquiry(UserContactModel usercontact = null) => FinishInquiryAsync(usercontact);
 
         // Stávající funkce pro objednávky
-        private async Task<ReturnValue__OK_Error> FinishOrderHODD(OrderStatus state)
+        private async Task<ReturnValue__OK_Error> FinishOrderAsync(OrderStatus state)
         {
             ReturnValue_Property__OK_Error<OBJEDNAVKAPOPTAVKA_SEND_State> ACTIVEORDER = _globalData.GetActualOrderJSON_TOSEND(state);
             // The non-short-circuit OR evaluates both tests. This is harmless here because the
@@ -114,7 +114,7 @@ namespace tech.pritenix.portal.Components.Pages
         }
 
         // Upravená funkce pro poptávky - automatické ukládání kontaktních údajů
-        private async Task<ReturnValue__OK_Error> FinishInquiryHODD(UserContactModel usercontact)
+        private async Task<ReturnValue__OK_Error> FinishInquiryAsync(UserContactModel usercontact)
         {
             // Unlike the order path, no state is passed here, so the document is built with the
             // default state of GetActualOrderJSON_TOSEND.

@@ -143,7 +143,7 @@ public sealed class ActivationTests : BunitContext, IClassFixture<HubFixture>, I
 	{
 		await StartAsync("OZ01");
 		_c.Gd.Products.First().OBJEDNAVKAPOPTAVKA_Objednat = 2;
-		Render<Page____Home>();
+		Render<Page_Home>();
 		var cut = Render<Page_T13_Deactivate>();
 
 		cut.Find("button.e-danger").Click();

@@ -9,11 +9,11 @@ namespace tech.pritenix.portal;
 /// Implementace <see cref="IMainLayout"/> pro Android/Windows nativní aplikaci.
 /// Stahuje ZIP soubory a rozbaluje je do složky dat aplikace.
 /// </summary>
-public class MainLAyout_APP : IMainLayout
+public class MainLayout_APP : IMainLayout
 {
 	private readonly HttpClient _httpClient;
 
-	public MainLAyout_APP(HttpClient httpClient)
+	public MainLayout_APP(HttpClient httpClient)
 	{
 		_httpClient = httpClient;
 	}

@@ -4,7 +4,7 @@ using PRITENIX.DATA;
 namespace tech.pritenix.portal.Components.Pages;
 
 [Microsoft.AspNetCore.Components.Route("/")]
-public class Page____Home : ComponentBase
+public class Page_Home : ComponentBase
 {
     [global::Microsoft.AspNetCore.Components.Inject]
     private GlobalData _globalData { get; set; } = default!;

@@ -3,7 +3,7 @@ using Syncfusion.Blazor.SplitButtons;
 
 namespace tech.pritenix.portal.Components.Layout;
 
-/// <summary>Členy, které volá vykreslení v MainLayout.2/.6 a žádný jiný díl je nedefinuje.</summary>
+/// <summary>Členy, které volá vykreslení v MainLayout.RenderTree/.MobileMenu a žádný jiný díl je nedefinuje.</summary>
 public partial class MainLayout
 {
     private readonly HashSet<string> _toggled_Nodes = new();

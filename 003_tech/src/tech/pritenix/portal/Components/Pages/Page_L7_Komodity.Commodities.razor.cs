@@ -1624,41 +1624,6 @@ namespace tech.pritenix.portal.Components.Pages
 
 
 
-        /// <summary>
-        /// The amount is rounded up to whole selected units, then raised by one unit until the base
-        /// amount is a multiple of the pack size. With a conversion factor of 1 and pack 25, a base
-        /// of 30 gives 50. Packages ("bal") are whole by definition and return the ceiling
-        /// directly. After 5000 steps the last value tried is returned.
-        /// </summary>
-        private static decimal NextValidIntegerSelectedQty(decimal qtyBase, string? baseUnit, string? selected, decimal packToBase)
-        {
-            var qtySel = decimal.Ceiling(QtyInSelectedEx(qtyBase, baseUnit, selected, packToBase));
-
-            var pack = packToBase;
-            if (pack <= 0m || IsBaleni(selected)) return qtySel;
-
-            var packsNeeded = decimal.Ceiling(UnitsToBaseEx(qtySel, baseUnit, selected, pack) / pack);
-            var jump = QtyInSelectedEx(packsNeeded * pack, baseUnit, selected, pack);
-            if (jump >= qtySel && jump == decimal.Ceiling(jump)) qtySel = jump;
-            int guard = 0; // bez inkrementu – jen ochrana
-            while (!IsMultipleOf(UnitsToBaseEx(qtySel, baseUnit, selected, pack), pack))
-            {
-                qtySel += 1m;
-                if (++guard > 5000) break;
-            }
-            return qtySel;
-        }
-
-        private static bool IsMultipleOf(decimal value, decimal step)
-        {
-            // A zero step counts as always met. Remainders within 0.0000001 of 0 or of the step
-            // are treated as exact.
-            if (step == 0m) return true;
-            var r = value % step;
-            if (r == 0m) return true;
-            // drobné float/decimal zakulacení
-            return Math.Abs(r) <= 0.0000001m || Math.Abs(r - step) <= 0.0000001m;
-        }
 
         // Bez deklarace lokální funkce – čistě převod na kousky
         private int GetQtyBase_Objednat(ProductItem p)
@@ -1701,7 +1666,7 @@ namespace tech.pritenix.portal.Components.Pages
             var pack = PackSizeBaseOf(it);
 
             decimal qtyBase = UnitsToBaseEx(selInt, baseU, unit, pack);
-            var qtySel = (int)Math.Round(NextValidIntegerSelectedQty(qtyBase, baseU, unit, pack), 0, MidpointRounding.AwayFromZero);
+            var qtySel = (int)Math.Round(PRITENIX.DATA.C.NextValidIntegerSelectedQty(qtyBase, baseU, unit, pack), 0, MidpointRounding.AwayFromZero);
             qtyBase = UnitsToBaseEx(qtySel, baseU, unit, pack);
 
             // The stored amount is a whole number of base units. 12.5 becomes 13 because rounding

@@ -109,7 +109,7 @@ public sealed class NotifyRegistrationService
                 return MapTokenResult(tokenResult);
             }
 
-            // A Success state with a blank token is treated as still pending, so it is retried
+            // A Ready state with a blank token is treated as still pending, so it is retried
             // rather than reported as an error.
             if(string.IsNullOrWhiteSpace(tokenResult.Token))
             {

@@ -45,7 +45,7 @@ namespace PRITENIX.HUB
 
         //KLÍČE NA ULOŽENÍ JSON DAT NA ADMINOVI A POWERUSEROVI
         public const string DATAKEY_UNIVERSAL_welrovel_ucinnelatky_all = "welrovel_ucinnelatky_all.json";
-        public const string DATAKEY_UNIVERSAL_welrovel_produkty_poweruser = "welrovel_produkty_poweruser.json";
+        public const string DATAKEY_UNIVERSAL_welrovel_produkty_poweruser = DATAKEY_POWERUSER_welrovel_produkty;
 		public const string DATAKEY_UNIVERSAL_welrovel_drzitelpovoleni_all = "welrovel_drzitelpovoleni_all.json";
 		public const string DATAKEY_UNIVERSAL_welrovel_rozhodnuti_all = "welrovel_rozhodnuti_all.json";
 		public const string DATAKEY_UNIVERSAL_welrovel_forma_all = "welrovel_forma_all.json";
